@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace QuadeVio.Catalyst.CustomControls
+{
+    public class BorderlessEditor : Editor
+    {
+        public BorderlessEditor()
+        {
+
+        }
+
+    }
+}

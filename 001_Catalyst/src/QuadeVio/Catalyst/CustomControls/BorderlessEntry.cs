@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace QuadeVio.Catalyst.CustomControls
+{
+    public class BorderlessEntry : Entry
+    {
+        public BorderlessEntry()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace QuadeVio.Catalyst.StudentSelection.Phone
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ListStudentsPhone : ContentPage
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using QuadeVio.Catalyst;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class UpdatingTrialsPopupPhone : PopupPage {
+	public UpdatingTrialsPopupPhone () {
+		InitializeComponent ();
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace QuadeVio.Catalyst.Attributes
+{
+    public class DontOverwriteFromServerAttribute : Attribute
+    {
+    }
+}

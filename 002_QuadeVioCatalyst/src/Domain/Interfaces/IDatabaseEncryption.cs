@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Domain.Interfaces
+{
+    public interface IDatabaseEncryption
+    {
+        string GenerateEncryptionKey();
+
+        void GenerateKey();
+    }
+}

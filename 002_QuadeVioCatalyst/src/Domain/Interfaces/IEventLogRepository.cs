@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace QuadeVio.Catalyst.Domain.Interfaces
+{
+    public interface IEventLogRepository
+    {
+        void Save(EventLogR @event);
+
+        List<EventLogR> GetAll();
+
+        int LogCount();
+    }
+}

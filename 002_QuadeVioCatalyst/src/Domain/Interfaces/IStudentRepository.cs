@@ -1,0 +1,13 @@
+using QuadeVio.Catalyst.RealmDomain;
+using System;
+using System.Collections.Generic;
+
+namespace QuadeVio.Catalyst.Domain.Interfaces
+{
+    public interface IStudentRepository
+    {
+        Student Get(Guid id);
+        List<Student> GetAll();
+        void Save(Student student);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+namespace QuadeVio.Catalyst.Infrastructure.Services
+{
+    public interface IKeyboardService
+    {
+        event EventHandler KeyboardIsShown;
+        event EventHandler KeyboardIsHidden;
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuadeVio.Catalyst.Infrastructure.Services.Interfaces
+{
+   public interface ICookieService
+   {
+        void ClearCookies();
+   }
+}

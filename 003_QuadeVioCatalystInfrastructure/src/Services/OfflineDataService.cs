@@ -1,0 +1,18 @@
+using System.Threading.Tasks;
+using QuadeVio.Catalyst.Core.OfflineSupport.Store.Write;
+namespace QuadeVio.Catalyst.Infrastructure.Services
+{
+    public class OfflineDataService : IOfflineDataService
+    {
+        public OfflineDataService()
+        {
+        }
+
+        public async Task SyncDataPoints()
+        {
+            await Task.CompletedTask;
+        }
+
+        public void AddOfflineData<T>() where T : class { }
+    }
+}

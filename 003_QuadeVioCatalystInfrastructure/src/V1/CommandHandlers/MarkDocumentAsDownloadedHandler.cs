@@ -1,0 +1,20 @@
+using QuadeVio.Catalyst.Domain.Interfaces;
+using QuadeVio.Catalyst.Infrastructure.V1.Commands;
+using QuadeVio.Catalyst.Shared.Exceptions;
+
+
+namespace QuadeVio.Catalyst.Infrastructure.V1.CommandHandlers
+{
+    public class MarkDocumentAsDownloadedHandler: BaseCommandHandler<MarkDocumentAsDownloaded>
+    {
+        public MarkDocumentAsDownloadedHandler(ISession session) : base(session) { }
+        protected override void ExecuteCore(MarkDocumentAsDownloaded cmd)
+        {
+            Exceptions.IgnoreException(() =>
+            {
+                var document = Session.Load<Domain.Document>(cmd.DocumentId);
+                document.LatestVersionDownloaded = true;
+            });
+        }
+    }
+}

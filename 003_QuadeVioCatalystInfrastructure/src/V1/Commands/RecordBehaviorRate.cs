@@ -1,0 +1,36 @@
+using System;
+
+namespace QuadeVio.Catalyst.Infrastructure.V1.Commands
+{
+    public class RecordBehaviorRate: BaseCommand, ICommand
+    {
+        public Guid BehaviorId { get; private set; }
+        public Guid TherapistId { get; private set; }
+        public Guid? LocationId { get; private set; }
+        public int DurationInSeconds { get; private set; }
+        public int Count { get; private set; }
+        public DateTime TimeStampUtc { get; private set; }
+        public double TimeStampOffset { get; private set; }
+        public Guid DataId { get; private set; }
+
+        public RecordBehaviorRate(Guid behaviorId, Guid therapistId, Guid? locationId, int durationInSeconds, int count, double timestampOffset)
+        {
+            TimeStampUtc = DateTime.UtcNow;
+            TimeStampOffset = timestampOffset;
+            DataId = Guid.NewGuid();
+
+            BehaviorId = behaviorId;
+            TherapistId = therapistId;
+            LocationId = locationId;
+
+            DurationInSeconds = durationInSeconds;
+            Count = count;
+        }
+
+        public void Validate()
+        {
+            ValidateGuid(BehaviorId);
+            ValidateGuid(TherapistId);
+        }
+    }
+}

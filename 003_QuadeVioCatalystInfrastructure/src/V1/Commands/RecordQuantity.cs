@@ -1,0 +1,45 @@
+using System;
+using QuadeVio.Catalyst.Enums;
+using QuadeVio.Catalyst.Shared;
+
+namespace QuadeVio.Catalyst.Infrastructure.V1.Commands
+{
+	public class RecordQuantity : BaseCommand, ICommand
+	{
+		public Guid TargetId { get; private set; }
+		public Guid TherapistId { get; private set; }
+		public Guid? LocationId { get; private set; }
+		public int Quantity { get; private set; }
+		public SessionKind SessionKind { get; private set; }
+		public DateTime TimeStampUtc { get; private set; }
+		public double TimeStampOffset { get; private set; }
+		public Guid DataId { get; private set; }
+
+
+		public RecordQuantity(
+			Guid targetId, 
+			Guid therapistId, 
+			Guid? locationId, 
+			int quantity,
+			SessionKind sessionKind,
+			double timeStampOffset
+		)
+		{
+			TimeStampUtc = DateTime.UtcNow;
+			TimeStampOffset = timeStampOffset;
+
+			DataId = System.Guid.NewGuid();
+			TargetId = targetId;
+			TherapistId = therapistId;
+			LocationId = locationId;
+			Quantity = quantity;
+			SessionKind = sessionKind;
+		}
+
+		public void Validate()
+		{
+			ValidateGuid(TargetId);
+			ValidateGuid(TherapistId);
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using QuadeVio.Catalyst.Shared;
+
+namespace QuadeVio.Catalyst.Infrastructure.V1.Commands
+{
+	public class StopTimer : BaseCommand, ICommand
+	{
+		public Guid TargetId { get; set; }
+		public DateTime? EndTime { get; set; }
+		public StopTimer(Guid targetId, DateTime? endTime)
+		{
+			TargetId = targetId;
+			EndTime = endTime;
+			ShouldSendToServer = false;
+		}
+
+		public void Validate()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Net.Http;
+
+
+namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
+{
+    public interface IRestClient
+    {
+        IAuthenticator Authenticator {
+            get;
+            set;
+        }
+
+        void AddHeader(string version, string toString);
+        RestResponse<T> Execute<T>(RestRequest request);
+
+        Exception LastException { get; }
+
+        string FetchUrl();
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuadeVio.Catalyst.Infrastructure.V1.UserInterfaceStrategies
+{
+   public interface IReminderStrategy
+    {
+        void UpdateDisplay();
+    }
+}

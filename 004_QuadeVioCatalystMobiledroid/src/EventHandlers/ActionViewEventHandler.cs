@@ -1,0 +1,6 @@
+using QuadeVio.Catalyst.Mobile.Droid.Model.Assessments;
+
+namespace QuadeVio.Catalyst.Mobile.Droid.EventHandlers
+{
+    public delegate void ActionViewEventHandler(object sender, ActionViewEventArgs e);
+}

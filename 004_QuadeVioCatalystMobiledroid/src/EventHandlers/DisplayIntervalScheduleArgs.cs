@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Mobile.Droid.EventHandlers
+{
+    public class DisplayIntervalScheduleArgs
+    {
+        public DisplayIntervalScheduleArgs()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Mobile.Droid.EventHandlers
+{
+    public enum SwipeAction
+    {
+        LeftSwipe,
+        RightSwipe,
+        None
+    }
+}

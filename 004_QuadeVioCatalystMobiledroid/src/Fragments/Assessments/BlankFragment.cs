@@ -1,0 +1,23 @@
+using System;
+using AndroidX.Fragment.App;
+using Android.OS;
+
+namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments
+{
+	public class BlankFragment : Fragment
+	{
+		public BlankFragment()
+		{
+			
+		}
+
+		public BlankFragment(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
+			: base(handle, transfer) { }
+
+		public static BlankFragment NewInstance()
+		{
+			var detailFragment = new BlankFragment();
+			return detailFragment;
+		}
+	}
+}

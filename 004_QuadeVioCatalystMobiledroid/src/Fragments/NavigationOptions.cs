@@ -1,0 +1,12 @@
+namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
+{
+    public enum NavigationOptions
+    {
+        None,
+        NoteView,
+        ListView,
+        Recents,
+        All,
+        Favorites
+    }
+}

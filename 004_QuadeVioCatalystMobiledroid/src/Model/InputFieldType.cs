@@ -1,0 +1,8 @@
+namespace QuadeVio.Catalyst.Mobile.Droid.Model
+{
+    public enum InputFieldType
+    {
+        Numeric,
+        Default
+    }
+}

@@ -1,0 +1,10 @@
+namespace QuadeVio.Catalyst.Mobile.Droid.Model
+{
+    public enum LabelType
+    {
+        Header,
+        Default,
+        LinkText,
+        LabelText
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Mobile.Droid.Model
+{
+    public enum ScreenSizes
+    {
+        TabletSmall,
+        TabletLarge,
+        Phone = 3
+    }
+}

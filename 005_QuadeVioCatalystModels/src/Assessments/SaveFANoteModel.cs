@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Models.Assessments
+{
+    public class SaveFANoteModel
+    {
+        public SaveFANoteModel()
+        {
+        }
+    }
+}

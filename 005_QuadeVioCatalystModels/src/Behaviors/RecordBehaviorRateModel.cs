@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Models.Behaviors
+{
+    public class RecordBehaviorRateModel
+    {
+        public RecordBehaviorRateModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Models.Behaviors
+{
+    public class RecordPartialIntervalModel
+    {
+        public RecordPartialIntervalModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+
+namespace QuadeVio.Catalyst.Models.Read.Data
+{
+    public class TargetEchoicDataModel
+    {
+        private DateTime _timestamp;
+
+        public Guid TargetDataId { get; set; }
+        public Guid TargetId { get; set; }
+        public Guid TherapistId { get; set; }
+        public Guid? LocationId { get; set; }
+        public int SessionKind { get; set; }
+        public float? Volume { get; set; }
+        public float? Articulation { get; set; }
+        public float? Intonation { get; set; }
+        public float? Speed { get; set; }
+        public float? Rhythm { get; set; }
+
+        public DateTime TimeStampUtc
+        {
+            get
+            {
+                return _timestamp;
+            }
+            set
+            {
+                if (value.Kind == DateTimeKind.Local)
+                {
+                    value = value.ToUniversalTime();
+                }
+                _timestamp = value;
+            }
+        }
+        public double TimeStampOffset { get; set; }
+
+        public TargetEchoicDataModel()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+
+namespace QuadeVio.Catalyst.Models.Read.Data
+{
+    public class TargetQuantityDataModel
+    {
+        private DateTime _timestamp;
+        
+        public TargetQuantityDataModel()
+        {
+            TargetDataId = Guid.NewGuid();
+        }
+        public Guid TargetDataId { get; set; }
+        public Guid TargetId { get; set; }
+        public Guid TherapistId { get; set; }
+        public int SessionKind { get; set; }
+        public int Quantity { get; set; }
+        public Guid? LocationId { get; set; }
+
+        public DateTime TimeStampUtc
+        {
+            get
+            {
+                return _timestamp;
+            }
+            set
+            {
+                if (value.Kind == DateTimeKind.Local)
+                {
+                    value = value.ToUniversalTime();
+                }
+                _timestamp = value;
+            }
+        }
+        public double TimeStampOffset { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuadeVio.Catalyst.Shared.Enums
+{
+    public enum StudentSyncAction
+    {
+        Add,
+        DeltaSync
+    }
+}

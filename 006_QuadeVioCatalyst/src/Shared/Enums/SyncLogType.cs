@@ -1,0 +1,9 @@
+namespace QuadeVio.Catalyst.Shared.Enums
+{
+    public enum SyncLogType
+    {
+        Org,
+        Student,
+        SasToken
+    }
+}

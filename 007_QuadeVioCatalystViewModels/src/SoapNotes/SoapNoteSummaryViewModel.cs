@@ -1,0 +1,10 @@
+using QuadeVio.Catalyst.Domain;
+using QuadeVio.Catalyst.Models.SoapNote;
+using QuadeVio.Catalyst.Enums;
+
+namespace QuadeVio.Catalyst.ViewModels.SoapNotes
+{
+    public class SoapNoteSummaryViewModel
+    {
+    }
+}
