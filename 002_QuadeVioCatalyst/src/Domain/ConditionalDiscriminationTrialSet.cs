@@ -45,7 +45,7 @@ namespace QuadeVio.Catalyst.Domain
 			// Shuffle the order in which we add the stimuli, so the results aren't always in the same order
 			foreach (var stimulusIndex in Enumerable.Range(0, SubTargets.Count).OrderBy(x => random.Next()))
 			{
-				var stim = new ConditionalDiscriminationStimulus(SubTargets[stimulusIndex]);
+				var stim = new ConditionalDiscriminationStimulus(SubTargets[stimulusIndex], false);
 				StimulusSet.AddStimulus(stim);
 			}
 		}

@@ -1,7 +1,7 @@
 using System;
 using NodaTime;
 using SQLite;
-using DC = QuadeVio.Catalyst.Attributes.DontOverwriteFromServer;
+using DC = QuadeVio.Catalyst.Attributes.DontOverwriteFromServerAttribute;
 namespace QuadeVio.Catalyst.Domain
 {
     public class Student : Entity<Student>

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using QuadeVio.Catalyst.Shared.JsonCore.FormResponses;
 using Newtonsoft.Json;
 using NodaTime;
 using Realms;

@@ -6,6 +6,13 @@ namespace QuadeVio.Catalyst.RealmDomain
 {
     public class VideoTransmissionLog : RealmObject
     {
+        public enum VideoSyncStatus
+        {
+            SyncHardwareSuccess,
+            SyncHardwareInProgress,
+            SyncHardwareFailed
+        }
+
         public VideoTransmissionLog(Guid id, string fileName, Guid portalUserId, Guid studentCaseId, Guid organizationId, int? status, string title)
         {
             Id = id.ToString();

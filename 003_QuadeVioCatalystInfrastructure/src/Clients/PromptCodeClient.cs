@@ -11,7 +11,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Infrastructure.Services;
-using QuadeVio.Catalyst.Models.Write;
 using QuadeVio.Catalyst.Shared.Enums;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

@@ -1,7 +1,6 @@
 namespace QuadeVio.Catalyst.Infrastructure.Clients
 {
     using QuadeVio.Catalyst.Domain;
-    using QuadeVio.Catalyst.Infrastructure.Log;
     using QuadeVio.Catalyst.Infrastructure.Repositories;
     using QuadeVio.Catalyst.Infrastructure.Services;
     using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;

@@ -1,14 +1,3 @@
-using QuadeVio.Catalyst.Infrastructure.Realm.Repositories.FormBuilder;
-using QuadeVio.Catalyst.Infrastructure.Repositories.Assessment;
-using QuadeVio.Catalyst.Infrastructure.Repositories.FunctionalBehavior;
-using QuadeVio.Catalyst.Infrastructure.Repositories.RawData;
-using QuadeVio.Catalyst.Infrastructure.Repositories.Realms;
-using QuadeVio.Catalyst.Infrastructure.Repositories.SoapNotes;
-using QuadeVio.Catalyst.Infrastructure.Repositories.Targets;
-using QuadeVio.Catalyst.Infrastructure.Repositories.TeachingSessions;
-using QuadeVio.Catalyst.Infrastructure.Repositories.VersionHistory;
-using QuadeVio.Catalyst.Repositories;
-using QuadeVio.Catalyst.Repositories.Realms;
 
 namespace QuadeVio.Catalyst.Infrastructure.Repositories
 {

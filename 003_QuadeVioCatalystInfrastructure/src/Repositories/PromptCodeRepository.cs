@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Collections.Generic;
-using QuadeVio.Catalyst.Core.Interfaces.Repositories;
 using SQLite;
 using QuadeVio.Catalyst.Domain;
 using Serilog;

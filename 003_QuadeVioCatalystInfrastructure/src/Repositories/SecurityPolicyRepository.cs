@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using QuadeVio.Catalyst.Core.Interfaces.Repositories;
 using SQLite;
 using QuadeVio.Catalyst.Domain;
 using Serilog;

@@ -1,5 +1,4 @@
 using System.Linq;
-using QuadeVio.Catalyst.Core.Interfaces.Repositories;
 using SQLite;
 using QuadeVio.Catalyst.Domain;
 using Realms;

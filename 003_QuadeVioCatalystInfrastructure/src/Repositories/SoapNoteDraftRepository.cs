@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Catalyst.Infrastructure.Repository;
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Domain.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;

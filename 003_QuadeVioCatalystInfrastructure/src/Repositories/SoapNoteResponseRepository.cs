@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Catalyst.Infrastructure.Repository;
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Domain.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.Databases;

@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
-using QuadeVio.Catalyst.Shared.Utility;
-using QuadeVio.Catalyst.Models.Write;
 using QuadeVio.Catalyst.Domain;
 using System.Linq;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Infrastructure.Databases;
 using QuadeVio.Catalyst.Infrastructure.Services;
-using QuadeVio.Catalyst.Shared.Models;
 using Serilog;
 using System.Threading.Tasks;
-using QuadeVio.Catalyst.Shared.ApplicationSettings;
 using QuadeVio.Catalyst.Extensions;
 
 namespace QuadeVio.Catalyst.Infrastructure.Repositories

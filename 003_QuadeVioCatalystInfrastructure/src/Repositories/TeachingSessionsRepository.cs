@@ -3,10 +3,8 @@ using Serilog;
 using System;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using System.Collections.Generic;
-using QuadeVio.Catalyst.Shared.ApplicationSettings;
 using QuadeVio.Catalyst.Infrastructure.Databases;
 using QuadeVio.Catalyst.Domain;
-using QuadeVio.Catalyst.Models.Read.Sessions;
 using System.Linq;
 
 namespace QuadeVio.Catalyst.Infrastructure.Repositories

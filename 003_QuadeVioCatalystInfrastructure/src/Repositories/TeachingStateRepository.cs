@@ -2,7 +2,6 @@ using Realms;
 using Serilog;
 using System;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
-using QuadeVio.Catalyst.Shared.ApplicationSettings;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Databases;
 using QuadeVio.Catalyst.RealmDomain;

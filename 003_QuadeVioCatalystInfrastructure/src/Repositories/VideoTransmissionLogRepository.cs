@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QuadeVio.Catalyst.Infrastructure.Abstract;
 using QuadeVio.Catalyst.Infrastructure.Databases;
 using QuadeVio.Catalyst.Models;
 using QuadeVio.Catalyst.RealmDomain;

@@ -6,7 +6,6 @@
  * overwrites the previous call's values.
  */
 using QuadeVio.Catalyst.Domain;
-using QuadeVio.Catalyst.Domain.StudentCaseProcessFlow;
 using QuadeVio.Catalyst.Infrastructure.Clients;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;

@@ -6,7 +6,6 @@
  */
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Domain.FormBuilder;
-using QuadeVio.Catalyst.Domain.SQL.Query;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Shared;
 using System;

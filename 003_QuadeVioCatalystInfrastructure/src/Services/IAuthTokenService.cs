@@ -1,4 +1,3 @@
-using QuadeVio.Catalyst.Methods;
 using System;
 
 namespace QuadeVio.Catalyst.Infrastructure.Services

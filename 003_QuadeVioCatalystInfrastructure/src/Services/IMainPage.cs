@@ -1,5 +1,4 @@
 using System;
-using QuadeVio.Catalyst.Core.Models;
 
 namespace QuadeVio.Catalyst.Infrastructure.Services
 {

@@ -9,6 +9,7 @@
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
 using QuadeVio.Catalyst.Models;
 using QuadeVio.Catalyst.Shared;
+using MobilePlatform = QuadeVio.Catalyst.Enums.AppPlatform;
 using Xamarin.Essentials;
 using System;
 using System.Collections.Generic;

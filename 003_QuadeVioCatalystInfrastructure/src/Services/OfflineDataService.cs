@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using QuadeVio.Catalyst.Core.OfflineSupport.Store.Write;
 namespace QuadeVio.Catalyst.Infrastructure.Services
 {
     public class OfflineDataService : IOfflineDataService

@@ -16,7 +16,6 @@ using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
 using QuadeVio.Catalyst.Shared.Enums;
-using QuadeVio.Catalyst.Shared.Extenstions;
 using Serilog;
 using Xamarin.Essentials;
 using DateTime = System.DateTime;

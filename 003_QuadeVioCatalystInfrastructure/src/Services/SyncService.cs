@@ -5,7 +5,6 @@ using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Infrastructure.Utilities;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.Network;
-using QuadeVio.Catalyst.Infrastructure.V1.Utilities;
 using QuadeVio.Catalyst.Shared.EventHandlers;
 
 namespace QuadeVio.Catalyst.Infrastructure.Services

@@ -1,7 +1,6 @@
 using QuadeVio.Catalyst.Infrastructure.Clients;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
-using QuadeVio.Catalyst.Core.Helpers;
 using Serilog;
 
 namespace QuadeVio.Catalyst.Infrastructure.Services

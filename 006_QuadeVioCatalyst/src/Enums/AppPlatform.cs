@@ -1,5 +1,6 @@
 /*
- * Names the two mobile platforms, with Android as the zero value.
+ * Names the mobile platforms, with Android as the zero value. iOS is an alias of IOS for callers
+ * that spell it that way; Catalyst is the value the Android bootstrap passes.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -7,6 +8,11 @@ namespace QuadeVio.Catalyst.Enums
     {
         Android,
 
-        IOS
+        IOS,
+
+        // Paths spells IOS as iOS.
+        iOS = IOS,
+
+        Catalyst = 2
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Names the three kinds of assessment, including custom forms.
+ * Names the three kinds of assessment, including custom forms. StudentPreference and Form are
+ * other names for Preference and CustomForms.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -11,6 +12,11 @@ namespace QuadeVio.Catalyst.Enums
         Preference,
 
         CustomForms,
+
+        // AssessmentListAdapter titles group 1 "Preference" and group 2 "Forms".
+        StudentPreference = Preference,
+
+        Form = CustomForms,
 
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Lists the network connection states carried by ConnectionChangedEventArgs.
+ * Lists the network connection states carried by ConnectionChangedEventArgs. The three states
+ * RemoteAPI reports (server up, no connection, connection without server) follow as 3 to 5.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -10,6 +11,12 @@ namespace QuadeVio.Catalyst.Enums
 
         Disconnected,
 
-        Blocked
+        Blocked,
+
+        ServerIsUp = 3,
+
+        NoConnectionAvailable = 4,
+
+        ConnectionButNoServer = 5
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Lists the single, multiple and weighted measurement choices.
+ * Lists the single, multiple and weighted measurement choices, followed by the frequency,
+ * duration and blocks options as 3 to 5.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -9,6 +10,12 @@ namespace QuadeVio.Catalyst.Enums
 
         Multiple,
 
-        Weighted
+        Weighted,
+
+        Frequency = 3,
+
+        Duration = 4,
+
+        Blocks = 5
     }
 }

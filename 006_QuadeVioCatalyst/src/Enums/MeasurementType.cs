@@ -1,5 +1,6 @@
 /*
  * Gives each measurement type its own bit so types can be combined, so Frequency | Duration is 9.
+ * TotalDurationOfStudyActivity takes the next free bit.
  */
 using System;
 namespace QuadeVio.Catalyst.Enums
@@ -12,6 +13,7 @@ namespace QuadeVio.Catalyst.Enums
         Interval = 0x0000002,
         Latency = 0x0000004,
         Duration = 0x0000008,
-        Weighted = 0x0000010
+        Weighted = 0x0000010,
+        TotalDurationOfStudyActivity = 0x0000020
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Chooses whether to show only active items or all of them.
+ * Chooses whether to show only active items or all of them. The maintenance filters follow as 2
+ * and 3.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -8,5 +9,9 @@ namespace QuadeVio.Catalyst.Enums
         Active,
 
         All,
+
+        AllMaintenance = 2,
+
+        MaintenaceLevel = 3,
     }
 }

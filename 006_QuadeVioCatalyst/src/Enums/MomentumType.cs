@@ -1,5 +1,6 @@
 /*
- * Names the three momentum modes: intermixed, suggested and multiple-scored.
+ * Names the momentum modes: intermixed, suggested and multiple-scored, then the random, check,
+ * continuous, repeated and miscellaneous modes as 3 to 7.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -9,6 +10,16 @@ namespace QuadeVio.Catalyst.Enums
 
         Suggested,
 
-        MultipleScored
+        MultipleScored,
+
+        Random = 3,
+
+        MomentumCheck = 4,
+
+        Continuous = 5,
+
+        Repeated = 6,
+
+        Miscellaneous = 7
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Chooses which tally buttons are shown. Both is the zero value, so an unset mode shows both
- * targets and behaviors.
+ * targets and behaviors. The Rates modes follow as 4 and 5.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -25,6 +25,10 @@ namespace QuadeVio.Catalyst.Enums
         /// <summary>
         /// Tally buttons will be disabled
         /// </summary>
-        None
+        None,
+
+        Rates = 4,
+
+        Rates_And_Behaviors = 5
     }
 }

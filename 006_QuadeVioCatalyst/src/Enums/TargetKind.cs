@@ -1,6 +1,7 @@
 /*
  * Numbers the kinds of target from 1. The value 13 is skipped, so the values run from 1 to 12 and
- * then 14 and 15.
+ * then 14 and 15. Discrete, Accuracy, CondDis, Task, Rate and Percentage are other names for
+ * existing kinds; the later kinds are numbered from 16.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -32,6 +33,88 @@ namespace QuadeVio.Catalyst.Enums
 
 		GroupedFrequency = 14,
 
-		ConditionalDiscrimination = 15
+		ConditionalDiscrimination = 15,
+
+        // Repository.GetDataSummaryForTarget: "case 1://TargetKind.Discrete:".
+        Discrete = DTT,
+
+        // Shown with TargetAccuracyStrategy, which records the same TargetData as Discrete.
+        Accuracy = DTT,
+
+        // Repository.GetDataSummaryForTarget: "case 2://TargetKind.CondDis:".
+        CondDis = 2,
+
+        // Past data lists it as "Today's TA Data"; "case 3: //TA".
+        Task = TaskAnalysis,
+
+        // Shown with TargetRateStrategy, which records fluency data.
+        Rate = Fluency,
+
+        // Past data lists it as "Recent Quantity Data"; "case 8: //Quantity".
+        Percentage = Quantity,
+
+        Target = 16,
+
+        PromptLevel = 17,
+
+        Reinforcer = 18,
+
+        Performance = 19,
+
+        VerbalPerformance = 20,
+
+        Count = 21,
+
+        Sit = 22,
+
+        Prosody = 23,
+
+        Standard = 24,
+
+        GroupMultipleTrials = 25,
+
+        AccuracyGSA = 26,
+
+        NotSet = 27,
+
+        Numeric = 28,
+
+        Event = 29,
+
+        BIP = 30,
+
+        MultipleChoice = 31,
+
+        TallyOnly = 32,
+
+        SkillAcquisition = 33,
+
+        Acquisition = 34,
+
+        AcquisitionUserResponse = 35,
+
+        Warmup = 36,
+
+        CustomInput = 37,
+
+        PercentCorrect = 38,
+
+        InputPrompt = 39,
+
+        LongTrial = 40,
+
+        Tally = 41,
+
+        MandStepTask = 42,
+
+        TransSkillsTask = 43,
+
+        Detection = 44,
+
+        DTask = 45,
+
+        RfeLaunch = 46,
+
+        MagnitudeLaunch = 47
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Lists three rotation modes: random, weighted by performance, and ordered.
+ * Lists three rotation modes: random, weighted by performance, and ordered. The two Weighted
+ * names are other names for the last two.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -13,6 +14,12 @@ namespace QuadeVio.Catalyst.Enums
 
         PerformanceWeight,
 
-        Ordered
+        Ordered,
+
+        // TeachingService.PickTarget picks by Target.Weight (remaining and incorrect trials).
+        WeightedLeastFrequent = PerformanceWeight,
+
+        // TeachingService.PickTarget picks the target after the last one in list order.
+        WeightedMostRecentlyUsedHandicap = Ordered
     }
 }

@@ -1,6 +1,7 @@
 /*
  * Lists the stages a target passes through, from Ready through treatment, baseline and mastery to
- * Closed.
+ * Closed. Acquisition, InAcquisition, Baseline and Maintenance are other names for existing
+ * stages; the later stages are numbered from 9.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -25,6 +26,41 @@ namespace QuadeVio.Catalyst.Enums
 
 		NeedsReopened,
 
-		Closed
+		Closed,
+
+        // Status 1 is shown as "Target", and session groups count targets with Status = 1.
+        Acquisition = InTreatment,
+
+        // ProgramService loads InAcquisition targets where TeachingService loads Acquisition.
+        InAcquisition = InTreatment,
+
+        // Status 3 is shown as "Baseline".
+        Baseline = InBaseline,
+
+        // The same stage without the "In", as with Baseline; maintenance targets are momentum
+        // targets, and TargetStatusHelper.IsMomentum counts 6.
+        Maintenance = InMaintenance,
+
+        Active = 9,
+
+        ActiveProbe = 10,
+
+        InGeneralization = 11,
+
+        MasteredInMaintenance = 12,
+
+        MasteredInMaintenanceDTP = 13,
+
+        InProgress = 14,
+
+        Maintain = 15,
+
+        MassTrial = 16,
+
+        MassGuidance = 17,
+
+        Running = 18,
+
+        Probe = 19
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Picks which session time a template field shows. Values start at 1, with None as 3 and Date as
- * 4.
+ * 4. StartTime and EndTime are other names for Start and End; the later options follow from 5.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -18,6 +18,19 @@ namespace QuadeVio.Catalyst.Enums
 
         None = 3,
 
-        Date = 4
+        Date = 4,
+
+        // Start is the "Start time of the session", End the "End time of the session".
+        StartTime = Start,
+
+        EndTime = End,
+
+        DateTime = 5,
+
+        CurrentTime_StartTime = 6,
+
+        CurrentTime_EndTime = 7,
+
+        CurrentTime_DateOnly = 8
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Numbers the mobile platforms from 1, unlike AppPlatform, which gives Android zero.
+ * Numbers the mobile platforms from 1, unlike AppPlatform, which gives Android zero. Its one
+ * caller, IdentityService, now uses QuadeVio.Catalyst.Enums.AppPlatform under this name.
  */
 namespace QuadeVio.Catalyst.Shared
 {

@@ -1,5 +1,4 @@
 using System;
-using QuadeVio.Catalyst.RealmDomain.ConfigurationData;
 using QuadeVio.Catalyst.Shared;
 using Realms;
 using QuadeVio.Catalyst.RealmDomain;

@@ -1,4 +1,3 @@
-using QuadeVio.Catalyst.RealmDomain.ConfigurationData;
 using QuadeVio.Catalyst.RealmDomain.RawData;
 using Realms;
 using System;

@@ -17,7 +17,6 @@ using QuadeVio.Catalyst.Domain.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
 using QuadeVio.Catalyst.Infrastructure.V1.DataAccess;
 using Xamarin.Forms;
-using QuadeVio.Catalyst.Infrastructure.V1.DataAccess.RealmModels;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Shared.EventHandlers;
 using QuadeVio.Catalyst.Shared;

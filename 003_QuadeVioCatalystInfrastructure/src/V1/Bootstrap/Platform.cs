@@ -1,5 +1,4 @@
 using QuadeVio.Catalyst.Enums;
-using QuadeVio.Catalyst.Shared.V1;
 using Newtonsoft.Json;
 
 namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap

@@ -1,6 +1,5 @@
 using QuadeVio.Catalyst.Domain.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
-using QuadeVio.Catalyst.Shared.Exceptions;
 
 
 namespace QuadeVio.Catalyst.Infrastructure.V1.CommandHandlers

@@ -3,7 +3,6 @@ using System.Linq;
 using Xamarin.Forms;
 using Microsoft.AppCenter.Crashes;
 using QuadeVio.Catalyst.Domain;
-using QuadeVio.Catalyst.Utilities;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 

@@ -6,7 +6,6 @@ using QuadeVio.Catalyst.Domain.RawData;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Models.Read;
-using QuadeVio.Catalyst.Shared.Dto;
 using QuadeVio.Catalyst.Shared.Enums;
 using SQLite;
 using System;

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Domain.FormBuilder;
 using QuadeVio.Catalyst.Enums;
-using QuadeVio.Catalyst.Infrastructure.Serialization;
 using QuadeVio.Catalyst.Infrastructure.Utilities;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.RESTClient;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using QuadeVio.Catalyst.Infrastructure.V1.Analytics;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using Newtonsoft.Json;
 using System.Net.Http;

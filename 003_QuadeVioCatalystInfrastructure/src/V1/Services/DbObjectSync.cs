@@ -6,7 +6,6 @@ using QuadeVio.Catalyst.Domain;
 using System.Reflection;
 using SQLite;
 using QuadeVio.Catalyst.Attributes;
-using QuadeVio.Catalyst.Infrastructure.Database;
 using QuadeVio.Catalyst.Infrastructure.V1.DataAccess;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using Serilog;

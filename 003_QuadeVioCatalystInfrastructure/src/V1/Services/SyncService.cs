@@ -1,21 +1,12 @@
 using QuadeVio.Catalyst.Shared.EventHandlers;
-using QuadeVio.Catalyst.Shared.Models;
 using System;
 using System.Threading.Tasks;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using Serilog;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Infrastructure.V1.Network;
-using QuadeVio.Catalyst.Infrastructure.V1.DB;
 using Newtonsoft.Json;
 using QuadeVio.Catalyst.Shared;
-using QuadeVio.Catalyst.Infrastructure.Shared.V1.Messaging.Types.Processed;
-using QuadeVio.Catalyst.Infrastructure.Shared.V1.Messaging.Types.Commands;
-using QuadeVio.Catalyst.Infrastructure.V1.Utilities;
-using QuadeVio.Catalyst.Infrastructure.Shared.V1.Utilities;
-using QuadeVio.Catalyst.Infrastructure.V1.Device;
-using QuadeVio.Catalyst.Infrastructure.V1.Messaging.Handlers;
-using QuadeVio.Catalyst.Infrastructure.Shared.V1.Messaging.Handlers.Commands;
 using QuadeVio.Catalyst.Domain;
 
 namespace QuadeVio.Catalyst.Infrastructure.V1.Services

@@ -2,7 +2,6 @@ using System;
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
-using QuadeVio.Catalyst.Infrastructure.Database;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using QuadeVio.Catalyst.Infrastructure.V1.DataAccess;

@@ -3,13 +3,8 @@ using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
-using QuadeVio.Catalyst.Exceptions;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
-using QuadeVio.Catalyst.Infrastructure.Database;
-using QuadeVio.Catalyst.Infrastructure.Database.Repositories;
-using QuadeVio.Catalyst.Infrastructure.Interface;
-using QuadeVio.Catalyst.Infrastructure.Secure;
 
 namespace QuadeVio.Catalyst.Infrastructure.V1.UserInterfaceStrategies
 {

@@ -1,5 +1,6 @@
 /*
- * Says how a SOAP note was reached: normal flow, exit or logout.
+ * Says how a SOAP note was reached: normal flow, exit or logout. None, ViaLogout and ViaStudents
+ * are other names; the later origins follow from 3.
  */
 namespace QuadeVio.Catalyst.Shared.Enums
 {
@@ -9,6 +10,26 @@ namespace QuadeVio.Catalyst.Shared.Enums
 
         Exit,
 
-        Logout
+        Logout,
+
+        // The in-session menus set None when they open SOAP notes the normal way.
+        None = Normal,
+
+        // The tablet activity logs out on ViaLogout where the phone activity does on Logout.
+        ViaLogout = Logout,
+
+        StudentInfo = 3,
+
+        // The tablet activity returns to the student on ViaStudents where the phone activity
+        // does on StudentInfo.
+        ViaStudents = StudentInfo,
+
+        Summary = 4,
+
+        StudentList = 5,
+
+        Lock = 6,
+
+        Calendar = 7
     }
 }

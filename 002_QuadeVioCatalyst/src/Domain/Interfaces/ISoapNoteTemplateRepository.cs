@@ -1,0 +1,6 @@
+namespace QuadeVio.Catalyst.Domain.Interfaces
+{
+    public interface ISoapNoteTemplateRepository
+    {
+    }
+}
