@@ -8,6 +8,7 @@ using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Models.AzureAccess;
 using QuadeVio.Catalyst.Shared;
+using QuadeVio.Catalyst.Shared.EventHandlers;
 using Microsoft.Azure.Storage;
 using Microsoft.Azure.Storage.Blob;
 using Serilog;
@@ -130,12 +131,12 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             return azureAccessToken;
         }
 
-        public async Task SaveVideo(Guid organizationId, Guid studentCaseId, string fileName, string path, string SAS, EventHandlers.VideoSyncActivityHandler syncChanged, Action<string, string> updateSuccess, Action<string> syncing, Action<string, string> updateError)
+        public async Task SaveVideo(Guid organizationId, Guid studentCaseId, string fileName, string path, string SAS, VideoSyncActivityHandler syncChanged, Action<string, string> updateSuccess, Action<string> syncing, Action<string, string> updateError)
         {
             try
             {
                 syncing?.Invoke(fileName);
-                syncChanged?.Invoke(this, new EventHandlers.VideoSyncArgs(fileName));
+                syncChanged?.Invoke(this, new VideoSyncArgs(fileName));
 
                 var container = new CloudBlobContainer(new Uri(SAS));
                 CloudBlockBlob blockBlob = container.GetBlockBlobReference(fileName);

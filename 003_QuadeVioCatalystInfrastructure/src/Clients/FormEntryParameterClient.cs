@@ -123,7 +123,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                             formEntryParameter.FormAnswerTypeId,
                             formEntryParameter.Name,
                             formEntryParameter.Value,
-                            formEntryParameter.DateLastUpdated.Value,
+                            formEntryParameter.DateLastUpdated,
                             formEntryParameter.IsDeleted);
 
                         unitOfWork.FormEntryParameterRepository.Save(realmFormEntryParameter);

@@ -96,7 +96,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 var savePolicy = new RealmDomain.SecurityPolicy(
                     id: policy.Id,
                     studentCaseId: policy.StudentCaseId,
-                    portalUserId: policy.PortalUserId,
+                    userId: policy.PortalUserId,
                     organizationId: policy.OrganizationId,
                     isDeleted: policy.IsDeleted,
                     batchKey: policy.BatchKey

@@ -88,7 +88,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                     var savingItem = new RealmDomain.SessionGroup(
                         sessionGroupId: item.SessionGroupId,
                         studentCaseId: item.StudentCaseId,
-                        sessionGroupName: item.Name,
+                        name: item.Name,
                         runMonday: item.RunMonday,
                         runTuesday: item.RunTuesday,
                         runWednesday: item.RunWednesday,
@@ -103,7 +103,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                         momentumType: item.MomentumType,
                         lockSessionSettings: item.LockSessionSettings,
                         maintenanceLevelToPullFrom: item.MaintenanceLevelToPullFrom,
-                        excludeTargetsFromMaintenanceLevel: item.ExcludeTargetsFromMaintenanceLevel,                    
+                        excludeTargetsFromMaintenaceLevel: item.ExcludeTargetsFromMaintenanceLevel,                    
                         isDeleted: item.IsDeleted
                     );
 

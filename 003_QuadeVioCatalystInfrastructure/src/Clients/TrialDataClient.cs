@@ -96,7 +96,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TAStepDataModel trialsDataRealm = unitOfWork.TAStepDataRepository.Get(trialData.DataId);
+                var trialsDataRealm = unitOfWork.TAStepDataRepository.Get(trialData.DataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TAStepDataRepository.Create(trialData);
@@ -132,7 +132,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TargetAnecdoteDataModel trialsDataRealm = unitOfWork.TargetAnecdoteDataRepository.Get(trialData.TargetDataId);
+                var trialsDataRealm = unitOfWork.TargetAnecdoteDataRepository.Get(trialData.TargetDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TargetAnecdoteDataRepository.Create(trialData);
@@ -165,7 +165,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TargetDataModel trialsDataRealm = unitOfWork.TargetDataRepository.Get(trialData.TargetDataId);
+                var trialsDataRealm = unitOfWork.TargetDataRepository.Get(trialData.TargetDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TargetDataRepository.Create(trialData);
@@ -200,7 +200,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TargetDurationDataModel trialsDataRealm = unitOfWork.TargetDurationDataRepository.Get(trialData.TargetDataId);
+                var trialsDataRealm = unitOfWork.TargetDurationDataRepository.Get(trialData.TargetDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TargetDurationDataRepository.Create(trialData);
@@ -233,7 +233,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TargetToiletDataModel trialsDataRealm = unitOfWork.TargetToiletDataRepository.Get(trialData.TargetDataId);
+                var trialsDataRealm = unitOfWork.TargetToiletDataRepository.Get(trialData.TargetDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TargetToiletDataRepository.Create(trialData);
@@ -273,7 +273,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TargetEchoicDataModel trialsDataRealm = unitOfWork.TargetEchoicDataRepository.Get(trialData.TargetDataId);
+                var trialsDataRealm = unitOfWork.TargetEchoicDataRepository.Get(trialData.TargetDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TargetEchoicDataRepository.Create(trialData);
@@ -310,7 +310,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TargetFluencyDataModel trialsDataRealm = unitOfWork.TargetFluencyDataRepository.Get(trialData.TargetDataId);
+                var trialsDataRealm = unitOfWork.TargetFluencyDataRepository.Get(trialData.TargetDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TargetFluencyDataRepository.Create(trialData);
@@ -344,7 +344,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                TargetQuantityDataModel trialsDataRealm = unitOfWork.TargetQuantityDataRepository.Get(trialData.TargetDataId);
+                var trialsDataRealm = unitOfWork.TargetQuantityDataRepository.Get(trialData.TargetDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.TargetQuantityDataRepository.Create(trialData);
@@ -377,7 +377,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
             foreach (var trialData in data)
             {
-                PreferenceItemDataModel trialsDataRealm = unitOfWork.PreferenceItemDataRepository.Get(trialData.PreferenceItemDataId);
+                var trialsDataRealm = unitOfWork.PreferenceItemDataRepository.Get(trialData.PreferenceItemDataId);
                 if (trialsDataRealm == null)
                 {
                     unitOfWork.PreferenceItemDataRepository.Create(trialData);

@@ -6,6 +6,11 @@ namespace QuadeVio.Catalyst.Infrastructure.Converters
 {
     public partial class WebNavigatedEventArgsConverter : IValueConverter
     {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return (value as WebNavigatedEventArgs)?.Url;
+        }
+
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotImplementedException();

@@ -14,6 +14,7 @@ using QuadeVio.Catalyst.RealmDomain;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.Databases;
 using Serilog;
+using SecurityPolicy = QuadeVio.Catalyst.RealmDomain.SecurityPolicy;
 
 namespace QuadeVio.Catalyst.Infrastructure.Repositories
 {

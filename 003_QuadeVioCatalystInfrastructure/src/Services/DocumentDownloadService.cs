@@ -17,6 +17,7 @@ using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Document = QuadeVio.Catalyst.RealmDomain.Document;
 
 namespace QuadeVio.Catalyst.Infrastructure.Services
 {

@@ -26,6 +26,7 @@ using System.Timers;
 using QuadeVio.Catalyst.Shared;
 using Timer = System.Timers.Timer;
 using QuadeVio.Catalyst.RealmDomain;
+using Document = QuadeVio.Catalyst.RealmDomain.Document;
 using QuadeVio.Catalyst.Shared.EventHandlers;
 
 namespace QuadeVio.Catalyst.Infrastructure.Services

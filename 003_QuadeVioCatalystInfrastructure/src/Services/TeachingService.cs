@@ -28,6 +28,15 @@ using QuadeVio.Catalyst.RealmDomain;
 using QuadeVio.Catalyst.Core;
 using QuadeVio.Catalyst.Core.RealmDomain;
 using QuadeVio.Catalyst.Core.ExtensionMethods;
+using Target = QuadeVio.Catalyst.Domain.Target;
+using Behavior = QuadeVio.Catalyst.Domain.Behavior;
+using IntervalSchedule = QuadeVio.Catalyst.Domain.IntervalSchedule;
+using SessionGroup = QuadeVio.Catalyst.Domain.SessionGroup;
+using PartialIntervalSession = QuadeVio.Catalyst.Domain.PartialIntervalSession;
+using Reminder = QuadeVio.Catalyst.Domain.Reminder;
+using Student = QuadeVio.Catalyst.Domain.Student;
+using TeachingSessions = QuadeVio.Catalyst.Domain.TeachingSessions;
+using User = QuadeVio.Catalyst.Domain.User;
 
 
 namespace QuadeVio.Catalyst.Infrastructure.Services
@@ -837,7 +846,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             {
                 case TargetSelectionMode.WeightedMostRecentlyUsedHandicap:
 
-                    nextTarget = targetsToChooseFrom.PickNext(lastTarget);
+                    nextTarget = targetsToChooseFrom.PickNext<Target>(lastTarget);
 
                     break;
                 case TargetSelectionMode.Random:

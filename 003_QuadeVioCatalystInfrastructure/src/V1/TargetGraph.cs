@@ -1,3 +1,4 @@
+using QuadeVio.Catalyst.Enums;
 using System;
 using QuadeVio.Catalyst.Domain;
 using System.Collections.Generic;
@@ -211,7 +212,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
         {
             GraphTypes = new Dictionary<string, string>();
 
-            if (Target.TargetKind == TargetKind.Performance || Target.TargetKind == TargetKind.VerbalPerformance)
+            if (Target.TargetKind == (int)TargetKind.Performance || Target.TargetKind == (int)TargetKind.VerbalPerformance)
             {
                 GraphTypes.Add(GT_PCT_CORRECT_LBL, GT_PCT_CORRECT_OPT);
                 GraphTypes.Add(GT_PROMPT_PCT_LBL, GT_PROMPT_PCT_OPT);
@@ -224,7 +225,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                     GraphTypes.Add(GT_TRANSITIONS_LBL, GT_TRANSITIONS_OPT);
                 }
             }
-            else if (Target.TargetKind == TargetKind.Duration)
+            else if (Target.TargetKind == (int)TargetKind.Duration)
             {
                 GraphTypes.Add(GT_TOTAL_DURATION_LBL, GT_TOTAL_DURATION_OPT);
                 GraphTypes.Add(GT_AVG_DURATION_LBL, GT_AVG_DURATION_OPT);
@@ -233,7 +234,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                 GraphTypes.Add(GT_DURATION_BY_TRIAL_LBL, GT_DURATION_BY_TRIAL_OPT);
                 GraphTypes.Add(GT_TIME_OF_DAY_LBL, GT_TIME_OF_DAY_OPT);
             }
-            else if (Target.TargetKind == TargetKind.Quantity)
+            else if (Target.TargetKind == (int)TargetKind.Quantity)
             {
                 GraphTypes.Add(GT_TOTAL_QTY_LBL, GT_TOTAL_QTY_OPT);
                 GraphTypes.Add(GT_AVG_QTY_LBL, GT_AVG_QTY_OPT);
@@ -242,7 +243,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                 GraphTypes.Add(GT_TRIAL_COUNT_QTY_LBL, GT_TRIAL_COUNT_QTY_OPT);
                 GraphTypes.Add(GT_TIME_OF_DAY_LBL, GT_TIME_OF_DAY_OPT);
             }
-            else if (Target.TargetKind == TargetKind.Count)
+            else if (Target.TargetKind == (int)TargetKind.Count)
             {
                 GraphTypes.Add(GT_COUNT_1MIN_LBL, GT_COUNT_1MIN_OPT);
                 GraphTypes.Add(GT_COUNT_5MIN_LBL, GT_COUNT_5MIN_OPT);
@@ -255,7 +256,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                 GraphTypes.Add(GT_AVG_DURATION_LBL, GT_AVG_DURATION_OPT);
                 GraphTypes.Add(GT_TIME_OF_DAY_LBL, GT_TIME_OF_DAY_OPT);
             }
-            else if (Target.TargetKind == TargetKind.TaskAnalysis)
+            else if (Target.TargetKind == (int)TargetKind.TaskAnalysis)
             {
                 GraphTypes.Add(GT_PCT_STEPS_CORRECT_LBL, GT_PCT_STEPS_CORRECT_OPT);
                 GraphTypes.Add(GT_STEP_PERF_LBL, GT_STEP_PERF_OPT);
@@ -269,7 +270,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                     GraphTypes.Add($"Step {stepCount++}: {step.Name.TruncateTextWithElipsis(40)}", step.StepId.ToString());
                 }
             }
-            else if (Target.TargetKind == TargetKind.Sit)
+            else if (Target.TargetKind == (int)TargetKind.Sit)
             {
                 GraphTypes.Add(GT_ACCIDENTS_VS_SUCCESSES_LBL, GT_ACCIDENTS_VS_SUCCESSES_OPT);
                 GraphTypes.Add(GT_ACCIDENTS_BY_TYPE_LBL, GT_ACCIDENTS_BY_TYPE_OPT);
@@ -282,7 +283,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                 GraphTypes.Add(GT_CUMULATIVE_FREQ_LBL, GT_CUMULATIVE_FREQ_OPT);
                 GraphTypes.Add(GT_NO_VOID_FREQ_LBL, GT_NO_VOID_FREQ_OPT);
             }
-            else if (Target.TargetKind == TargetKind.Prosody)
+            else if (Target.TargetKind == (int)TargetKind.Prosody)
             {
                 GraphTypes.Add(GT_ALL_PROSODY_LBL, GT_ALL_PROSODY_OPT);
                 GraphTypes.Add(GT_ARTICULATION_LBL, GT_ARTICULATION_OPT);
@@ -292,18 +293,18 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                 GraphTypes.Add(GT_VOLUME_LBL, GT_VOLUME_OPT);
                 GraphTypes.Add(GT_TIME_OF_DAY_LBL, GT_TIME_OF_DAY_OPT);
             }
-            else if (Target.TargetKind == TargetKind.Standard)
+            else if (Target.TargetKind == (int)TargetKind.Standard)
             {
                 GraphTypes.Add(GT_STANDARD_FREQ_LBL, GT_STANDARD_FREQ_OPT);
                 GraphTypes.Add(GT_CUMULATIVE_FREQ_LBL, GT_CUMULATIVE_FREQ_OPT);
                 GraphTypes.Add(GT_TIME_OF_DAY_LBL, GT_TIME_OF_DAY_OPT);
             }
-            else if (Target.TargetKind == TargetKind.Interval)
+            else if (Target.TargetKind == (int)TargetKind.Interval)
             {
                 GraphTypes.Add(GT_PCT_OF_INTERVALS_LBL, GT_PCT_OF_INTERVALS_OPT);
                 GraphTypes.Add(GT_TIME_OF_DAY_LBL, GT_TIME_OF_DAY_OPT);
             }
-            else if (Target.TargetKind == TargetKind.GroupMultipleTrials)
+            else if (Target.TargetKind == (int)TargetKind.GroupMultipleTrials)
             {
                 GraphTypes.Add(GT_GROUP_PCT_LBL, GT_GROUP_PCT_OPT);
                 GraphTypes.Add(GT_TIME_OF_DAY_LBL, GT_TIME_OF_DAY_OPT);
@@ -332,7 +333,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                 { TI_STD_DEV, false },
             };
 
-            if (Target.TargetKind != TargetKind.Sit && Target.Name != CUMULATIVE_MASTERED_TARGET_NAME)
+            if (Target.TargetKind != (int)TargetKind.Sit && Target.Name != CUMULATIVE_MASTERED_TARGET_NAME)
             {
                 TechnicalIndicators.Add(TI_TRIAL_COUNT, false);
                 TechnicalIndicators.Add(TI_THERAPIST_COUNT, false);
@@ -350,7 +351,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
         {
             Settings = new Dictionary<string, bool>();
 
-            if (Target.TargetKind != TargetKind.Sit && Target.Name != CUMULATIVE_MASTERED_TARGET_NAME)
+            if (Target.TargetKind != (int)TargetKind.Sit && Target.Name != CUMULATIVE_MASTERED_TARGET_NAME)
             {
                 Settings.Add(S_SPLIT_BY_THERAPIST, false);
                 Settings.Add(S_SPLIT_BY_AMPM, false);
@@ -363,7 +364,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                 Settings.Add(S_EXCLUDE_MAINTENANCE, false);
             }
 
-            if ((Target.TargetKind == TargetKind.Performance || Target.TargetKind == TargetKind.VerbalPerformance) || (Target.Name != CUMULATIVE_MASTERED_TARGET_NAME))
+            if ((Target.TargetKind == (int)TargetKind.Performance || Target.TargetKind == (int)TargetKind.VerbalPerformance) || (Target.Name != CUMULATIVE_MASTERED_TARGET_NAME))
             {
                 Settings.Add(S_EXCLUDE_LOW_DAYS, false);
                 Settings.Add(S_FIRST_TRIAL, false);

@@ -4,8 +4,8 @@ namespace QuadeVio.Catalyst.Domain.Interfaces
 {
     public interface ISiteRepository
     {
-        void Save(Site site);
+        void Save(RealmDomain.Site site);
 
-        void Delete(Site site);
+        void Delete(RealmDomain.Site site);
     }
 }

@@ -7,7 +7,7 @@ namespace QuadeVio.Catalyst.Domain.Interfaces
     public interface IStudentRepository
     {
         Student Get(Guid id);
-        List<Student> GetAll();
-        void Save(Student student);
+        List<RealmDomain.Student> GetAll();
+        void Save(RealmDomain.Student student);
     }
 }

@@ -855,7 +855,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
         {
             // Adds dirty records in the V1 repository to all stored command logs; videos are
             // counted separately below.
-            var commandLogCount = V1.AppSingleton.Repository.GetDirtyCount() + CommandLogService.Instance.GetAllCommandLogs().Count;
+            var commandLogCount = V1.Bootstrap.AppSingleton.Repository.GetDirtyCount() + CommandLogService.Instance.GetAllCommandLogs().Count;
             var videosToSync = unitOfWork.VideoLogRepository.GetVideosToSync();
 
             bool isDirty = commandLogCount > 0 || videosToSync.Count > 0;

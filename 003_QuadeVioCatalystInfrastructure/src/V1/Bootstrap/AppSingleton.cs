@@ -23,6 +23,8 @@ using QuadeVio.Catalyst.Shared;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using System.Linq;
 using QuadeVio.Catalyst.Extensions;
+using Behavior = QuadeVio.Catalyst.Domain.Behavior;
+using Condition = QuadeVio.Catalyst.Domain.Condition;
 
 namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
 {
@@ -116,7 +118,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
         public void DisplayAdditionalExceptionUserAlert<T>(T exception, string message)
         where T: System.Exception
         {
-            Log.Write(message);
+            Serilog.Log.Information(message);
 
             if (DisplayAdditionalUserAlerts)
             {
@@ -303,7 +305,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
                 }
                 catch (Exception e)
                 {
-                    Log.Write("Attempt to show a dialog with title {0} message {1} failed: {2}", title, message, e.Message);
+                    Serilog.Log.Information("Attempt to show a dialog with title {0} message {1} failed: {2}", title, message, e.Message);
                 }
             }
         }

@@ -1,3 +1,4 @@
+using QuadeVio.Catalyst.Shared;
 using QuadeVio.Catalyst.Domain.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
 

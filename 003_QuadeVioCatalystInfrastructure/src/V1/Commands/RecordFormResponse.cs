@@ -39,17 +39,4 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Commands
 
         }
     }
-
-    public class AddFormResponseAnswer
-    {
-        public Guid FormEntryId { get; set; }
-        public string Answer { get; set; }
-
-        public AddFormResponseAnswer(Guid formEntryId, string answer)
-        {
-            FormEntryId = formEntryId;
-            Answer = answer;
-        }
-
-    }
 }

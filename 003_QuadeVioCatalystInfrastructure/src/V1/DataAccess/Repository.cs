@@ -158,7 +158,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<PromptScheduleCode> GetPromptScheduleCodes()
         {
-            return session.Query<PromptScheduleCode>(@"select * from PromptScheduleCode");
+            return session.Query<PromptScheduleCode>(@"select * from PromptScheduleCode", false);
         }
 
         public IList<UserEvent> GetUserEvents(Guid organizationId)
@@ -337,7 +337,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<Video> GetUnSyncedVideos()
         {
-            return session.Query<Video>(@"select * from Video").Where(x => x.ReadyToSync || x.TimeStamp < DateTime.Now.AddMinutes(-15)).ToList();
+            return session.Query<Video>(@"select * from Video", false).Where(x => x.ReadyToSync || x.TimeStamp < DateTime.Now.AddMinutes(-15)).ToList();
         }
 
         public IList<Behavior> GetBehaviors(Guid studentCaseId)
@@ -460,12 +460,12 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<ServiceLocation> GetServiceLocations()
         {
-            return session.Query<ServiceLocation>(@"select * from ServiceLocation");
+            return session.Query<ServiceLocation>(@"select * from ServiceLocation", false);
         }
 
         public IList<Service> GetServices()
         {
-            return session.Query<Service>(@"select * from Service");
+            return session.Query<Service>(@"select * from Service", false);
         }
 
         public Service GetService(Guid serviceId)
@@ -490,7 +490,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<FormEntries> GetFormEntries()
         {
-            return session.Query<FormEntries>(@"select * from FormEntries");
+            return session.Query<FormEntries>(@"select * from FormEntries", false);
         }
 
         public FormEntries GetFormEntry(Guid formEntryId)
@@ -527,7 +527,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<FormResponseAnswers> GetFRAnswers()
         {
-            return session.Query<FormResponseAnswers>(@"select * from FormResponseAnswers");
+            return session.Query<FormResponseAnswers>(@"select * from FormResponseAnswers", false);
         }
 
         public FormResponseAnswers GetFormEntryAnswer(Guid formEntryId)
@@ -548,7 +548,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<FormEntryParameters> GetFormEntryParameters(Guid organizationId)
         {
-            return session.Query<FormEntryParameters>(@"select * from FormEntryParameters");
+            return session.Query<FormEntryParameters>(@"select * from FormEntryParameters", false);
         }
 
         public FormsDraftLookup GetFormsDraftLookup(Guid therapistId, Guid formId, Guid studentCaseId)
@@ -924,7 +924,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<User> GetUsers()
         {
-            return session.Query<User>(@"select * from User");
+            return session.Query<User>(@"select * from User", false);
         }
 
         public IList<Reminder> GetReminders(Guid studentCaseId)
@@ -991,7 +991,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public int GetAssignedCount()
         {
-            return session.Query<AssignedStudent>("select * from AssignedStudent").Count();
+            return session.Query<AssignedStudent>("select * from AssignedStudent", false).Count();
         }
 
         public void CreateSoapNote(Domain.SoapNoteResponse soapNote)

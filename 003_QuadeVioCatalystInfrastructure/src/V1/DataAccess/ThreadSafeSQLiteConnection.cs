@@ -77,7 +77,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
         {
             lock (DB_LOCK)
             {
-                return connection.CreateTable<T>();
+                return (int)connection.CreateTable<T>();
             }
         }
 
