@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Essentials' Connectivity: this machine reaches its servers, so it reports Internet access.
+// Stand-in for Xamarin.Essentials' Connectivity: this machine reaches its servers, so it reports Internet access
+// until the host sets another state (as a device losing its network), which raises ConnectivityChanged.
 using System;
 
 namespace Xamarin.Essentials
@@ -20,10 +21,14 @@ namespace Xamarin.Essentials
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
+        static NetworkAccess access = NetworkAccess.Internet;
 
-#pragma warning disable CS0067 // the network never changes here
+        public static NetworkAccess NetworkAccess
+        {
+            get => access;
+            set { access = value; ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(value)); }
+        }
+
         public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
-#pragma warning restore CS0067
     }
 }
