@@ -17,7 +17,9 @@ namespace QuadeVio.Catalyst.ViewModels
 	public enum DisplayModeEnum
 	{
 		Tablet = 0,
-		Phone
+		Phone,
+		List,
+		ListAndDetail
 	}
 
 

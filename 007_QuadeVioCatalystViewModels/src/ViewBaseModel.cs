@@ -55,6 +55,7 @@ namespace QuadeVio.Catalyst.ViewModels
             {
                 apiAddress = "https://api-staging.service.example";
             }
+            apiAddress = await Xamarin.Essentials.SecureStorage.GetAsync(QuadeVio.Catalyst.Shared.ApiKeys.ServerAddress) ?? apiAddress;
 
             return requestProvider.IsSuccessful(apiAddress + "/deviceservice/healthcheck", "");
         }

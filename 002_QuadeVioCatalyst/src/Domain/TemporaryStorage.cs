@@ -8,7 +8,7 @@ namespace QuadeVio.Catalyst.Domain
     {
         [PrimaryKeyAttribute]
         public Guid Key { get; set; }
-        public string Data { get; protected set; }
+        public string Data { get; set; }
         public int? TimeToLive { get; set; }
         public DateTime TimeStamp { get; set; }
 

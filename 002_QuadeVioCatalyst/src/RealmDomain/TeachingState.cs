@@ -35,7 +35,7 @@ namespace QuadeVio.Catalyst.RealmDomain
 
         public void UpdateProgram(string sessionGroupId, string name, bool selected)
         {
-            var program = Programs.FirstOrDefault(x => x.SessionGroupId == sessionGroupId);
+            var program = Programs.FirstOrDefault(x => x.SessionGroupId == sessionGroupId && x.Name == name);
             if (program == null)
             {
                 AddProgram(sessionGroupId, name, selected);

@@ -8,6 +8,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Utilities
         //Determining internet connectivity per this: https://stackoverflow.com/questions/117210/detect-if-the-device-is-online
         public static bool CanConnectToUrl(string url)
         {
+            url = Xamarin.Essentials.SecureStorage.GetAsync(Shared.ApiKeys.ServerAddress).Result ?? url;
             try
             {
                 HttpClient client = new HttpClient();

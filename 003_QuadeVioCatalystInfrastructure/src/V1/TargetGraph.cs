@@ -431,6 +431,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
             {
                 serverAddress = "https://staging.charting.example";
             }
+            serverAddress = await SecureStorage.GetAsync(Shared.ApiKeys.ServerAddress) ?? serverAddress;
 
             var baseUrl = serverAddress;
 

@@ -1,6 +1,6 @@
 /*
  * Lists the stages a target passes through, from Ready through treatment, baseline and mastery to
- * Closed. Acquisition, InAcquisition, Baseline and Maintenance are other names for existing
+ * Closed. Acquisition, InAcquisition, Active, Baseline and Maintenance are other names for existing
  * stages; the later stages are numbered from 9.
  */
 namespace QuadeVio.Catalyst.Enums
@@ -41,7 +41,8 @@ namespace QuadeVio.Catalyst.Enums
         // targets, and TargetStatusHelper.IsMomentum counts 6.
         Maintenance = InMaintenance,
 
-        Active = 9,
+        // The targets being taught: trial data is fetched and trial sheets are shown for these.
+        Active = InTreatment,
 
         ActiveProbe = 10,
 

@@ -46,5 +46,8 @@ namespace QuadeVio.Catalyst.Shared
         public const string EnvironmentStaging = "Environment-Staging";
 
         public const string EnvironmentProd = "Environment-Prod";
+
+        // Beside Environment: when it holds an address, every server the app calls is that one.
+        public const string ServerAddress = "ServerAddress";
     }
 }

@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static QuadeVio.Catalyst.Shared.GlobalConstant;
 
 namespace QuadeVio.Catalyst.ViewModels.Auth
 {
@@ -446,13 +445,13 @@ namespace QuadeVio.Catalyst.ViewModels.Auth
                             return;
                         }
 
-                        bool isOrganizationRegisterd = authProvider.OrganizationService.GetOrganizationsAsync(organizationId.Value, userToken.AccessToken);
+                        bool isOrganizationRegisterd = authProvider.OrganizationService.GetOrganizationsAsync(organizationId.Value, userToken.AccessToken, 0);
 
-                        bool isUserRegisterd = authProvider.UserService.GetUserAsync(organizationId.Value, userId.Value, userToken.AccessToken);
+                        bool isUserRegisterd = authProvider.UserService.GetUserAsync(organizationId.Value, userId.Value, userToken.AccessToken, 0);
 
                         bool orgSync = await OrganizationSyncService.Instance.Sync(userToken.AccessToken, true);
 
-                        bool isScheduleSuccessfull = provider.AccessibleStudentService.GetStudentAsync(organizationId.Value, userId.Value, userToken.AccessToken);
+                        bool isScheduleSuccessfull = provider.AccessibleStudentService.GetStudentAsync(organizationId.Value, userId.Value, userToken.AccessToken, 0);
 
                         if (isOrganizationRegisterd == false || isUserRegisterd == false || orgSync == false || isScheduleSuccessfull == false)
                         {

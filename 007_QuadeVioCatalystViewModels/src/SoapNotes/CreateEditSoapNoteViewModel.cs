@@ -543,7 +543,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                     formEntry.Text, answer,
                     type, formEntry.IsRequired, formEntry.CustomEntryIdentifier, parameters, isKindle, mode, soapNote != null && soapNote.IsDraft);
 
-                    if (type == CustomControl.RadioButtonList || type == CustomControl.MultiSelectCheckboxList)
+                    if (type == CustomControl.RadioButtonList || type == CustomControl.MultiSelectCheckboxList || type == CustomControl.SingleSelect || type == CustomControl.Multiselect)
                     {
                         control.BuildSelectList(parameters);
 

@@ -442,17 +442,17 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
         {
             TemplateDateTime option = new SoapNoteFormatting().GetDefaultTime(CustomIdentifier);
 
-            if ((option == TemplateDateTime.CurrentTime_StartTime) && !string.IsNullOrEmpty(Answer))
+            if ((option == TemplateDateTime.CurrentTime_StartTime || option == TemplateDateTime.StartTime) && !string.IsNullOrEmpty(Answer))
             {
                 ValidDateTime = DateTime.TryParse(Answer, out startTime);
             }
 
-            if (option == TemplateDateTime.CurrentTime_EndTime && !string.IsNullOrEmpty(Answer))
+            if ((option == TemplateDateTime.CurrentTime_EndTime || option == TemplateDateTime.EndTime) && !string.IsNullOrEmpty(Answer))
             {
                 ValidDateTime = DateTime.TryParse(Answer, out endTime);
             }
 
-            if ((option == TemplateDateTime.CurrentTime_DateOnly) || (ControlType == CustomControl.DateOfService))
+            if ((option == TemplateDateTime.CurrentTime_DateOnly || option == TemplateDateTime.Date) || (ControlType == CustomControl.DateOfService))
             {
                 if (!string.IsNullOrEmpty(Answer))
                 {

@@ -11,6 +11,8 @@ using QuadeVio.Catalyst.Domain.Interfaces;
 using Serilog;
 using Microsoft.AppCenter.Analytics;
 using QuadeVio.Catalyst.Enums;
+using SoapNoteTemplates = QuadeVio.Catalyst.RealmDomain.SoapNoteTemplates;
+using User = QuadeVio.Catalyst.Domain.User;
 
 namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 {

@@ -1,5 +1,4 @@
 using QuadeVio.Catalyst.Domain;
-using QuadeVio.Catalyst.Models.SoapNote;
 using QuadeVio.Catalyst.Enums;
 
 namespace QuadeVio.Catalyst.ViewModels.SoapNotes

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using QuadeVio.Catalyst.Controls;
 using QuadeVio.Catalyst.Core.Domain;
 using QuadeVio.Catalyst.Core.ExtensionMethods;
 using QuadeVio.Catalyst.Core.RealmDomain;
@@ -15,15 +14,14 @@ using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
-using QuadeVio.Catalyst.Infrastructure.V1.Extensions;
 using QuadeVio.Catalyst.RealmDomain;
 using QuadeVio.Catalyst.Shared.Enums;
-using QuadeVio.Catalyst.Shared.Models;
-using QuadeVio.Catalyst.ViewModels.Models;
 using Serilog;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Log = Serilog.Log;
+using Student = QuadeVio.Catalyst.RealmDomain.Student;
 
 namespace QuadeVio.Catalyst.ViewModels.StudentSelection
 {
@@ -195,7 +193,7 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
                 var user1 = unitOfWork.UserRepository.GetById(userId.ToString());
 
                 var favoriteStudentsArray =
-                    user1.FavoriteStudents?
+                    user1.FavoritesAsString?
                         .Split(',')
                         .ToList() ??
                     new List<string>();
@@ -258,7 +256,7 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
             var user = unitOfWork.UserRepository.GetById(userId.ToString());
 
             var favoriteStudentsArray =
-                user.FavoriteStudents?
+                user.FavoritesAsString?
                     .Split(',')
                     .ToList() ??
                 new List<string>();
@@ -367,10 +365,10 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
 
             mainPage.NavigateToSessionSettings(
                 orgId: Guid.Parse(this.SelectedStudent.OrganizationId),
-                userId: Guid.Parse(this.SelectedStudent.StudentCaseId),
-                secondUserId: userId,
-                sessionId: cell.SessionGroupId,
-                sessionGroup: cell.SessionKind);
+                studentCaseId: Guid.Parse(this.SelectedStudent.StudentCaseId),
+                therapistId: userId,
+                sessionGroupId: cell.SessionGroupId,
+                sessionKind: cell.SessionKind);
         }
 
         private void NavigateToSelectProgram(PlaylistCell playlistCell)

@@ -9,7 +9,7 @@ namespace QuadeVio.Catalyst.Domain.RawData
     public class FunctionalAnalysisData : Entity<FunctionalAnalysisData>
     {
         [PrimaryKey]
-        public Guid Id { get; set; }
+        public Guid FunctionalAnalysisDataId { get; set; }
 
         [Indexed]
         public Guid FunctionalAnalysisId { get; set; }

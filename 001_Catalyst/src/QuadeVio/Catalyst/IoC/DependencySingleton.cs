@@ -28,7 +28,7 @@ namespace QuadeVio.Catalyst.IoC
             {
                 if (instance == null)
                 {
-                    return new DependencySingleton();
+                    instance = new DependencySingleton();
                 }
 
                 return instance;

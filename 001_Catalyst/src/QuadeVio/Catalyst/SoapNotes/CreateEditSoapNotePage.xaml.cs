@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Autofac;
-using QuadeVio.Catalyst.Core.Models.SoapNote;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
@@ -35,7 +34,7 @@ namespace QuadeVio.Catalyst.SoapNotes
 
             resetTimeout();
             viewModel = new CreateEditSoapNoteViewModel(unitOfWork, analyticsService, organizationId, studentCaseId, therapistId, formId, therapistName, soapNoteTemplateId, cancelDialog, loadResponses, locale, errorDialog);
-            itemsToAdd = viewModel.UpdateControlsAndControlKeys(null, isKindle);
+            itemsToAdd = viewModel.UpdateControlsAndControlKeys(null, isKindle, null);
             AddCreateButton();
         }
 

@@ -1,7 +1,6 @@
 using QuadeVio.Catalyst.RealmDomain;
 using QuadeVio.Catalyst.ViewModels;
 using QuadeVio.Catalyst.ViewModels.SoapNotes;
-using QuadeVio.Catalyst.Shared.ApplicationCore.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using QuadeVio.Catalyst.Domain;
-using QuadeVio.Catalyst.Infrastructure.Exceptions;
-using QuadeVio.Catalyst.Infrastructure.Security;
 using QuadeVio.Catalyst.Infrastructure.Utilities;
 using QuadeVio.Catalyst.RealmDomain;
+using Student = QuadeVio.Catalyst.Domain.Student;
+using User = QuadeVio.Catalyst.Domain.User;
+using SoapNoteTemplates = QuadeVio.Catalyst.RealmDomain.SoapNoteTemplates;
 using QuadeVio.Catalyst.ViewModels.SoapNotes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuadeVio.Catalyst.Auth.Phone
 {
-    [XamlFilePath("Auth/Phone/PhoneManageUsers.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PhoneManageUsers : ContentPage
     {

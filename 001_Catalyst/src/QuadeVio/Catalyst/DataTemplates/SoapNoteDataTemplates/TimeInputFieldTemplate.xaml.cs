@@ -13,7 +13,6 @@ using System.ComponentModel;
 namespace QuadeVio.Catalyst.DataTemplates.SoapNoteDataTemplates
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("DataTemplates/SoapNoteDataTemplates/TimeInputFieldTemplate.xaml")]
     public partial class TimeInputFieldTemplate : NoHighlightCell
     {
         /// <summary>

@@ -10,7 +10,6 @@ using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
-using QuadeVio.Catalyst.Additions;
 using QuadeVio.Catalyst.CustomControls;
 using QuadeVio.Catalyst.ViewModels.SessionSettings;
 

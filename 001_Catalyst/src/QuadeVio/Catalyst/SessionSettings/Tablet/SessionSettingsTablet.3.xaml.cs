@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuadeVio.Catalyst.SessionSettings.Tablet
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SessionSettingsTablet : ContentPage
 	{
 		public SessionSettingsTablet()

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuadeVio.Catalyst.StudentSelection.Phone
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListStudentsPhone : ContentPage
     {
         public ListStudentsPhone()

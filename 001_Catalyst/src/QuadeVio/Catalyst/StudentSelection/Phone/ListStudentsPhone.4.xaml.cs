@@ -8,35 +8,21 @@ using System.Collections.Generic;
 
 
 
-using QuadeVio.Catalyst.ViewModels.ViewModels.Attendance;
-
-using QuadeVio.Catalyst.ViewModels.ViewModels.Base;
-
-using QuadeVio.Catalyst.ViewModels.ViewModels.Medication;
 
 
 
-using QuadeVio.Catalyst.Shared.Dto.User;
 
-using QuadeVio.Catalyst.Shared.ViewModel.Buses;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.AccountViewModels;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.AppointmentsModels.DTO;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.DailyLog;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.EmployeeViewModels;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.ManageDistrict;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.PhysicalExam;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.SigninSheet;
 
-using QuadeVio.Catalyst.Shared.ViewModel.DTO.StudentViewModels;
 
-using QuadeVio.Catalyst.Shared.ViewModel.StopPickUpViewModels;
+
+
 
 
 
@@ -54,7 +40,6 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
 
 {
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 
     public partial class ListStudentsPhone : ContentPage
 

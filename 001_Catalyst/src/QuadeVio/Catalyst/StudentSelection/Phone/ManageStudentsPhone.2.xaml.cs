@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuadeVio.Catalyst.StudentSelection.Phone
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ManageStudentsPhone : ContentPage
     {
         private void InitializeComponent()

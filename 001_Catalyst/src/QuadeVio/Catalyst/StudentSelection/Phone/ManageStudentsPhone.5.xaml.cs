@@ -10,42 +10,6 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
 {
     public partial class ManageStudentsPhone : ContentPage
     {
-        public ManageStudentsPhone() {
-            InitializeComponent();
-
-            _studentsListView.RemoveScrollBar();
-
-            Title = Constants.StudentSelectionPage.Title;
-            NavigationPage.SetTitleIcon(this, Constants.StudentSelectionPage.Icon);
-
-            _updateOptionsButton.SetBinding(
-                IsEnabledProperty,
-                new Binding(
-                    nameof(StudentSelectionViewModel.StudentsExist),
-                    source: (StudentSelectionViewModel)BindingContext));
-            
-            _closeButton.SetBinding(
-                IsEnabledProperty,
-                new Binding(
-                    nameof(StudentSelectionViewModel.StudentsExist),
-                    source: (StudentSelectionViewModel)BindingContext));
-        }
-
-        private void UpdateOptionsClicked(object sender, EventArgs e)
-        {
-            var studentSelectionVM = (StudentSelectionViewModel)BindingContext;
-            studentSelectionVM.StudentListIsVisible = !studentSelectionVM.StudentListIsVisible;
-            studentSelectionVM.UpdateOptionsVisible = !studentSelectionVM.UpdateOptionsVisible;
-
-            _dynamicContent.IsVisible = studentSelectionVM.StudentListIsVisible;
-            _updateContent.IsVisible = studentSelectionVM.UpdateOptionsVisible;
-
-            _updateOptionsButton.Text = _dynamicContent.IsVisible
-                                            ? Constants.StudentSelectionPage.UpdateButtonText
-                                            : Constants.StudentSelectionPage.DoneButtonText;
-            _closeButton.IsVisible =  studentSelectionVM.StudentListIsVisible;
-        }
-
         private NoHighlightCell CreateStudentCell()
         {
             var userStateIcon = new Image

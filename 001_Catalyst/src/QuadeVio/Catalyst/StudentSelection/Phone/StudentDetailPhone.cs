@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace QuadeVio.Catalyst.StudentSelection.Phone {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class StudentDetailPhone : ContentPage {
 		public StudentDetailPhone () {
 			InitializeComponent ();

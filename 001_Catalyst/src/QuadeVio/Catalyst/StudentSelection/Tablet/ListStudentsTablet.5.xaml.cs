@@ -1,12 +1,10 @@
 using System;
-using QuadeVio.Catalyst.ViewModels.StudentSelection.Tablet;
 using QuadeVio.Catalyst.XamarinEffects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace QuadeVio.Catalyst.StudentSelection.Tablet
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListStudentsTablet : ContentPage
     {
         public ListStudentsTablet()

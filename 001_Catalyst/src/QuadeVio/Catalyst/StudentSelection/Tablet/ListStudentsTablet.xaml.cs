@@ -7,7 +7,6 @@ using QuadeVio.Catalyst.ViewModels.StudentSelection;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using Xamarin.Forms.Xaml;
-using QuadeVio.Catalyst.DomainModel.APIDTOEntities;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
 
 namespace QuadeVio.Catalyst.StudentSelection.Tablet

@@ -1,0 +1,29 @@
+/*
+ * What the code-built layout of ManageStudentsPhone (.2, .4, .5) uses but does not declare: the page
+ * as "root", the available-students list, and the two template loaders it names, which build the
+ * on-device cell (.4) and the available-student cell (.5).
+ */
+using Xamarin.Forms;
+
+namespace QuadeVio.Catalyst.StudentSelection.Phone
+{
+    public partial class ManageStudentsPhone
+    {
+        private ContentPage root;
+        private ListView availableStudents;
+
+        private sealed class StudentOnDeviceTemplate
+        {
+            ManageStudentsPhone page;
+            internal ManageStudentsPhone root { get => page; set { page = value; HandWrittenLayout.RegisterRoot(value); } }
+            internal object LoadDataTemplate() => page.CreateStudentTemplate().CreateContent();
+        }
+
+        private sealed class AvailableStudentTemplate
+        {
+            ManageStudentsPhone page;
+            internal ManageStudentsPhone root { get => page; set { page = value; HandWrittenLayout.RegisterRoot(value); } }
+            internal object LoadDataTemplate() => page.CreateStudentCell();
+        }
+    }
+}

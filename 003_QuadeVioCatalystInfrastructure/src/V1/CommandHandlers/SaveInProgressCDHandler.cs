@@ -1,0 +1,22 @@
+using QuadeVio.Catalyst.Infrastructure.V1.Commands;
+using QuadeVio.Catalyst.Domain.Interfaces;
+using System;
+using QuadeVio.Catalyst.Domain;
+
+namespace QuadeVio.Catalyst.Infrastructure.V1.CommandHandlers
+{
+    public class SaveInProgressCDHandler : BaseCommandHandler<SaveInProgressCD>
+    {
+        public SaveInProgressCDHandler(ISession session) : base(session)
+        {
+        }
+
+        protected override void ExecuteCore(SaveInProgressCD cmd)
+        {
+            // GetTemporaryStorage only returns a row younger than TimeToLive seconds.
+            var storage = new TemporaryStorage { Key = cmd.TargetId, TimeStamp = DateTime.UtcNow, TimeToLive = (int)TimeSpan.FromDays(1).TotalSeconds };
+            storage.StoreData(cmd.Data);
+            Session.Save(storage);
+        }
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for Xamarin.Forms.Maps: a map view that holds its region and settings (no tiles are drawn here).
+using System;
+
+namespace Xamarin.Forms.Maps
+{
+    public enum MapType { Street, Satellite, Hybrid }
+
+    public readonly struct Position
+    {
+        public Position(double latitude, double longitude)
+        {
+            Latitude = Math.Min(Math.Max(latitude, -90.0), 90.0);
+            Longitude = Math.Min(Math.Max(longitude, -180.0), 180.0);
+        }
+        public double Latitude { get; }
+        public double Longitude { get; }
+    }
+
+    public readonly struct Distance
+    {
+        const double MetersPerMile = 1609.344;
+        public Distance(double meters) { Meters = meters; }
+        public double Meters { get; }
+        public double Miles => Meters / MetersPerMile;
+        public double Kilometers => Meters / 1000.0;
+        public static Distance FromMiles(double miles) => new Distance(miles * MetersPerMile);
+        public static Distance FromMeters(double meters) => new Distance(meters);
+    }
+
+    public sealed class MapSpan
+    {
+        const double EarthCircumferenceKm = 40075.0;
+        public MapSpan(Position center, double latitudeDegrees, double longitudeDegrees)
+        {
+            Center = center;
+            LatitudeDegrees = latitudeDegrees;
+            LongitudeDegrees = longitudeDegrees;
+        }
+        public Position Center { get; }
+        public double LatitudeDegrees { get; }
+        public double LongitudeDegrees { get; }
+        public Distance Radius => new Distance(1000.0 * Math.Min(LatitudeDegrees,
+            LongitudeDegrees * Math.Cos(Center.Latitude * Math.PI / 180.0)) * EarthCircumferenceKm / 360.0 / 2.0);
+
+        public static MapSpan FromCenterAndRadius(Position center, Distance radius)
+        {
+            var degrees = 2.0 * radius.Kilometers / EarthCircumferenceKm * 360.0;
+            var cos = Math.Max(Math.Cos(center.Latitude * Math.PI / 180.0), 1e-9);
+            return new MapSpan(center, degrees, degrees / cos);
+        }
+    }
+
+    public class Map : View
+    {
+        public static readonly BindableProperty MapTypeProperty = BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street);
+        public static readonly BindableProperty IsShowingUserProperty = BindableProperty.Create(nameof(IsShowingUser), typeof(bool), typeof(Map), false);
+
+        public Map() { }
+        public Map(MapSpan region) { MoveToRegion(region); }
+
+        public MapType MapType { get => (MapType)GetValue(MapTypeProperty); set => SetValue(MapTypeProperty, value); }
+        public bool IsShowingUser { get => (bool)GetValue(IsShowingUserProperty); set => SetValue(IsShowingUserProperty, value); }
+        public MapSpan VisibleRegion { get; private set; }
+
+        public void MoveToRegion(MapSpan mapSpan)
+        {
+            VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
+            OnPropertyChanged(nameof(VisibleRegion));
+        }
+    }
+}
