@@ -1,6 +1,6 @@
 /*
- * Turns a student case's targets into a set of program names for one session kind. Generalization
- * and acquisition targets are fetched by status and maintenance targets by their own query;
+ * Turns a student case's targets into a set of program names for one session kind. Generalization,
+ * baseline and acquisition (teaching) targets are fetched by status and maintenance targets by their own query;
  * acquisition narrows to a session group when one is given. The names are sorted and deduplicated
  * into a dictionary whose values are all true.
  */
@@ -41,7 +41,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 targets = unitOfWork.TargetRepository.GetAllMaintenanceTargets(studentCaseId);
             }
 
-            if (sessionKind == SessionKind.Acquisition)
+            if (sessionKind == SessionKind.Baseline)
+            {
+                targets = unitOfWork.TargetRepository.GetTargetsByStatus(TargetStatus.Baseline, studentCaseId);
+            }
+
+            // Teaching is the kind of the All Targets playlist and of the student's session groups.
+            if (sessionKind == SessionKind.Acquisition || sessionKind == SessionKind.Teaching)
             {
                 if (sessionGroup == null)
                 {
@@ -53,7 +59,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 }
             }
 
-            // Only the three handled kinds assign targets. For any other kind, targets is still
+            // Only the handled kinds assign targets. For any other kind, targets is still
             // null here and Select throws.
             var ProgramNamesDistilled = targets
                                               .Select(x => x.ProgramName)

@@ -14,7 +14,7 @@ using Catalyst.DailyNotes.Phone;
 using Catalyst.DailyNotes.Tablet;
 using Catalyst.ViewModels.DailyNotes;
 using Infrastructure.Services.Interfaces;
-using ViewModels;
+using Catalyst.ViewModels;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using Intent = Android.Content.Intent;
 using Activity = Android.App.Activity;

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Graphics.Drawables;
 using Android.OS;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
-using QuadeVio.Catalyst.Mobile.Droid.Views.DocumentsContent;
 using QuadeVio.Catalyst.RealmDomain;
 using System;
 using QuadeVio.Catalyst.Mobile.Droid.Activities.Shared;

@@ -9,6 +9,7 @@
  * where the user lands.
  */
 using System;
+using Autofac;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
@@ -29,6 +30,8 @@ using QuadeVio.Catalyst.IoC;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
 using QuadeVio.Catalyst.Mobile.Droid.Model;
 using QuadeVio.Catalyst.RealmDomain;
+using User = QuadeVio.Catalyst.Domain.User;
+using SoapNoteTemplates = QuadeVio.Catalyst.RealmDomain.SoapNoteTemplates;
 using QuadeVio.Catalyst.Shared.Enums;
 using QuadeVio.Catalyst.SoapNotes;
 using QuadeVio.Catalyst.ViewModels.SoapNotes;

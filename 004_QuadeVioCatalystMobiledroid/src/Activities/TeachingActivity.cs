@@ -343,7 +343,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
             }
         }
 
-        public void LoadFragment(Fragment fragment, bool replaceContent, int contentId, bool dialog, string tag)
+        public void LoadFragment(Fragment fragment, bool replaceContent, int contentId, bool dialog = false, string tag = "")
         {
             if (fragment == null)
                 return;

@@ -1,4 +1,5 @@
 using System;
+using Autofac;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;

@@ -5,7 +5,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
     /// </summary>
     public class SelectListItem<tKey>
 	{
-		public SelectListItem(tKey key, string display, bool selected)
+		public SelectListItem(tKey key, string display, bool selected = false)
 		{
 			this.Key = key;
 			this.Selected = selected;

@@ -240,6 +240,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
                     apiAddress = "https://api-staging.vendor.example";
                     break;
             }
+            serverAddress = apiAddress = await SecureStorage.GetAsync(ApiKeys.ServerAddress) ?? serverAddress;
 
             if (setting != null)
             {
@@ -313,6 +314,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
                     serverAddress = "https://api-staging.vendor.example";
                     break;
             }
+            serverAddress = await SecureStorage.GetAsync(ApiKeys.ServerAddress) ?? serverAddress;
 
             GlobalSetting.Instance.Bootstrap(
                 string.Concat(serverAddress, "/deviceservice"), 

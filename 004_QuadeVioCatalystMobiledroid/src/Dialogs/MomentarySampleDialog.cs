@@ -17,7 +17,6 @@ using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
 using QuadeVio.Catalyst.Mobile.Droid.Adapters;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
-using QuadeVio.Catalyst.Mobile.Droid.Fragments.Configuration.Preferences;
 using Behavior = QuadeVio.Catalyst.Domain.Behavior;
 using Color = Android.Graphics.Color;
 using Object = Java.Lang.Object;

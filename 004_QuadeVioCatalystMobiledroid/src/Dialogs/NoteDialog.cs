@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
-using QuadeVio.Catalyst.Mobile.Droid.Components.Assessments;
 using Object = Java.Lang.Object;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs

@@ -170,7 +170,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
                 var frameView = frameViews[key];
 
 
-                if (btnFragment.FrequencyButtonKind == FrequencyButtonKind.Target && btnFragment.Target.TargetKind == TargetKind.Duration)
+                if (btnFragment.FrequencyButtonKind == FrequencyButtonKind.Target && btnFragment.Target.TargetKind == (int)Enums.TargetKind.Duration)
                 {
                     if (AppSingleton.Instance.Timers.IsTimerRunning(btnFragment.Target.TargetId))
                     {

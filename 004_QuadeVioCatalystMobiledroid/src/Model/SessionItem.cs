@@ -1,7 +1,6 @@
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views.Animations;
-using QuadeVio.Catalyst.Queries;
 using System;
 using Xamarin.Forms;
 

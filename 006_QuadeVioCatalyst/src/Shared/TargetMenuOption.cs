@@ -55,6 +55,16 @@ namespace QuadeVio.Catalyst.Shared
         NoteDetail,
         EditNote,
         PastDataSteps,
-        PastDataDetail
+        PastDataDetail,
+        PastDataList,
+        RecentNotes,
+        ViewNotes,
+        AddNote,
+        Note,
+        Summary,
+        Target,
+        Teaching,
+        ReactiveAdmin,
+        EndToBaselineLearning
     }
 }

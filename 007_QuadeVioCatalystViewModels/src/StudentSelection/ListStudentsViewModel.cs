@@ -567,62 +567,8 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
                     LastSyncDateText = "Syncing...";
                 }
 
-                var inProgressTargetCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.Acquisition, studentGuid).Count;
-
-                var inProgressUserResponseCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.AcquisitionUserResponse, studentGuid).Count;
-
-                var inProgressWarmupCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.Warmup, studentGuid).Count;
-
-                var inProgressCustomInputCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.CustomInput, studentGuid).Count;
-
-                var inProgressPercentCorrectCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.PercentCorrect, studentGuid).Count;
-
-                var inProgressInputPromptCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.InputPrompt, studentGuid).Count;
-
-                var inProgressLongTrialCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.LongTrial, studentGuid).Count;
-
-                var inProgressTallyCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.Tally, studentGuid).Count;
-
-                var inProgressMandStepCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.MandStepTask, studentGuid).Count;
-
-                var inProgressTransSkillsCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.TransSkillsTask, studentGuid).Count;
-
-                var inProgressPairingsCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.Detection, studentGuid).Count;
-
-                var inProgressDtCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.DTask, studentGuid).Count;
-
-                var inProgressRfeCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.RfeLaunch, studentGuid).Count;
-
-                var inProgressMagCount =
-                    AppSingleton.Repository.GetTargetsByStatusAndType(TargetStatus.InProgress, TargetKind.MagnitudeLaunch, studentGuid).Count;
-
-                var allInProgressCount = inProgressTargetCount +
-                                         inProgressUserResponseCount +
-                                         inProgressWarmupCount +
-                                         inProgressCustomInputCount +
-                                         inProgressPercentCorrectCount +
-                                         inProgressInputPromptCount +
-                                         inProgressLongTrialCount +
-                                         inProgressTallyCount +
-                                         inProgressMandStepCount +
-                                         inProgressTransSkillsCount +
-                                         inProgressPairingsCount +
-                                         inProgressDtCount +
-                                         inProgressRfeCount +
-                                         inProgressMagCount;
+                // The targets the All Targets session teaches (TeachingService.LoadTeachingTargets).
+                var allInProgressCount = AppSingleton.Repository.GetTargetsByStatus(TargetStatus.Acquisition, studentGuid).Count;
 
                 var baselineCount =
                     AppSingleton.Repository.GetTargetsByStatus(TargetStatus.Baseline, studentGuid)

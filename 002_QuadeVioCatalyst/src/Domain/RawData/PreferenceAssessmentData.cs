@@ -11,5 +11,8 @@ namespace QuadeVio.Catalyst.Domain.RawData
         public Guid SessionId { get; set; }
 
         public MeasurementType Measurement { get; set; }
+
+        /// <summary>The data recorded for the assessment's items so far.</summary>
+        public System.Collections.Generic.IEnumerable<PreferenceItemData> PreferenceItemData { get; set; }
     }
 }

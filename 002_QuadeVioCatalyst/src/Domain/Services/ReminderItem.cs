@@ -16,6 +16,9 @@ namespace QuadeVio.Catalyst.Domain.Services
 
         public TimeSpan? NextTimeToShow { get; private set; }
 
+        /// <summary>Set once the user has dismissed it.</summary>
+        public bool Seen { get; private set; }
+
         public bool ShouldShow => NextTimeToShow.HasValue && DateTime.Now.TimeOfDay >= NextTimeToShow.Value;
 
         public void CalculateNextTimeToShow()
@@ -45,6 +48,8 @@ namespace QuadeVio.Catalyst.Domain.Services
                 next += interval;
             SetNext(next);
         }
+
+        public void SetAsSeen() => Seen = true;
 
         void SetNext(TimeSpan next)
         {

@@ -8,7 +8,6 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
-using QuadeVio.Catalyst.Model;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
 using QuadeVio.Catalyst.Mobile.Droid.Fragments;
 using QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors;
@@ -54,7 +53,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone
 
             navigation = BehaviorNavFragment.NewInstance();
             navigation.SetCallBack(ShowFragment);
-            LoadFragment(navigation, true, Resource.Id.navigationContainer, addtoback: false);
+            LoadFragment(navigation, true, Resource.Id.navigationContainer, false);
             ShowFragment(QuadeVio.Catalyst.Mobile.Droid.Model.BehaviorFragment.Event);
         }
 

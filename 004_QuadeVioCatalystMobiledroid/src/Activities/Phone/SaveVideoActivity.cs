@@ -8,7 +8,6 @@ using Android.Widget;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
 using QuadeVio.Catalyst.Mobile.Droid.Fragments;
-using QuadeVio.Catalyst.Services;
 using System;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone

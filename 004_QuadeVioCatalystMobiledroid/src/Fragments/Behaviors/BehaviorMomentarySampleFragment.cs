@@ -48,7 +48,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
             server_student = TeachingService.Instance.Student;
             var momentourSampleList = QuadeVio.Catalyst.Infrastructure.V1.Bootstrap.AppSingleton.Repository.GetBehaviors(server_student.StudentCaseId)
                  .Where(x => x.DataType == (int)SlotSample.MomentaryTimeSampling).ToList();
-            momentarySampleAdapter = new MomentarySampleAdapter(Activity, momentourSampleList, momentarySampleList,useMockData:true);
+            momentarySampleAdapter = new MomentarySampleAdapter(Activity, momentourSampleList, momentarySampleList, hideScoring: true);
             momentarySampleList.Adapter = momentarySampleAdapter;
             momentarySampleInterval = server_student.MomentaryTimeSampleIntervalInSeconds == 0 ? 300 : server_student.MomentaryTimeSampleIntervalInSeconds;
             int? mts_running_interval = null;

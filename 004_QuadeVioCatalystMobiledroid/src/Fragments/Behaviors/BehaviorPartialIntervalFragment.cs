@@ -13,13 +13,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
     using Android.Widget;
     using Bootstrap;
     using Core;
-    using Core.Services;
     using Dialogs;
     using Domain;
     using Extensions;
     using Infrastructure.Services;
     using Infrastructure.V1.Bootstrap;
-    using Util;
 
     public class BehaviorPartialIntervalFragment : BaseFragment
     {

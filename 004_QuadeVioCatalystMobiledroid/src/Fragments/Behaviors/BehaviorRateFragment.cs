@@ -233,7 +233,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
 			AppSingleton.Instance.Timers.StartTimer(student.StudentCaseId);
 			SetTimeText();
 
-			var command = new StartBxTimer(student.StudentCaseId);
+			var command = new StartBxTimer(student.StudentCaseId, null);
 			CommandLogService.Instance.AddToCommandLog(command, user.PortalUserId, user.OrganizationId);
 			TeachingService.Instance.RefreshScrollingMenu();
 		}

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Autofac;
 using QuadeVio.Catalyst.Extensions;
-using QuadeVio.Catalyst.Infrastructure.Constants;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Infrastructure.Services;

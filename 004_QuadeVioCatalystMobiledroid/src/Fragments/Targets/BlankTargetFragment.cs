@@ -9,7 +9,6 @@ using Android.Widget;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
-using QuadeVio.Catalyst.Shared.Logging;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 {

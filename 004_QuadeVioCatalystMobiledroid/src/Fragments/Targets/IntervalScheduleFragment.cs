@@ -14,7 +14,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using QuadeVio.Catalyst.Domain;
-using QuadeVio.Catalyst.Domain.GeneratorModels;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
@@ -22,7 +21,6 @@ using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Mobile.Droid.Adapters;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
 using QuadeVio.Catalyst.Mobile.Droid.Dialogs;
-using QuadeVio.Catalyst.Shared.Logging;
 using Plugin.CurrentActivity;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets

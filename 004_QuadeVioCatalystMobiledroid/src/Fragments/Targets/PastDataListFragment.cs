@@ -16,7 +16,6 @@ using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
-using QuadeVio.Catalyst.Log.Services;
 using QuadeVio.Catalyst.Mobile.Droid.Adapters;
 using QuadeVio.Catalyst.Mobile.Droid.EventHandlers;
 using QuadeVio.Catalyst.Shared;
@@ -133,14 +132,14 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
           // The title uses the local time of the first entry in PastTargetData, not the tapped
           // row's entry, and First() throws if that sequence is empty.
           var description = ((PastTaAdapter)activeAdapter).PastTargetData.First().LocalTime.ToShortTimeString() + " Data";
-          ChangeFragment(MenuOption.PastDataTaDetail, programId: programId.ToString(), title: description);
+          ChangeFragment(MenuOption.PastDataSteps, trialId: programId.ToString(), title: description);
           break;
         case (int)TargetKind.Anecdotal:
           var item = ((PastAnecedotalAdapter)activeAdapter)[e.Position];
           var anecdote = item.Text;
           // The anecdote's text becomes the detail body, and the list's current title is reused as
           // the detail title.
-          ChangeFragment(MenuOption.PastDataDetail, description: anecdote, title: titleLabel.Text);
+          ChangeFragment(MenuOption.PastDataDetail, detail: anecdote, title: titleLabel.Text);
           break;
       }
     }

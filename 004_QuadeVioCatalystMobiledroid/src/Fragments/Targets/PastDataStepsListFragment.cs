@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
-using QuadeVio.Catalyst.Log.Services;
 using QuadeVio.Catalyst.Mobile.Droid.Adapters;
 using QuadeVio.Catalyst.Mobile.Droid.EventHandlers;
 using QuadeVio.Catalyst.Shared;

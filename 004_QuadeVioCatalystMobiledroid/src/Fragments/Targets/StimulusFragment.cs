@@ -15,7 +15,6 @@ using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Mobile.Droid.Adapters;
 using QuadeVio.Catalyst.Mobile.Droid.EventHandlers;
-using QuadeVio.Catalyst.Log.Services;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 {

@@ -1,4 +1,3 @@
-using static QuadeVio.Catalyst.Mobile.Droid.Dialogs.PromptWithNoteDialog;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -7,7 +6,6 @@ using static QuadeVio.Catalyst.Mobile.Droid.Dialogs.UndoDialog;
 using QuadeVio.Catalyst.Mobile.Droid.Activities;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
 using QuadeVio.Catalyst.Extensions;
-using QuadeVio.Catalyst.Mobile.Droid.CustomViews;
 using System;
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;

@@ -7,7 +7,6 @@ using Android.Widget;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.V1.UserInterfaceStrategies;
-using QuadeVio.Catalyst.Mobile.Droid.Extensions;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets

@@ -103,7 +103,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             analyticsService.TrackAction(PageNameAnalytics, "SaveNote");
             if (!string.IsNullOrEmpty(editNoteText.Text))
             {
-                var command = new AddTargetNote(target.TargetId, user.PortalUserId, editNoteText.Text, student.TimeZoneOffset);
+                var command = new AddTargetNote(target.TargetId, user.PortalUserId, editNoteText.Text, student.TimeZoneOffset, null);
 
                 CommandLogService.Instance.AddToCommandLog(command, user.PortalUserId, user.OrganizationId);
 

@@ -53,7 +53,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             base.OnViewCreated(view, savedInstanceState);
             // The target is read only once, here. The menu reflects whichever target is current
             // when the view is created.
-            TeachingService.Instance.TargetMenu = Shared.MenuOption.None;
+            TeachingService.Instance.TargetMenu = Catalyst.Shared.MenuOption.None;
             target = TeachingService.Instance.CurrentTarget;
             menuAdapter = new TargetMenuAdapter(Activity, target);
             menuList.Adapter = menuAdapter;

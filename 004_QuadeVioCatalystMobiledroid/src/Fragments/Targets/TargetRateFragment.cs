@@ -15,7 +15,6 @@ using Android.Widget;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.V1.UserInterfaceStrategies;
-using QuadeVio.Catalyst.Mobile.Droid.Svgs;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 {

@@ -14,6 +14,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
     using Infrastructure.V1.Bootstrap;
     using Infrastructure.V1.Commands;
     using ViewModels;
+    using QuadeVio.Catalyst.ViewModels;
 
     public class TargetTaskAnalysisFragment : BaseTargetFragment
     {

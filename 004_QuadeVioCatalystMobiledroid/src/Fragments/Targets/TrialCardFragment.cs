@@ -1,4 +1,3 @@
-using QuadeVio.Catalyst.Mobile.Droid.Fragments.Programs;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 {

@@ -13,7 +13,6 @@ using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Enums;
 using System.Threading.Tasks;
-using QuadeVio.Catalyst.Models.Services;
 using Autofac;
 using QuadeVio.Catalyst.IoC;
 using QuadeVio.Catalyst.Infrastructure.V1;

@@ -19,7 +19,6 @@ using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Domain.Assessments;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.Services;
-using QuadeVio.Catalyst.Infrastructure.Services.PubSub;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;

@@ -8,7 +8,6 @@ using QuadeVio.Catalyst.Mobile.Droid.EventHandlers;
 using QuadeVio.Catalyst.Core.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
-using QuadeVio.Catalyst.Mobile.Droid.Views.Maps;
 using QuadeVio.Catalyst.Shared;
 using QuadeVio.Catalyst.Mobile.Droid.Activities;
 using Android.Runtime;
@@ -27,8 +26,6 @@ using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Extensions;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Mobile.Droid.Views;
-using QuadeVio.Catalyst.Domain.Enums;
-using QuadeVio.Catalyst.Shared.Fonts;
 using QuadeVio.Catalyst.Mobile.Droid.Utilities;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form

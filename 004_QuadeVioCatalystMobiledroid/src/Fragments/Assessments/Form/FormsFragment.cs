@@ -18,11 +18,9 @@ using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
 using QuadeVio.Catalyst.IoC;
-using QuadeVio.Catalyst.ViewModels.Extensions;
 using QuadeVio.Catalyst.Mobile.Droid.Activities;
 using QuadeVio.Catalyst.Mobile.Droid.Dialogs;
 using QuadeVio.Catalyst.Mobile.Droid.EventHandlers;
-using QuadeVio.Catalyst.Mobile.Droid.Views.FormBuilderViews;
 using QuadeVio.Catalyst.Models.Read;
 using Newtonsoft.Json;
 
@@ -192,7 +190,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
             {
                 var alert = new AlertDialog.Builder(Activity);
 
-                alert.SetMessage(Shared.Labels.INTERNET_CONNECTION_REQUIRED("Past Data"))
+                alert.SetMessage(Catalyst.Shared.Labels.INTERNET_CONNECTION_REQUIRED("Past Data"))
                     .SetTitle("No Internet Connection")
                     .SetPositiveButton("Ok", (send, args) => {});
                 alert.Create();

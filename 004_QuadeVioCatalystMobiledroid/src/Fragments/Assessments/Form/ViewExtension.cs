@@ -3,7 +3,6 @@ using Android.Widget;
 using System.Linq;
 using System.Collections.Generic;
 using Android.Views;
-using QuadeVio.Catalyst.Mobile.Droid.Extensions;
 using Object = Java.Lang.Object;
 using System;
 using System.IO;
