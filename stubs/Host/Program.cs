@@ -19,11 +19,14 @@ namespace Host
     static class Program
     {
         static readonly List<(string label, Action<string> type, Func<bool> tap)> Targets = new();
+        static readonly HashSet<Func<bool>> Buttons = new();
 
         static int Main(string[] args)
         {
             string Option(string name, string fallback) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault() ?? fallback;
             var home = Path.GetFullPath(Option("--data", Path.Combine(Environment.CurrentDirectory, "device-data")));
+            // The Realm stand-in keeps its objects in memory, so each run starts as a freshly installed app.
+            if (Directory.Exists(home)) Directory.Delete(home, true);
             Environment.SetEnvironmentVariable("HOME", home);
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Xamarin.Essentials.DeviceInfo.Idiom = args.Contains("--tablet") ? Xamarin.Essentials.DeviceIdiom.Tablet : Xamarin.Essentials.DeviceIdiom.Phone;
@@ -51,8 +54,28 @@ namespace Host
         static object Create(Type type) => type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type)
             : Activator.CreateInstance(type, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
 
-        /// <summary>Lets work the app started in the background (sign-in, sync, timers) run before the screen is read.</summary>
-        static void Settle() => System.Threading.Thread.Sleep(300);
+        /// <summary>Lets work the app started in the background (sign-in, sync, navigation) run: waits until the screen
+        /// has stayed the same for a moment, at most ten seconds.</summary>
+        static void Settle()
+        {
+            string last = null;
+            for (int still = 0, waited = 0; still < 3 && waited < 40; waited++)
+            {
+                System.Threading.Thread.Sleep(250);
+                var now = Render();
+                still = now == last ? still + 1 : 0;
+                last = now;
+            }
+        }
+
+        static string Render()
+        {
+            var console = Console.Out;
+            var screen = new StringWriter();
+            Console.SetOut(screen);
+            try { Print(); } catch (Exception) { } finally { Console.SetOut(console); }
+            return screen.ToString();
+        }
 
         static void Act(string line)
         {
@@ -83,14 +106,15 @@ namespace Host
 
         static (string label, Action<string> type, Func<bool> tap)? Find(string label)
         {
-            foreach (var t in Targets)
-                if (t.tap != null && string.Equals(t.label, label, StringComparison.OrdinalIgnoreCase)) return t;
-            return null;
+            // A button wins over other things that show the same text.
+            var matches = Targets.Where(t => t.tap != null && string.Equals(t.label, label, StringComparison.OrdinalIgnoreCase)).ToList();
+            return matches.Where(t => Buttons.Contains(t.tap)).Concat(matches).Cast<(string, Action<string>, Func<bool>)?>().FirstOrDefault();
         }
 
         static void Print()
         {
             Targets.Clear();
+            Buttons.Clear();
             var activity = ActivityStack.Top;
             Console.WriteLine();
             Console.WriteLine("== " + (activity?.GetType().Name ?? "(no activity)"));
@@ -113,6 +137,7 @@ namespace Host
                 Console.WriteLine($"{pad}{view.GetType().Name}{(id != null ? " @" + id : "")}{(tag != null ? " [" + tag + "]" : "")}"
                     + $"{(string.IsNullOrEmpty(text) ? "" : " \"" + (((int)(view as TextView).InputType & 0x80) != 0 ? new string('*', text.Length) : text) + "\"")}{(view is EditText e && string.IsNullOrEmpty(text) ? " (" + e.Hint + ")" : "")}");
             Func<bool> tap = () => view.PerformClick();
+            if (view is Button) Buttons.Add(tap);
             Action<string> type = view is EditText edit ? s => edit.Text = s : null;
             if (id != null) Targets.Add((id, type, tap));
             if (tag != null) Targets.Add((tag, type, tap));
@@ -161,6 +186,7 @@ namespace Host
                 },
                 _ => null
             };
+            if (element is XF.Button) Buttons.Add(tap);
             foreach (var label in new[] { name, text }.Where(l => !string.IsNullOrEmpty(l))) Targets.Add((label, type, tap));
             if (element is XF.ListView list) PrintItems(list, depth + 1);
             else if (element is XF.ItemsView items) PrintItems(items, depth + 1);
@@ -190,7 +216,7 @@ namespace Host
                 };
                 if (row != null)
                 {
-                    row.BindingContext = item;
+                    ((XF.BindableObject)made).BindingContext = item;
                     var before = Targets.Count;
                     Console.WriteLine($"{new string(' ', depth * 2)}row {index}");
                     Print(row, depth + 1);
