@@ -46,7 +46,7 @@ namespace AndroidX.Fragment.App
             View = OnCreateView(LayoutInflater, container, null);
             if (View != null) { container?.AddView(View); OnViewCreated(View, null); }
         }
-        internal void Resume() { if (Resumed || !Created) return; Resumed = true; OnResume(); children?.DispatchResume(); }
+        internal void Resume() { if (Resumed || !Created) return; children?.ExecutePending(); Resumed = true; OnResume(); children?.DispatchResume(); }
         internal void Pause() { if (!Resumed) return; children?.DispatchPause(); Resumed = false; OnPause(); }
         internal virtual void Destroy()
         {
@@ -117,6 +117,10 @@ namespace AndroidX.Fragment.App
                 AddNow(f, id, tag);
             }
         }
+        // Commits wait for the main loop, but a fragment's own commits (from OnViewCreated) run before it resumes, as on Android.
+        readonly Queue<List<(string, Fragment, int, string)>> pending = new();
+        internal void Enqueue(List<(string, Fragment, int, string)> ops) { pending.Enqueue(ops); MainLoopPost(ExecutePending); }
+        internal void ExecutePending() { while (pending.Count > 0) Execute(pending.Dequeue()); }
         internal void DispatchResume() { foreach (var f in fragments.ToList()) f.Resume(); }
         internal void DispatchPause() { foreach (var f in fragments.ToList()) f.Pause(); }
         internal void DispatchDestroy() { foreach (var f in fragments.AsEnumerable().Reverse().ToList()) RemoveNow(f); }
@@ -134,7 +138,7 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { ops.Add(("replace", fragment, containerViewId, tag)); return this; }
         public FragmentTransaction Remove(Fragment fragment) { ops.Add(("remove", fragment, 0, null)); return this; }
         /// <summary>Runs at once, or after the lifecycle callback that commits it returns.</summary>
-        public int Commit() { FragmentManager.MainLoopPost(() => manager.Execute(ops)); return 0; }
+        public int Commit() { manager.Enqueue(ops); return 0; }
         public int CommitAllowingStateLoss() => Commit();
     }
 

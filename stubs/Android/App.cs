@@ -53,6 +53,14 @@ namespace Android.App
             try { action(); while (queue.Count > 0) queue.Dequeue()(); }
             finally { depth--; queue.Clear(); }
         }
+        /// <summary>Runs an input event (a tap) as a message of the loop: work it posts (fragment commits) waits until it returns.</summary>
+        internal static T Send<T>(Func<T> message)
+        {
+            if (depth > 0) return message();
+            T result = default;
+            Post(() => result = message());
+            return result;
+        }
     }
 
     /// <summary>The task's back stack; the top one is the current activity.</summary>
@@ -64,7 +72,8 @@ namespace Android.App
 
         internal static void Start(Intent intent, Activity caller) => MainLoop.Post(() =>
         {
-            if (intent.Component == null) { External.Add(intent); return; }
+            // Another app's screen (a document viewer): the app's own activity pauses under it until the user comes back.
+            if (intent.Component == null) { External.Add(intent); if (Top is { IsResumed: true } under) { under.Pause(); under.Stop(); } return; }
             if (intent.Flags.HasFlag(ActivityFlags.ClearTask))
                 foreach (var a in Activities.ToList()) Destroy(a);
             else if (intent.Flags.HasFlag(ActivityFlags.ClearTop) && Activities.FindLastIndex(a => a.GetType() == intent.Component) is int i && i >= 0)

@@ -17,7 +17,7 @@ namespace Java.Lang
         public static implicit operator Object(long value) => new Object { Value = value };
         public static implicit operator Object(bool value) => new Object { Value = value };
         public static implicit operator Object(string value) => value == null ? null : new Object { Value = value };
-        public static explicit operator int(Object o) => Convert.ToInt32(o.Value);
+        public static explicit operator int(Object o) => Convert.ToInt32(o?.Value); // a view without a tag reads as 0
         public static explicit operator long(Object o) => Convert.ToInt64(o.Value);
         public static explicit operator bool(Object o) => (bool)o.Value;
         public static explicit operator string(Object o) => o?.ToString();

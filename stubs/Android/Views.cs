@@ -34,7 +34,16 @@ namespace Android.Views
         readonly IOnGestureListener listener;
         public GestureDetector(IOnGestureListener listener) { this.listener = listener; }
         public GestureDetector(Context context, IOnGestureListener listener) { this.listener = listener; }
-        public bool OnTouchEvent(MotionEvent e) => e.Action == MotionEventActions.Down && listener.OnDown(e);
+        MotionEvent down;
+        /// <summary>A finger lifted well away from where it went down is a fling; the touch is taken to have lasted a tenth of a second.</summary>
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down) { down = e; return listener.OnDown(e); }
+            if (e.Action != MotionEventActions.Up || down == null) return false;
+            var (first, dx, dy) = (down, e.RawX - down.RawX, e.RawY - down.RawY);
+            down = null;
+            return Math.Abs(dx) + Math.Abs(dy) >= 50 && listener.OnFling(first, e, dx * 10, dy * 10);
+        }
         public interface IOnGestureListener
         {
             bool OnDown(MotionEvent e);
@@ -103,13 +112,15 @@ namespace Android.Views
             Touch(this, args);
             return args.Handled;
         }
-        /// <summary>A tap: the Click handlers, or the item click of the list row this view is.</summary>
-        public bool PerformClick()
+        /// <summary>A tap (a message of the main loop, so the fragment commits it makes run after it): the Click handlers, or the item click of the list row this view is; as on a device, a view
+        /// that takes no tap passes it to the nearest enclosing view that does.</summary>
+        public bool PerformClick() => App.MainLoop.Send(() =>
         {
             if (!Enabled) return false;
             if (Click != null) { Click(this, EventArgs.Empty); return true; }
-            return Row?.Click() ?? false;
-        }
+            if (Row != null) return Row.Click();
+            return Parent is View parent && parent.PerformClick();
+        });
         public View FindViewById(int id) => Find(v => v.Id == id);
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
         public View FindViewWithTag(Java.Lang.Object tag) => Find(v => Equals(tag, v.Tag));

@@ -81,10 +81,11 @@ namespace Android.Widget
         internal virtual void OnProgress() { }
     }
 
+    /// <summary>A tap moves the thumb one step along, and from the end back to the start.</summary>
     public class SeekBar : ProgressBar
     {
-        public SeekBar(Context context) : base(context) { }
-        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public SeekBar(Context context) : base(context) { Click += (s, e) => Progress = Progress >= Max ? 0 : Progress + 1; }
+        public SeekBar(Context context, IAttributeSet attrs) : this(context) { }
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
         internal override void OnProgress() => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, true));
         public class ProgressChangedEventArgs : EventArgs
@@ -323,11 +324,19 @@ namespace Android.Widget
             Populate();
         }
         public void SetGroupIndicator(Graphics.Drawables.Drawable indicator) { }
-        public bool ExpandGroup(int group) { var r = expanded.Add(group); Populate(); return r; }
-        public bool CollapseGroup(int group) { var r = expanded.Remove(group); Populate(); return r; }
+        public bool ExpandGroup(int group) { var r = expanded.Add(group); if (r) Populate(); return r; }
+        public bool CollapseGroup(int group) { var r = expanded.Remove(group); if (r) Populate(); return r; }
+        bool populating, stale;
+        /// <summary>Rebuilds the rows; a group expanded while its own row is made (as adapters do) rebuilds once more after.</summary>
         internal override void Populate()
         {
             if (groups == null) { base.Populate(); return; }
+            if (populating) { stale = true; return; }
+            populating = true;
+            try { do { stale = false; Rows(); } while (stale); } finally { populating = false; }
+        }
+        void Rows()
+        {
             RemoveAllViews();
             for (int g = 0; g < groups.GroupCount; g++)
             {
@@ -385,14 +394,26 @@ namespace Android.Widget
     /// <summary>A menu of items shown until one is tapped (MenuItemClick) or it is dismissed.</summary>
     public class PopupMenu : Java.Lang.Object
     {
-        public PopupMenu(Context context, View anchor) { }
+        readonly Context context;
+        Android.App.Dialog window;
+        public PopupMenu(Context context, View anchor) { this.context = context; }
         public IMenu Menu { get; } = new MenuImpl();
         internal bool IsShowing;
         internal static PopupMenu Current;
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
         public event EventHandler<DismissEventArgs> DismissEvent;
-        public void Show() { IsShowing = true; Current = this; }
-        public void Dismiss() { if (!IsShowing) return; IsShowing = false; if (Current == this) Current = null; DismissEvent?.Invoke(this, new DismissEventArgs(this)); }
+        /// <summary>Shows its items as buttons in a window above the screen.</summary>
+        public void Show()
+        {
+            IsShowing = true; Current = this;
+            var items = new LinearLayout(context);
+            foreach (var item in ((MenuImpl)Menu).Items) { var b = new Button(context) { Text = item.TitleFormatted }; b.Click += (s, e) => Click(item); items.AddView(b); }
+            window = new Android.App.Dialog(context);
+            window.SetContentView(items);
+            window.DismissEvent += (s, e) => Dismiss();
+            window.Show();
+        }
+        public void Dismiss() { if (!IsShowing) return; IsShowing = false; if (Current == this) Current = null; window?.Dismiss(); DismissEvent?.Invoke(this, new DismissEventArgs(this)); }
         internal void Click(IMenuItem item) { MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item)); Dismiss(); }
         public class MenuItemClickEventArgs : EventArgs { public MenuItemClickEventArgs(IMenuItem item) { Item = item; } public IMenuItem Item { get; } public bool Handled { get; set; } = true; }
         public class DismissEventArgs : EventArgs { public DismissEventArgs(PopupMenu menu) { Menu = menu; } public PopupMenu Menu { get; } }

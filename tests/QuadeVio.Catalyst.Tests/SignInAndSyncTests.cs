@@ -169,8 +169,8 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Equal(5, unitOfWork.PromptCodeRepository.GetPromptCodes(Org).Count);
             Assert.Equal(2, unitOfWork.FormsRepository.GetForms(Org).Count);
             Assert.Equal("Sam", AppSingleton.Repository.Get<Student>(Sam).FirstName);
-            Assert.Equal(7, unitOfWork.TargetRepository.GetStudentTargets(Sam).Count);
-            Assert.Equal(new[] { "Aggression", "Tantrum" }, AppSingleton.Repository.GetBehaviors(Sam).Select(x => x.Name));
+            Assert.Equal(11, unitOfWork.TargetRepository.GetStudentTargets(Sam).Count);
+            Assert.Equal(new[] { "Aggression", "Humming", "Off task", "Out of seat", "Tantrum" }, AppSingleton.Repository.GetBehaviors(Sam).Select(x => x.Name));
             Assert.Equal("Morning session", unitOfWork.SessionGroupRepository.GetSessionGroupForStudent(Sam.ToString()).Single().Name);
         }
 

@@ -130,6 +130,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 			}
 
 			var newUser = new User(user.PortalUserId, user.OrganizationId, user.Active, user.FirstName, user.IsCompassAdmin, user.LastName, user.IPadPin, user.CanViewAllStudents, user.CanViewAllForms, user.IsDeleted, user.CanEditSoapNotes, user.LoginId, user.NotebookView, user.NotebookFilter, user.OrgName);
+			// The favourites are marked on this device and kept only here: a refresh of the user keeps them.
+			newUser.FavoritesAsString = unitOfWork.UserRepository.GetById(user.PortalUserId.ToString())?.FavoritesAsString ?? user.FavoritesAsString;
 			unitOfWork.UserRepository.Save(newUser);
 
 			var securityGroups = GetSecurityGroups(user.AssignedSecurityGroups);

@@ -367,7 +367,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
         public bool AutoAdvance { get; set; }
 
-        public PreferenceAssessmentData PreferenceData { get; set; }
+        public PreferenceAssessmentData PreferenceData { get; set; } = new PreferenceAssessmentData();
 
         public TargetSelectionMode TargetSelectionMode { get; set; }
 

@@ -12,7 +12,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
 {
     public class TargetGraph
     {
-        Target Target;
+        public Target Target { get; }
 
 
         #region Constants 

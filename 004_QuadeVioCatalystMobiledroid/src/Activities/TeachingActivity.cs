@@ -104,7 +104,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         {
             RunOnUiThread(() =>
             {
-                if (behaviorScrollFragment != null)
+                // One not resumed yet refreshes itself when it resumes.
+                if (behaviorScrollFragment != null && behaviorScrollFragment.IsResumed)
                 {
                     behaviorScrollFragment.Refresh();
                 }

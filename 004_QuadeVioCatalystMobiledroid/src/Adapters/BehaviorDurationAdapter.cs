@@ -84,14 +84,12 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             if (view == null)
             {
                 view = context.LayoutInflater.Inflate(Resource.Layout.record_behaviors_time_cell, parent, false);
-                if (!cells.ContainsKey(position))
-                {
-                    SetButton(view, Resource.Id.btn_start, position, cell_Started);
-                    SetButton(view, Resource.Id.btn_cancel, position, cell_Canceled);
-                    SetButton(view, Resource.Id.btn_save, position, cell_Saved);
-                    SetButton(view, Resource.Id.btn_stop, position, cell_stopped);
-                    cells.Add(position, view);
-                }
+                // A new cell always gets its buttons, also when the list asks again for a position without a cell to reuse.
+                SetButton(view, Resource.Id.btn_start, position, cell_Started);
+                SetButton(view, Resource.Id.btn_cancel, position, cell_Canceled);
+                SetButton(view, Resource.Id.btn_save, position, cell_Saved);
+                SetButton(view, Resource.Id.btn_stop, position, cell_stopped);
+                cells[position] = view;
             }
             else
             {

@@ -38,6 +38,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
                 Locations = repository.GetLocations(studentCaseId).Where(x => !x.Archived).ToList()
             };
             notes = (EditText)activity.LayoutInflater.Inflate(Resource.Layout.view_edittext, null);
+            notes.Id = Resource.Id.notes;
             for (var group = 0; group < Titles.Length; group++)
             {
                 listView.ExpandGroup(group);

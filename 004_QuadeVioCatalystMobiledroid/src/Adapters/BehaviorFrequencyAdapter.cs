@@ -6,6 +6,7 @@ using Android.Widget;
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
+using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
@@ -100,7 +101,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
         public bool TimerRunning { get; set; }
 
-        protected override bool Counting => TimerRunning;
+        // The timer's own state: TimerRunning, which the fragment refreshes once a second, can lag a Start or Stop.
+        protected override bool Counting => AppSingleton.Instance.Timers.IsTimerRunning(TeachingService.Instance.Student.StudentCaseId);
 
         /// <summary>Sets every count back to zero, here and in the store.</summary>
         public void ClearCount()

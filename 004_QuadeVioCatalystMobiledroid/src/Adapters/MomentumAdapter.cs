@@ -40,6 +40,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             this.student = student;
             this.scoreMomentum = scoreMomentum;
             Targets = targets;
+            foreach (var target in targets) target.SelectedPromptCode = null; // each row starts at "N/A", as its button shows
 
             promptCodes = AppSingleton.Repository.GetPromptCodes(student).Where(x => x.Maintenance).ToList();
             foreach (var code in promptCodes)

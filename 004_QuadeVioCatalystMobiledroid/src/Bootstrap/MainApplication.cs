@@ -358,7 +358,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
 
         public void ResetTimeout()
         {
-            AppSingleton.Instance.TimeoutClock.Reset();
+            // The clock starts with the first teaching screen; the SOAP notes can come before it (lock, student list).
+            AppSingleton.Instance.TimeoutClock?.Reset();
         }
 
         public ScreenOrientation SetScreenOrientation()

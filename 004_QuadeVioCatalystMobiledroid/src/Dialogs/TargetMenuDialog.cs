@@ -73,10 +73,12 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
                     ((PastDataListFragment)fragment).SetCallBack(ChangeFragment);
                     break;
                 case MenuOption.RecentNotes:
+                case MenuOption.Notes: // the menu's "Notes"
                     fragment = TargetRecentNotesFragment.NewInstance();
                     ((TargetRecentNotesFragment)fragment).SetCallBack(ChangeFragment);
                     break;
                 case MenuOption.EditNote:
+                case MenuOption.AddNote: // the notes list's add button
                     fragment = TargetEditNoteFragment.NewInstance();
                     ((TargetEditNoteFragment)fragment).SetCallBack(ChangeFragment);
                     break;
@@ -89,6 +91,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
                     ((PastDataDetailFragment)fragment).SetCallBack(ChangeFragment);
                     break;
                 case MenuOption.NoteDetail:
+                case MenuOption.ViewNotes: // a tap on a note in the list
                     fragment = TargetNoteDetailFragment.NewInstance(username, note, localtime);
                     ((TargetNoteDetailFragment)fragment).SetCallBack(ChangeFragment);
                     break;

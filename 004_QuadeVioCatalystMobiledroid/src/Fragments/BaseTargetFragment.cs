@@ -72,7 +72,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
             base.OnTouch(v, e);
             if (!TwoFingersDetected)
             {
-                TwoFingersDetected = e.Action == MotionEventActions.Pointer1Down;
+                TwoFingersDetected = (e.Action & MotionEventActions.Mask) == MotionEventActions.Pointer1Down; // a second finger down, whichever pointer
             }
 
             gestureDetector.OnTouchEvent(e);

@@ -53,7 +53,8 @@ namespace QuadeVio.Catalyst.Enums
         // Past data lists it as "Recent Quantity Data"; "case 8: //Quantity".
         Percentage = Quantity,
 
-        Target = 16,
+        // TeachingService pulls momentum targets of this kind: the discrete-trial targets, scored on the accuracy screen.
+        Target = DTT,
 
         PromptLevel = 17,
 

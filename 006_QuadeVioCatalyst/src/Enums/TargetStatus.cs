@@ -60,7 +60,8 @@ namespace QuadeVio.Catalyst.Enums
 
         MassGuidance = 17,
 
-        Running = 18,
+        // IntervalScheduleFragment lists a teaching session's interval targets by it: the targets being taught.
+        Running = InTreatment,
 
         Probe = 19
     }

@@ -291,7 +291,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone
 
             if (!student.RequireSoapNotes || AppSingleton.Instance.SoapDraftAccepted)
             {
-                if (AppSingleton.Instance.OriginOfSoapNotePage != SoapNoteOrigin.Summary)
+                // Opened from the session menu (None) shows the notes like Summary does.
+                if (AppSingleton.Instance.OriginOfSoapNotePage != SoapNoteOrigin.Summary && AppSingleton.Instance.OriginOfSoapNotePage != SoapNoteOrigin.None)
                 {
                     // The accepted draft is used up here, so the next visit checks the requirement
                     // again.

@@ -182,11 +182,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.TrialSheets
                     return;
                 }
 
-                // on the original user interface thread method finishes execution
-                Activity.RunOnUiThread(() =>
+                // on the original user interface thread method finishes execution (unless the screen has gone meanwhile)
+                Activity?.RunOnUiThread(() =>
                 {
                     GraphImage = newGraphImage;
-                    graphView.SetImageBitmap(GraphImage);
+                    graphView?.SetImageBitmap(GraphImage);
                 });
                 dialog.Dismiss();
             })).Start();

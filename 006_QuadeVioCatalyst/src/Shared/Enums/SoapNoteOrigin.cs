@@ -26,9 +26,11 @@ namespace QuadeVio.Catalyst.Shared.Enums
 
         Summary = 4,
 
-        StudentList = 5,
+        // The student list (007) asks for a note before leaving a student, or on lock; the activities
+        // return to the student list (StudentInfo) or log out (Logout) afterwards.
+        StudentList = StudentInfo,
 
-        Lock = 6,
+        Lock = Logout,
 
         Calendar = 7
     }

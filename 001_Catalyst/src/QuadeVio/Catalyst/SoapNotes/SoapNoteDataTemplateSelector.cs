@@ -125,6 +125,7 @@ namespace QuadeVio.Catalyst.SoapNotes
                     return RadioButtonTemplate;
 
                 case CustomControl.Select:
+                case CustomControl.Multiselect:
                     return SelectListSoapNoteTemplate;
                 case CustomControl.Slider:
                     return SliderSoapNoteTemplate;
@@ -149,6 +150,7 @@ namespace QuadeVio.Catalyst.SoapNotes
             switch (viewModel.ControlType)
             {
                 case CustomControl.Select:
+                case CustomControl.Multiselect:
                 case CustomControl.InputField:
                 case CustomControl.Duration:
                 case CustomControl.Date:

@@ -138,6 +138,13 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                 listDropDown.SetBackgroundResource(Resource.Drawable.baseline_button);
                 return;
             }
+            else if (listDropDown != null)
+            {
+                // Cleared: the list's button again, not a second one with its tag.
+                (listDropDown as Button).Text = "-- Choose Options --";
+                listDropDown.Enabled = true;
+                return;
+            }
             else if (entry.FormAnswerName == "MultiSelect")
             {
                 var defaultText = "-- Choose Options --";

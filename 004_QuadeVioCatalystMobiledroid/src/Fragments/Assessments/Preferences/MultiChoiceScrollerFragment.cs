@@ -63,6 +63,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
             buttonFrames = new List<FrameLayout>();
             fragments = new Dictionary<int, MultiChoiceCardButton>();
             canRefresh = true;
+            // The first presentation may come before this view exists.
+            if (multiChoiceData != null) Refresh(multiChoiceData);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

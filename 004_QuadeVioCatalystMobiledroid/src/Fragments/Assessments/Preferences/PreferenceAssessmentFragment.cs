@@ -427,7 +427,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
         private void HandleActionView(object sender, ActionViewEventArgs e)
         {
-            if (e.Status == InteractionStatus.Received)
+            // A choice (Completed) or the start of an engagement (Engaging) is the child's response; Received is never sent.
+            if (e.Status == InteractionStatus.Received || e.Status == InteractionStatus.Completed || e.Status == InteractionStatus.Engaging)
             {
                 TaskAction();
             }
