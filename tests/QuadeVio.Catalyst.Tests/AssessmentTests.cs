@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
 using System.Threading;
+using Android.Graphics;
+using Android.Graphics.Drawables;
 using Android.Widget;
 using Autofac;
 using QuadeVio.Catalyst.Domain;
+using QuadeVio.Catalyst.Domain.RawData;
 using QuadeVio.Catalyst.Infrastructure.Repositories;
 using QuadeVio.Catalyst.Infrastructure.Services;
 using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
@@ -11,6 +14,8 @@ using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.IoC;
 using QuadeVio.Catalyst.Mobile.Droid.Activities;
+using QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments;
+using QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences;
 using QuadeVio.Catalyst.Shared.Enums;
 using Xamarin.Essentials;
 using Xunit;
@@ -68,7 +73,8 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Close();
             DroidApp.Phone();
             // The records stay on this device: another test's upload would change the server's seed for the next test.
-            foreach (var row in CommandLogService.Instance.GetAllCommandLogs().Where(x => !queued.Contains(x.Id))) store.CommandLogRepository.RemoveCommandLog(row);
+            foreach (var row in CommandLogService.Instance.GetAllCommandLogs().Where(x => !queued.Contains(x.Id)))
+                store.CommandLogRepository.RemoveCommandLog(row);
         }
 
         /// <summary>The student's assessments, opened from the session's menu.</summary>
@@ -86,28 +92,33 @@ namespace QuadeVio.Catalyst.Tests
         {
             Open(Sam);
             var texts = DroidApp.Texts;
-            Assert.True(new[] { "Functional Analysis", "Aggression analysis", "Tantrum screening", "Preference", "Forms", "Parent training" }.All(texts.Contains), DroidApp.Screen());
+            Assert.True(new[] { "Functional Analysis", "Aggression analysis", "Tantrum screening", "Preference", "Forms", "Parent training" }
+                .All(texts.Contains), DroidApp.Screen());
             Assert.DoesNotContain("Session note", texts);
             DroidApp.Close();
 
             Open(Ava);
-            Assert.True(new[] { "Snack preference", "Toy engagement", "Activity choice", "Reward ranking", "Parent training" }.All(DroidApp.Texts.Contains), DroidApp.Screen());
+            Assert.True(new[] { "Snack preference", "Toy engagement", "Activity choice", "Reward ranking", "Parent training" }
+                .All(DroidApp.Texts.Contains), DroidApp.Screen());
             Assert.DoesNotContain("Aggression analysis", DroidApp.Texts);
             DroidApp.Close();
 
-            AppSingleton.Repository.BatchQuery("UPDATE User SET AssignedSecurityGroups = ? WHERE PortalUserId = ?", "86000000-0000-4000-8000-000000000002", Teacher);
+            AppSingleton.Repository.BatchQuery("UPDATE User SET AssignedSecurityGroups = ? WHERE PortalUserId = ?",
+                "86000000-0000-4000-8000-000000000002", Teacher);
             Open(Ava);
             Assert.DoesNotContain("Parent training", DroidApp.Texts);
         }
-    
+
         /// <summary>Chooses an assessment in the list (the title above may show the same name).</summary>
         static void Pick(string name) => Assert.True(DroidApp.Views.OfType<TextView>().Last(v => v.Text == name).PerformClick());
 
-        static AndroidX.Fragment.App.Fragment Content(AssessmentsActivity activity) => activity.SupportFragmentManager.Fragments.LastOrDefault(f => f.Id == Mobile.Droid.Resource.Id.fullContaier);
+        /// <summary>The assessment shown beside the list.</summary>
+        static AndroidX.Fragment.App.Fragment Content(AssessmentsActivity activity) =>
+            activity.SupportFragmentManager.Fragments.LastOrDefault(f => f.Id == Mobile.Droid.Resource.Id.fullContaier);
 
         /// <summary>A trial's time runs out: the screen is told a time after the trial's end, as its clock would tell it.</summary>
         static void TimeRunsOut(AssessmentsActivity activity) =>
-            ((Mobile.Droid.Fragments.Assessments.TaskFragment<AndroidX.Fragment.App.Fragment>)Content(activity)).Notify(DateTime.UtcNow.AddMinutes(5));
+            ((TaskFragment<AndroidX.Fragment.App.Fragment>)Content(activity)).Notify(DateTime.UtcNow.AddMinutes(5));
 
         /// <summary>Each kind of preference assessment from its form: the session started, each trial presented and an item
         /// chosen (engaged with, for a single item) until its time runs out, each item presented recorded; at the end the
@@ -126,11 +137,11 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Tap("start_button");
             var preference = AppSingleton.Repository.GetPreferences(Ava).Single(x => x.Name == name);
             var items = AppSingleton.Repository.GetPreferenceItems(preference.PreferenceId).Select(x => x.Name).ToList();
-            for (var trial = 0; trial < 20 && !(Content(activity) is Mobile.Droid.Fragments.Assessments.Preferences.PreferenceResultFragment); trial++)
+            for (var trial = 0; trial < 20 && !(Content(activity) is PreferenceResultFragment); trial++)
             {
                 if (DroidApp.Find("start_session") != null) DroidApp.Tap("start_session");
                 DroidApp.Tap("beginTaskButton");
-                DroidApp.Tap(DroidApp.Find("label") != null ? "label" : DroidApp.Find("leftmost_button") != null ? "leftmost_button" : items.First(x => DroidApp.Find(x) != null));
+                DroidApp.Tap(new[] { "label", "leftmost_button" }.Concat(items).First(x => DroidApp.Find(x) != null));
                 TimeRunsOut(activity);
             }
             var data = AppSingleton.Repository.GetPreferenceResults(preference.PreferenceId);
@@ -139,9 +150,10 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Contains(resultColumn, DroidApp.Texts);
             Assert.True(items.All(DroidApp.Texts.Contains), DroidApp.Screen());
         }
-    
-        /// <summary>Ending a two-session assessment after its first session keeps it in progress and shows that session's
-        /// results; opened again it offers its recent results and to continue, which runs the second session to the end.</summary>
+
+        /// <summary>The form cancelled starts nothing; ending a two-session assessment after its first session keeps it in
+        /// progress and shows that session's results; opened again it offers its recent results and to continue, which runs
+        /// the second session to the end.</summary>
         [Fact]
         public void AnAssessmentLeftInProgressIsResumedAndItsRecentResultsShown()
         {
@@ -159,12 +171,16 @@ namespace QuadeVio.Catalyst.Tests
             }
             Pick("Toy engagement");
             DroidApp.Tap("newAssessment");
+            DroidApp.Tap("cancel_button");
+            Assert.Null(DroidApp.Find("start_button"));
+            Pick("Toy engagement");
+            DroidApp.Tap("newAssessment");
             DroidApp.Tap("start_button");
             Trials();
             Assert.Equal("Session 2", DroidApp.Find<TextView>("session_label").Text);
             DroidApp.Tap("endAssessment");
             Assert.Contains("Duration Seconds", DroidApp.Texts);
-            var session = AppSingleton.Repository.GetTemporaryStorage(preference).RetrieveData<ViewModels.PreferenceViewModel>().SessionToken;
+            var session = AppSingleton.Repository.GetTemporaryStorage(preference).RetrieveData<ViewModels.PreferenceViewModel>().SessionToken.Value;
 
             Pick("Toy engagement");
             DroidApp.Tap("viewResults");
@@ -177,11 +193,11 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Tap("continueAssessment");
             Trials();
             Assert.Null(AppSingleton.Repository.GetTemporaryStorage(preference));
-            var data = AppSingleton.Repository.GetPreferenceResultsBySessionId(session.Value);
+            var data = AppSingleton.Repository.GetPreferenceResultsBySessionId(session);
             Assert.Equal(new int?[] { 0, 0, 1, 1 }, data.Select(x => x.SessionIndex).OrderBy(x => x));
             Assert.Contains("Total", DroidApp.Texts);
         }
-    
+
         /// <summary>A functional analysis: its home shows the next condition and the sessions; a session started records each
         /// behaviour tapped (undo takes the last back) and a note; cancelled with a reason it stays to do; run to its end
         /// and continued it is completed, and the last one completed shows the completed view, also when chosen again.</summary>
@@ -201,7 +217,7 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Equal("1", DroidApp.Find<TextView>("discrete_tally").Text);
             var point = AppSingleton.Repository.GetLastFADataPoint(aggression, play, hitting);
             Assert.NotNull(point);
-            Assert.Single(AppSingleton.Repository.Session.GetAllByFK<Domain.RawData.FunctionalAnalysisData>("FunctionalAnalysisId", aggression));
+            Assert.Single(AppSingleton.Repository.Session.GetAllByFK<FunctionalAnalysisData>("FunctionalAnalysisId", aggression));
 
             DroidApp.Tap("editNote");
             DroidApp.Type("entry_note", "Calm start");
@@ -213,7 +229,7 @@ namespace QuadeVio.Catalyst.Tests
             Assert.NotNull(DroidApp.Find("message_input"));
             DroidApp.Type("message_input", "Fire drill");
             DroidApp.Tap("btn_confirmyes");
-            Assert.Single(AppSingleton.Repository.Session.GetAllByFK<Domain.RawData.FunctionalAnalysisCanceledSession>("FunctionalAnalysisId", aggression));
+            Assert.Single(AppSingleton.Repository.Session.GetAllByFK<FunctionalAnalysisCanceledSession>("FunctionalAnalysisId", aggression));
             Assert.Null(DroidApp.Find("conditionName"));
             Assert.All(AppSingleton.Repository.GetSessions(aggression), x => Assert.Null(x.DateCompleted));
 
@@ -230,10 +246,10 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Contains("\"Tantrum screening\" Completed", DroidApp.Texts);
             Assert.Contains("Session 1: Demand", DroidApp.Texts);
         }
-    
-        /// <summary>A form with a field of each kind: a draft saved and resumed, cleared; each field filled (text, date, time,
-        /// interval, list, slider, Likert, signature) and saved as a response with an answer per field; past responses
-        /// fetched from the server and one shown, its signature as an image.</summary>
+
+        /// <summary>A form with a field of each kind: left unsaved, then a draft saved and resumed, cleared; each field filled
+        /// (text, date, time, interval, list, slider, Likert, signature) and saved as a response with an answer per field;
+        /// past responses fetched from the server and one shown, its signature as an image.</summary>
         [Fact]
         public void AFormIsFilledDraftedClearedSavedAndItsPastResponsesShown()
         {
@@ -246,6 +262,10 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Tap("btn_save");
             Assert.Contains("Validation Failed", DroidApp.Texts);
             DroidApp.Tap("Ok");
+            DroidApp.Type("1", "Visual schedule");
+            Pick("Aggression analysis"); // left unsaved
+            Pick("Parent training");
+            Assert.Equal("", DroidApp.Find<EditText>("1").Text);
 
             DroidApp.Type("1", "Visual schedule");
             DroidApp.Tap("btn_save_draft");
@@ -274,9 +294,10 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Tap("btn_save");
             Assert.Contains("Form Submitted", DroidApp.Texts);
             var response = AppSingleton.Repository.Session.GetAllByFK<Domain.FormBuilder.FormResponses>("FormId", form).Single(x => x.StudentCaseId == Sam);
-            var answers = AppSingleton.Repository.Session.GetAllByFK<FormResponseAnswers>("FormResponseId", response.FormResponseId).Select(x => x.Answer).ToList();
-            Assert.Equal(new[] { "Visual schedule", new DateTime(2024, 5, 1).ToShortDateString(), new DateTime(2000, 1, 1, 9, 30, 0).ToShortTimeString(), "0 Min, 30 Sec",
-                "Father", "7", "Agree" }, answers.Take(7));
+            var answers = AppSingleton.Repository.Session.GetAllByFK<FormResponseAnswers>("FormResponseId", response.FormResponseId)
+                .Select(x => x.Answer).ToList();
+            Assert.Equal(new[] { "Visual schedule", new DateTime(2024, 5, 1).ToShortDateString(), new DateTime(2000, 1, 1, 9, 30, 0).ToShortTimeString(),
+                "0 Min, 30 Sec", "Father", "7", "Agree" }, answers.Take(7));
             Assert.StartsWith("iVBOR", answers[7]);
             DroidApp.Tap("Ok");
 
@@ -289,10 +310,11 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Tap("Yes");
             Assert.Equal("Using a visual schedule", DroidApp.Find<EditText>("1").Text);
             Assert.Equal(7, DroidApp.Views.OfType<SeekBar>().Single().Progress);
-            Assert.Equal(8, ((Android.Graphics.Drawables.BitmapDrawable)DroidApp.Views.OfType<ImageView>().Single(v => v.Tag?.ToString() == "signature8").Drawable).Bitmap.Width);
+            var signature = DroidApp.Views.OfType<ImageView>().Single(v => v.Tag?.ToString() == "signature8");
+            Assert.Equal(8, ((BitmapDrawable)signature.Drawable).Bitmap.Width);
             Assert.Null(DroidApp.Find("btn_save"));
         }
-    
+
         /// <summary>Trial sheets list the student's active targets by program with the day's trials; the arrows move between
         /// days (not past today). On a tablet a target opens its graph: a picture of the window's size drawn from the target's
         /// data, its line in the series colour, redrawn for another date range.</summary>
@@ -301,7 +323,7 @@ namespace QuadeVio.Catalyst.Tests
         {
             var sitting = AppSingleton.Repository.Get<Target>(Guid.Parse("d1000000-0000-4000-8000-000000000104"));
             var yesterday = DateTime.Today.AddDays(-1).AddHours(12);
-            AppSingleton.Repository.Session.Save(new Domain.RawData.TargetDurationData { TargetDataId = Guid.NewGuid(), TargetId = sitting.TargetId, TherapistId = Teacher,
+            AppSingleton.Repository.Session.Save(new TargetDurationData { TargetDataId = Guid.NewGuid(), TargetId = sitting.TargetId, TherapistId = Teacher,
                 TimeStampUtc = yesterday.ToUniversalTime(), TimeStampOffset = TimeZoneInfo.Local.GetUtcOffset(yesterday).TotalMinutes, DurationInSeconds = 90 });
             AppSingleton.Repository.Session.Flush();
             TeachingService.Instance.UpdateStudent(Teacher, Sam);
@@ -319,12 +341,13 @@ namespace QuadeVio.Catalyst.Tests
 
             DroidApp.Tap("Sitting at table");
             var graph = DroidApp.Find<ImageView>("target_graph");
-            Android.Graphics.Bitmap Picture(Android.Graphics.Bitmap before = null)
+            // The graph comes from a thread; its line is drawn in the series colour.
+            Bitmap Picture(Bitmap before = null)
             {
-                for (var i = 0; i < 100 && (graph.Drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap is var b && (b == null || b == before); i++) Thread.Sleep(50);
-                return ((Android.Graphics.Drawables.BitmapDrawable)graph.Drawable).Bitmap;
+                for (var i = 0; i < 100 && (graph.Drawable as BitmapDrawable)?.Bitmap is var b && (b == null || b == before); i++) Thread.Sleep(50);
+                return ((BitmapDrawable)graph.Drawable).Bitmap;
             }
-            int Line(Android.Graphics.Bitmap b) => Enumerable.Range(0, b.Width * b.Height).Count(i => b.GetPixel(i % b.Width, i / b.Width) == new Android.Graphics.Color(30, 136, 229).ToArgb());
+            int Line(Bitmap b) => Enumerable.Range(0, b.Width * b.Height).Count(i => b.GetPixel(i % b.Width, i / b.Width) == new Color(30, 136, 229).ToArgb());
             var picture = Picture();
             Assert.True(picture.Width > 0 && picture.Height > 0);
             var recent = Line(picture);
@@ -333,7 +356,7 @@ namespace QuadeVio.Catalyst.Tests
             var all = Picture(picture);
             Assert.True(Line(all) > recent); // the seed's three days of January 2024 as well
             using var png = new System.IO.MemoryStream();
-            all.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, png);
+            all.Compress(Bitmap.CompressFormat.Png, 100, png);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.ToArray().Take(4));
         }
     }
