@@ -21,6 +21,7 @@ using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.IoC;
+using QuadeVio.Catalyst.Mobile.Droid.Activities;
 using QuadeVio.Catalyst.SessionSettings.Phone;
 using QuadeVio.Catalyst.SessionSettings.Tablet;
 using QuadeVio.Catalyst.Shared;
@@ -40,6 +41,7 @@ using Xamarin.Essentials;
 using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 using UserStudent = QuadeVio.Catalyst.Core.Domain.UserStudent;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using Realm = QuadeVio.Catalyst.RealmDomain;
 using Navigation = QuadeVio.Catalyst.ViewModels.DailyNotes.Navigation;
@@ -351,23 +353,51 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Equal("ReturnToLoginPage True", main.WaitFor("ReturnToLoginPage"));
         }
 
+        /// <summary>The PIN page as MainActivity shows it: a wrong PIN is refused; the right one opens the student list
+        /// for an Active organization, while for an Expired or Suspended one the alert says why and the PIN page stays.</summary>
         [Fact]
-        public void TheRightPinOpensTheStudentListAndAWrongOneIsRefused()
+        public void TheRightPinOpensTheStudentListForAnActiveAccountAndAWrongOneIsRefused()
         {
             SeedWorld();
-            var vm = new PinScreenViewModel(C.Resolve<IOrganizationClient>(), C.Resolve<IAuthService>(), store, main, tokens, Analytics, C.Resolve<IRequestProvider>(),
-                C.Resolve<IUserClient>(), C.Resolve<ISupportedMobileVersionsClient>(), "Tess", "Ward", "Demo School", "1234", user.ToString());
+            DroidApp.Start();
+            try
+            {
+                foreach (var status in new[] { AccountStatus.Expired, AccountStatus.Suspended, AccountStatus.Active })
+                {
+                    store.OrganizationRepository.Save(new Realm.Organization(org, true, false, 1, "demo", (int)status, null));
+                    DroidApp.Open<MainActivity>();
+                    DependencyService.Get<IMainPage>().NavigateToPinScreen("Tess", "Ward", "Demo School", "1234", user.ToString());
+                    Page Shown() => DroidApp.Views.OfType<PageView>().Last().Page;
+                    var vm = Assert.IsType<PinScreenViewModel>(Shown().BindingContext);
 
-            foreach (var digit in "1243") vm.DigitCommand.Execute(digit.ToString());
-            Assert.Equal(new[] { "pinScreenFilled" }, vm.PinImages.Distinct());
-            vm.UnlockCommand.Execute(null);
-            Assert.Equal("Incorrect PIN. Please try again.", vm.ErrorMessage);
-            Assert.Equal(new[] { "pinScreenEmpty" }, vm.PinImages.Distinct());
-
-            foreach (var digit in "1234") vm.DigitCommand.Execute(digit.ToString());
-            vm.UnlockCommand.Execute(null);
-            Assert.Equal($"NavigateToListStudents {org} {user} null null", main.WaitFor("NavigateToListStudents"));
-            Assert.Single(main.Calls, x => x.StartsWith("Navigate"));
+                    if (status == AccountStatus.Active)
+                    {
+                        foreach (var digit in "1243") vm.DigitCommand.Execute(digit.ToString());
+                        vm.UnlockCommand.Execute(null);
+                        Assert.Equal("Incorrect PIN. Please try again.", vm.ErrorMessage);
+                        Assert.Equal(new[] { "pinScreenEmpty" }, vm.PinImages.Distinct());
+                    }
+                    foreach (var digit in "1234") vm.DigitCommand.Execute(digit.ToString());
+                    vm.UnlockCommand.Execute(null);
+                    if (status == AccountStatus.Active)
+                    {
+                        Until(() => Shown() is ListStudentsPhone);
+                        Assert.IsType<ListStudentsPhone>(Shown());
+                        Assert.DoesNotContain("Account Locked", DroidApp.Texts);
+                    }
+                    else
+                    {
+                        Until(() => DroidApp.Texts.Contains("Account Locked"));
+                        Assert.Contains("Your organization's account is locked. Please contact your administrator.", DroidApp.Texts);
+                        Assert.IsType<PinPhonePage>(Shown());
+                    }
+                    DroidApp.Close();
+                }
+            }
+            finally
+            {
+                DroidApp.Close();
+            }
         }
 
         [Fact]
@@ -396,6 +426,21 @@ namespace QuadeVio.Catalyst.Tests
         #endregion
 
         #region Student list and detail
+
+        /// <summary>A student on the device whom the server no longer lists for the user (the licence expired) is taken off the device.</summary>
+        [Fact]
+        public void AStudentTheUserNoLongerHasIsTakenOffTheDevice()
+        {
+            SeedWorld();
+            var lapsed = Guid.NewGuid();
+            SeedStudent(lapsed, "Bo", "Zed", userId: Guid.NewGuid(), onDevice: false);
+            store.UserStudentRepository.AddStudentToUserId(new UserStudent { StudentId = lapsed, UserId = user });
+
+            var vm = StudentList();
+
+            Assert.Equal(new[] { "Lee" }, vm.AllStudents.Select(x => x.Student.LastName));
+            Assert.Equal(new[] { student }, store.UserStudentRepository.GetStudentsByUserId(user));
+        }
 
         [Fact]
         public void SelectingAStudentOpensTheirDetailAndAPendingSoapNoteComesFirst()

@@ -63,6 +63,20 @@ namespace QuadeVio.Catalyst.Mobile.Droid.InterfaceImplementor
 
         public void DisplayAccountLockedAlert()
         {
+            if (MainActivity.Instance == null)
+            {
+                return;
+            }
+            MainActivity.Instance.RunOnUiThread(() =>
+                {
+                    AlertDialog.Builder builder = new AlertDialog.Builder(MainActivity.Instance)
+                        .SetMessage("Your organization's account is locked. Please contact your administrator.")
+                        .SetTitle("Account Locked")
+                        .SetNeutralButton("OK", (sender, e) => { });
+                    builder.Create();
+                    builder.Show();
+                }
+             );
         }
 
         public void DisplayNoInternetAlert()

@@ -1,7 +1,7 @@
 /*
  * Lists the states an account can be in, from trial to cancellation. The stored value is the
- * organization's AccountStatus int; SUSPENDED is the caller's spelling of Suspended, while VALID
- * and NOT_SET have no known counterpart and take new values after Cancelled.
+ * organization's AccountStatus int; SUSPENDED and VALID are the caller's spellings of Suspended
+ * and Active, while NOT_SET has no known counterpart and takes a new value after Cancelled.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -20,7 +20,8 @@ namespace QuadeVio.Catalyst.Enums
         // AuthService spells Suspended in capitals.
         SUSPENDED = Suspended,
 
-        VALID = 5,
+        // AuthService's name for an Active account.
+        VALID = Active,
 
         NOT_SET = 6
     }
