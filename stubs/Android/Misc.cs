@@ -44,104 +44,25 @@ namespace Android.Graphics
         public static Color LightGray => new Color(204, 204, 204);
         public static Color WhiteSmoke => new Color(245, 245, 245);
         public static Color Transparent => new Color(0, 0, 0, 0);
-        public int ToArgb() => A << 24 | R << 16 | G << 8 | B;
         public override string ToString() => $"#{A:x2}{R:x2}{G:x2}{B:x2}";
     }
 
-    /// <summary>A picture of a size: the PNG it was decoded from, or pixels (transparent at first) that a Canvas draws on and Compress writes as a PNG.</summary>
+    /// <summary>A picture of a size; its bytes are the PNG it was decoded from or is compressed to.</summary>
     public class Bitmap : Java.Lang.Object
     {
         internal byte[] Bytes;
-        int[] pixels;
         public int Width { get; internal set; }
         public int Height { get; internal set; }
         public bool IsRecycled { get; private set; }
         public enum CompressFormat { Png, Jpeg }
         public enum Config { Argb4444, Argb8888 }
-        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap { Width = width, Height = height, pixels = new int[width * height] };
+        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap { Width = width, Height = height };
         public void Recycle() => IsRecycled = true;
-        public int GetPixel(int x, int y) => pixels?[y * Width + x] ?? 0;
-        public void SetPixel(int x, int y, Color color) { if (pixels != null && x >= 0 && y >= 0 && x < Width && y < Height) pixels[y * Width + x] = color.ToArgb(); }
-        public void EraseColor(Color color) { if (pixels != null) Array.Fill(pixels, color.ToArgb()); }
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            var bytes = Bytes ?? (pixels != null ? Png() : Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+            var bytes = Bytes ?? Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
             stream.Write(bytes, 0, bytes.Length);
             return true;
-        }
-        /// <summary>The pixels as an RGBA PNG.</summary>
-        byte[] Png()
-        {
-            var raw = new MemoryStream();
-            using (var z = new System.IO.Compression.ZLibStream(raw, System.IO.Compression.CompressionLevel.Fastest, true))
-                for (int y = 0; y < Height; y++)
-                {
-                    z.WriteByte(0);
-                    for (int x = 0; x < Width; x++) { var p = pixels[y * Width + x]; z.Write(new[] { (byte)(p >> 16), (byte)(p >> 8), (byte)p, (byte)(p >> 24) }); }
-                }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            void Chunk(string type, byte[] data)
-            {
-                byte[] Be(int v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
-                var body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-                uint crc = ~0u;
-                foreach (var b in body) { crc ^= b; for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1)); }
-                png.Write(Be(data.Length)); png.Write(body); png.Write(Be((int)~crc));
-            }
-            Chunk("IHDR", new byte[] { (byte)(Width >> 24), (byte)(Width >> 16), (byte)(Width >> 8), (byte)Width, (byte)(Height >> 24), (byte)(Height >> 16), (byte)(Height >> 8), (byte)Height, 8, 6, 0, 0, 0 });
-            Chunk("IDAT", raw.ToArray());
-            Chunk("IEND", Array.Empty<byte>());
-            return png.ToArray();
-        }
-    }
-
-    /// <summary>How a Canvas draws a shape: its colour, the width of its lines, filled or outlined.</summary>
-    public class Paint : Java.Lang.Object
-    {
-        public Color Color { get; set; } = Color.Black;
-        public float StrokeWidth { get; set; } = 1;
-        public bool AntiAlias { get; set; }
-        internal Style Fill = Style.Fill;
-        public void SetStyle(Style style) => Fill = style;
-        public sealed class Style : Java.Lang.Object { public static readonly Style Fill = new(), Stroke = new(), FillAndStroke = new(); }
-    }
-
-    /// <summary>Draws on a bitmap's pixels: a colour over all, lines, rectangles and circles.</summary>
-    public class Canvas : Java.Lang.Object
-    {
-        readonly Bitmap bitmap;
-        public Canvas(Bitmap bitmap) { this.bitmap = bitmap; }
-        public int Width => bitmap.Width;
-        public int Height => bitmap.Height;
-        public void DrawColor(Color color) => bitmap.EraseColor(color);
-        public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint)
-        {
-            int steps = (int)Math.Ceiling(Math.Max(Math.Abs(stopX - startX), Math.Abs(stopY - startY))), r = (int)Math.Max(0, paint.StrokeWidth / 2 - 0.5f);
-            for (int i = 0; i <= steps; i++)
-            {
-                float t = steps == 0 ? 0 : (float)i / steps, x = startX + (stopX - startX) * t, y = startY + (stopY - startY) * t;
-                for (int dx = -r; dx <= r; dx++) for (int dy = -r; dy <= r; dy++) bitmap.SetPixel((int)Math.Round(x) + dx, (int)Math.Round(y) + dy, paint.Color);
-            }
-        }
-        public void DrawRect(float left, float top, float right, float bottom, Paint paint)
-        {
-            if (paint.Fill == Paint.Style.Stroke)
-            {
-                DrawLine(left, top, right, top, paint); DrawLine(right, top, right, bottom, paint);
-                DrawLine(right, bottom, left, bottom, paint); DrawLine(left, bottom, left, top, paint);
-                return;
-            }
-            for (int y = (int)top; y < bottom; y++) for (int x = (int)left; x < right; x++) bitmap.SetPixel(x, y, paint.Color);
-        }
-        public void DrawCircle(float cx, float cy, float radius, Paint paint)
-        {
-            for (int y = (int)(cy - radius); y <= cy + radius; y++)
-                for (int x = (int)(cx - radius); x <= cx + radius; x++)
-                {
-                    var d = Math.Sqrt((x - cx) * (x - cx) + (y - cy) * (y - cy));
-                    if (d <= radius && (paint.Fill != Paint.Style.Stroke || d >= radius - paint.StrokeWidth)) bitmap.SetPixel(x, y, paint.Color);
-                }
         }
     }
 

@@ -17,13 +17,14 @@ builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamin
 var app = builder.Build();
 var db = new Store(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
-// Collapse doubled slashes (the client builds some paths with "//"), then require a bearer token on the device service.
+// Collapse doubled slashes (the client builds some paths with "//"), then require a bearer token on the device service and the charts.
 app.Use(async (c, next) =>
 {
     string p = c.Request.Path.Value ?? "/";
     if (p.Contains("//")) c.Request.Path = Regex.Replace(p, "/{2,}", "/");
     JsonObject claims = null;
-    bool secured = c.Request.Path.StartsWithSegments("/deviceservice") && !c.Request.Path.Equals("/deviceservice/healthcheck", StringComparison.OrdinalIgnoreCase);
+    bool secured = c.Request.Path.StartsWithSegments("/deviceservice") && !c.Request.Path.Equals("/deviceservice/healthcheck", StringComparison.OrdinalIgnoreCase)
+        || c.Request.Path.StartsWithSegments("/Charting");
     string h = c.Request.Headers.Authorization.ToString();
     if (secured && h.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase)) c.Items["jwt"] = claims = db.ReadToken(h[7..].Trim(), "access");
     if (secured && claims == null)
@@ -206,6 +207,34 @@ d.MapPost("/v1/organizations/{org}/SyncCommands", async (HttpContext c, string o
     return items == null ? Err(400, "A JSON array of commands is expected.") : With(c, org, (o, u) => J(new JsonObject { ["Received"] = db.Upload(o, items) }));
 });
 d.MapGet("/v2/SyncCommands", (HttpContext c) => With(c, null, (o, u) => J(o["_commands"]?.DeepClone() ?? new JsonArray())));
+
+// ---- charts: stands in for the chart renderer, which draws no chart here: a known target's chart is a white PNG of the
+// size asked for (850x450 times ResolutionMultiplier); the chosen options show in the request's line in the log ----
+static byte[] WhitePng(int width, int height)
+{
+    static byte[] Be(int v) => BitConverter.GetBytes(IPAddress.HostToNetworkOrder(v));
+    var raw = new MemoryStream();
+    using (var z = new System.IO.Compression.ZLibStream(raw, System.IO.Compression.CompressionLevel.Fastest, true))
+        for (int y = 0; y < height; y++) { z.WriteByte(0); z.Write(Enumerable.Repeat((byte)255, width).ToArray()); }
+    var png = new MemoryStream();
+    png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+    void Chunk(string type, byte[] data)
+    {
+        var body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+        uint crc = ~0u;
+        foreach (var b in body) { crc ^= b; for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1)); }
+        png.Write(Be(data.Length)); png.Write(body); png.Write(Be((int)~crc));
+    }
+    Chunk("IHDR", Be(width).Concat(Be(height)).Concat(new byte[] { 8, 0, 0, 0, 0 }).ToArray()); // 8-bit greyscale
+    Chunk("IDAT", raw.ToArray());
+    Chunk("IEND", Array.Empty<byte>());
+    return png.ToArray();
+}
+app.MapGet("/Charting/TargetChart", (HttpContext c) => With(c, null, (o, u) =>
+{
+    int m = int.TryParse(c.Request.Query["ResolutionMultiplier"], out var x) ? Math.Clamp(x, 1, 8) : 1;
+    return StudentWith(o, "targets", "TargetId", c.Request.Query["targetId"]) == null ? Err(404, "Unknown target.") : Results.Bytes(WhitePng(850 * m, 450 * m), "image/png");
+}));
 
 // ---- blob storage, path style: /blob/{account}/{container}/{blob}?{shared access signature} ----
 static IResult BlobErr(HttpContext c, int code, string err)

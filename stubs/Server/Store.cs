@@ -91,7 +91,7 @@ public class Store
     public JsonObject Org(string id) => Find(Orgs, "OrganizationId", id);
     public static JsonObject User(JsonObject org, string id) => Find(Rows(org, "Users"), "PortalUserId", id);
     public static JsonObject Student(JsonObject org, string id) => Find(Rows(org, "Students"), "StudentCaseId", id);
-    static JsonObject StudentWith(JsonObject org, string n, string k, string id) => Rows(org, "Students").FirstOrDefault(s => Find(Rows(s, n), k, id) != null);
+    public static JsonObject StudentWith(JsonObject org, string n, string k, string id) => Rows(org, "Students").FirstOrDefault(s => Find(Rows(s, n), k, id) != null);
     static JsonObject ByTarget(JsonObject org, JsonObject c) => StudentWith(org, "targets", "TargetId", S(c["TargetId"]));
 
     public static IEnumerable<JsonObject> Accessible(JsonObject org, JsonObject user)

@@ -59,6 +59,9 @@ namespace QuadeVio.Catalyst.Tests
 
         public static string Server { get; private set; }
 
+        /// <summary>The server stand-in's log, a line at a time (each request's line shows its method, path, query and status).</summary>
+        public static readonly System.Collections.Concurrent.ConcurrentQueue<string> ServerLog = new();
+
         static void StartServer()
         {
             var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
@@ -68,6 +71,8 @@ namespace QuadeVio.Catalyst.Tests
             var dll = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Server", "bin", "Debug", "net10.0", "QuadeVio.Catalyst.Server.dll");
             var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Server}") { RedirectStandardOutput = true });
             AppDomain.CurrentDomain.ProcessExit += (_, _) => process.Kill();
+            process.OutputDataReceived += (_, e) => { if (e.Data != null) ServerLog.Enqueue(e.Data); };
+            process.BeginOutputReadLine();
             using var client = new HttpClient();
             for (var i = 0; i < 100; i++)
             {

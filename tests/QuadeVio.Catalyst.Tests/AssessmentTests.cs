@@ -316,8 +316,8 @@ namespace QuadeVio.Catalyst.Tests
         }
 
         /// <summary>Trial sheets list the student's active targets by program with the day's trials; the arrows move between
-        /// days (not past today). On a tablet a target opens its graph: a picture of the window's size drawn from the target's
-        /// data, its line in the series colour, redrawn for another date range.</summary>
+        /// days (not past today). On a tablet a target opens its graph: a picture downloaded from the chart address for the
+        /// chosen graph type and date range, or the download error when the request fails.</summary>
         [Fact]
         public void TrialSheetsShowTheDaysTrialsByTargetAndATargetsGraph()
         {
@@ -341,23 +341,31 @@ namespace QuadeVio.Catalyst.Tests
 
             DroidApp.Tap("Sitting at table");
             var graph = DroidApp.Find<ImageView>("target_graph");
-            // The graph comes from a thread; its line is drawn in the series colour.
+            // The graph is downloaded on a thread.
             Bitmap Picture(Bitmap before = null)
             {
                 for (var i = 0; i < 100 && (graph.Drawable as BitmapDrawable)?.Bitmap is var b && (b == null || b == before); i++) Thread.Sleep(50);
                 return ((BitmapDrawable)graph.Drawable).Bitmap;
             }
-            int Line(Bitmap b) => Enumerable.Range(0, b.Width * b.Height).Count(i => b.GetPixel(i % b.Width, i / b.Width) == new Color(30, 136, 229).ToArgb());
             var picture = Picture();
-            Assert.True(picture.Width > 0 && picture.Height > 0);
-            var recent = Line(picture);
-            Assert.True(recent > 0);
+            Assert.Equal(450 * picture.Width / 850, picture.Height); // 850x450 times the resolution multiplier
             DroidApp.Tap("MAX");
-            var all = Picture(picture);
-            Assert.True(Line(all) > recent); // the seed's three days of January 2024 as well
-            using var png = new System.IO.MemoryStream();
-            all.Compress(Bitmap.CompressFormat.Png, 100, png);
-            Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.ToArray().Take(4));
+            Picture(picture);
+            DroidApp.Tap("graph_button");
+            DroidApp.Tap("Average Duration");
+            var request = new System.Text.RegularExpressions.Regex($"GET /Charting/TargetChart\\?targetId={sitting.TargetId}&.*&graphMode=AverageDuration&.*&chartRange=MAX&");
+            for (var i = 0; i < 100 && !AppFixture.ServerLog.Any(request.IsMatch); i++) Thread.Sleep(50);
+            Assert.Contains(AppFixture.ServerLog, request.IsMatch);
+
+            SecureStorage.SetAsync(Shared.ApiKeys.ServerAddress, "http://127.0.0.1:1").Wait(); // nothing answers there
+            try
+            {
+                DroidApp.Tap("1Y");
+                const string error = "Unable to fetch the desired graph.  Please check your internet connection.";
+                for (var i = 0; i < 100 && !DroidApp.Texts.Contains(error); i++) Thread.Sleep(50);
+                Assert.Contains(error, DroidApp.Texts);
+            }
+            finally { SecureStorage.SetAsync(Shared.ApiKeys.ServerAddress, AppFixture.Server).Wait(); }
         }
     }
 }

@@ -7,6 +7,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
     public interface IRequestProvider
     {
         Task<TResult> GetAsync<TResult>(string uri, string token = "");
+        Task<byte[]> GetByteArrayAsync(string uri, string token = "");
         bool IsSuccessful(string uri, string token = "");
         Task<TResult> PostAsync<TResult>(string uri, object data, string token = "", string header = "");
         Task<TResult> PostAsync<TResult>(string uri, string data, string clientId, string clientSecret);

@@ -55,6 +55,14 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             return Task.Run<TResult>(() => JsonConvert.DeserializeObject<TResult>(serialized, serializerSettings)).GetAwaiter().GetResult();
         }
 
+        /// <summary>The body of a GET as bytes (a picture), after the same status check.</summary>
+        public async Task<byte[]> GetByteArrayAsync(string uri, string token = "")
+        {
+            var response = await CreateHttpClient(token).GetAsync(uri);
+            await HandleResponse(response);
+            return await response.Content.ReadAsByteArrayAsync();
+        }
+
         /// <summary>
         /// Waits synchronously for a GET and reports its status. Any exception, such as a failed
         /// connection or a timeout, makes it return true.

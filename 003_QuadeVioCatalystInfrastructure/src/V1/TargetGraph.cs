@@ -12,7 +12,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
 {
     public class TargetGraph
     {
-        public Target Target { get; }
+        Target Target;
 
 
         #region Constants 

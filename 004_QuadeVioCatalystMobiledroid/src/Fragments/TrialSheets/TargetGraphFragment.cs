@@ -41,8 +41,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.TrialSheets
         private string SelectedDateRange;
         private string SelectedInterval;
 
-        private const float IMAGE_WIDTH = 850;
-        private const float IMAGE_HEIGHT = 450;
+        internal const float IMAGE_WIDTH = 850;
+        internal const float IMAGE_HEIGHT = 450;
 
         private static float WIDTH_OFFSET = 50 * QuadeVio.Catalyst.Mobile.Droid.Bootstrap.DeviceSingleton.Instance.DeviceInfo.Density;
         private static float HEIGHT_OFFSET = 150 * QuadeVio.Catalyst.Mobile.Droid.Bootstrap.DeviceSingleton.Instance.DeviceInfo.Density;
