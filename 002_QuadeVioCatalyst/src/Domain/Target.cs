@@ -421,6 +421,7 @@ namespace QuadeVio.Catalyst.Domain
                 TherapistId = therapistId,
                 TimeStampUtc = timeStampUtc,
                 TimeStampOffset = timeStampOffset,
+                TimeStamp = timeStampUtc,
                 Count = count
             };
         }

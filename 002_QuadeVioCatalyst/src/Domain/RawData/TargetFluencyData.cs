@@ -48,5 +48,7 @@ namespace QuadeVio.Catalyst.Domain.RawData
         {
             get { return TimeStampUtc.AddMinutes(TimeStampOffset); }
         }
+
+        public DateTime TimeStamp { get; set; }
     }
 }

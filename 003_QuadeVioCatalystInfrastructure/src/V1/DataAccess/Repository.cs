@@ -887,7 +887,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<TargetFluencyData> GetPastFluencyData(Guid targetId)
         {
-            return session.Query<TargetFluencyData>(@"select * from TargetFluencyData where TargetId =? order by TimeStampUTC DESC",
+            return session.Query<TargetFluencyData>(@"select * from TargetFluencyData where TargetId =? order by TimeStamp DESC",
                 false, targetId).Where(x => x.LocalTime > DateTime.Today.AddDays(-1)).ToList();
         }
 
