@@ -1,6 +1,5 @@
 /*
- * Lists the network connection states carried by ConnectionChangedEventArgs. The three states
- * RemoteAPI reports (server up, no connection, connection without server) follow as 3 to 5.
+ * Lists the network connection states carried by ConnectionChangedEventArgs.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -11,12 +10,6 @@ namespace QuadeVio.Catalyst.Enums
 
         Disconnected,
 
-        Blocked,
-
-        ServerIsUp = 3,
-
-        NoConnectionAvailable = 4,
-
-        ConnectionButNoServer = 5
+        Blocked
     }
 }

@@ -88,34 +88,6 @@ namespace QuadeVio.Catalyst.Enums
 
         TallyOnly = 32,
 
-        SkillAcquisition = 33,
-
-        Acquisition = 34,
-
-        AcquisitionUserResponse = 35,
-
-        Warmup = 36,
-
-        CustomInput = 37,
-
-        PercentCorrect = 38,
-
-        InputPrompt = 39,
-
-        LongTrial = 40,
-
-        Tally = 41,
-
-        MandStepTask = 42,
-
-        TransSkillsTask = 43,
-
-        Detection = 44,
-
-        DTask = 45,
-
-        RfeLaunch = 46,
-
-        MagnitudeLaunch = 47
+        SkillAcquisition = 33
     }
 }

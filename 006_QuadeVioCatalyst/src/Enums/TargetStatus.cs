@@ -52,8 +52,6 @@ namespace QuadeVio.Catalyst.Enums
 
         MasteredInMaintenanceDTP = 13,
 
-        InProgress = 14,
-
         Maintain = 15,
 
         MassTrial = 16,

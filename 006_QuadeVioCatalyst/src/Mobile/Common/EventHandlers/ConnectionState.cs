@@ -1,6 +1,6 @@
 /*
- * Gives connection states in this namespace the same names and numbers as the first three of
- * QuadeVio.Catalyst.Enums.ConnectionState, which all callers use.
+ * Gives connection states in this namespace the same names and numbers as
+ * QuadeVio.Catalyst.Enums.ConnectionState.
  */
 namespace QuadeVio.Catalyst.Mobile.Common.EventHandlers
 {
