@@ -308,7 +308,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone
                         default:
                             break;
                     }
-                    // Origins other than StudentInfo, Logout and Summary end here without loading
+                    // Origins other than StudentInfo, Logout, Summary and None end here without loading
                     // a page.
                     return;
                 }
