@@ -16,7 +16,7 @@ using AView = Android.Views.View;
 
 namespace Xamarin.Forms
 {
-    /// <summary>Readies Forms to run here (gaps/forms.md §7): platform services, device info and the idiom the host emulates.</summary>
+    /// <summary>Readies Forms to run here: platform services, device info and the idiom the host emulates.</summary>
     public static class Forms
     {
         static bool initialized;

@@ -23,7 +23,7 @@ using Xunit;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// Assessments and trial sheets (gaps/droid.md §2, issue 11): AssessmentsActivity and TrialSheetActivity of 004 opened
+    /// Assessments and trial sheets: AssessmentsActivity and TrialSheetActivity of 004 opened
     /// from a session's menu, driven by tapping their views, over the seed's students (stubs/Server/seed.json) downloaded
     /// by the real sync, with the real TeachingService, command bus and stores.
     /// </summary>

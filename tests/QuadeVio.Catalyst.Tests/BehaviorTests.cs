@@ -19,7 +19,7 @@ using Xunit;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// The behaviour tools of a teaching session (gaps/droid.md §2, issue 10): the tally bar, and the tools of
+    /// The behaviour tools of a teaching session: the tally bar, and the tools of
     /// BehaviorNavFragment in BehaviorPhoneActivity (phone) or BehaviorDialog (tablet), reminders and the inactivity
     /// time-out; each driven by tapping 004's views, with the real TeachingService, command bus and stores, and read back
     /// from the store.
@@ -195,7 +195,7 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Single(Data<BehaviorDurationData>("BehaviorDurationData", "BehaviorId", tantrum.Id));
         }
 
-        /// <summary>Issue 6's partial-interval flow: rows toggle only while a session runs; Start, a toggle, Stop and Save
+        /// <summary>The partial-interval flow: rows toggle only while a session runs; Start, a toggle, Stop and Save
         /// record the interval; a new session is cancelled (confirmed) without a record.</summary>
         [Fact]
         public void PartialIntervalStartsTogglesStopsSavesAndCancels()

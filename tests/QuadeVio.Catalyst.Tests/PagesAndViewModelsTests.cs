@@ -47,8 +47,8 @@ using Navigation = QuadeVio.Catalyst.ViewModels.DailyNotes.Navigation;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// The Forms pages 004 opens, each with the view model the program gives it, and the jobs of
-    /// gaps/forms.md §2 (all but sign-in and sync): each drives the command its page binds and checks
+    /// The Forms pages 004 opens, each with the view model the program gives it, and their jobs
+    /// (all but sign-in and sync): each drives the command its page binds and checks
     /// the store or the navigation asked of IMainPage. The pages run on the Forms stand-in of
     /// stubs/Android; IMainPage, the toast and the cookie service are a <see cref="NavigationRecorder"/>.
     /// </summary>

@@ -24,7 +24,7 @@ using Xunit;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// A teaching session (gaps/droid.md §2, issue 9): the target screens of 004 in TargetPhoneActivity or
+    /// A teaching session: the target screens of 004 in TargetPhoneActivity or
     /// TargetTabletActivity, driven by tapping their views, with the real TeachingService, command bus and stores;
     /// each job reads its record back from the store.
     /// </summary>
@@ -231,7 +231,7 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Contains("RecordTargetFluency", Synced());
         }
 
-        /// <summary>Issue 6: Save shows only once a number is picked; closing the picker without one leaves "Choose".</summary>
+        /// <summary>Save shows only once a number is picked; closing the picker without one leaves "Choose".</summary>
         [Fact]
         public void QuantitySavesOnlyAfterANumberIsPicked()
         {
@@ -346,7 +346,7 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Contains("RecordEchoic", Synced());
         }
 
-        /// <summary>Issue 6: a trip needs a void (the code's own alert otherwise); on-toilet and off-toilet voids exclude
+        /// <summary>A trip needs a void (the code's own alert otherwise); on-toilet and off-toilet voids exclude
         /// each other; the sit duration comes from the interval picker; a prompt button records the trip.</summary>
         [Fact]
         public void ToiletingButtonsRecordATripWithItsVoidAndSitDuration()
