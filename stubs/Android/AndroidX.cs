@@ -90,7 +90,6 @@ namespace AndroidX.Fragment.App
         bool HostResumed => Parent?.IsResumed ?? Activity?.IsResumed ?? false;
         public IList<Fragment> Fragments => fragments.ToList();
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-        public Fragment FindFragmentByTag(string tag) => fragments.LastOrDefault(f => f.Tag == tag);
         internal static void MainLoopPost(Action action) => Android.App.MainLoop.Post(action);
 
         internal void AddNow(Fragment f, int containerId, string tag)

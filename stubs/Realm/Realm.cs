@@ -32,9 +32,6 @@ namespace Realms
         public static Realm GetInstance(RealmConfigurationBase config) =>
             new Realm(Stores.GetOrAdd(config.DatabasePath ?? "default.realm", _ => new Store()));
 
-        /// <summary>Forgets every object kept under the configuration's path.</summary>
-        public static void DeleteRealm(RealmConfigurationBase config) => Stores.TryRemove(config.DatabasePath ?? "default.realm", out _);
-
         public IQueryable<T> All<T>() where T : RealmObject
         {
             lock (store) return store.Objects(typeof(T)).Cast<T>().ToList().AsQueryable();

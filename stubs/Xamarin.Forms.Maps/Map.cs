@@ -21,10 +21,8 @@ namespace Xamarin.Forms.Maps
         const double MetersPerMile = 1609.344;
         public Distance(double meters) { Meters = meters; }
         public double Meters { get; }
-        public double Miles => Meters / MetersPerMile;
         public double Kilometers => Meters / 1000.0;
         public static Distance FromMiles(double miles) => new Distance(miles * MetersPerMile);
-        public static Distance FromMeters(double meters) => new Distance(meters);
     }
 
     public sealed class MapSpan
@@ -39,8 +37,6 @@ namespace Xamarin.Forms.Maps
         public Position Center { get; }
         public double LatitudeDegrees { get; }
         public double LongitudeDegrees { get; }
-        public Distance Radius => new Distance(1000.0 * Math.Min(LatitudeDegrees,
-            LongitudeDegrees * Math.Cos(Center.Latitude * Math.PI / 180.0)) * EarthCircumferenceKm / 360.0 / 2.0);
 
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {
@@ -55,17 +51,10 @@ namespace Xamarin.Forms.Maps
         public static readonly BindableProperty MapTypeProperty = BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street);
         public static readonly BindableProperty IsShowingUserProperty = BindableProperty.Create(nameof(IsShowingUser), typeof(bool), typeof(Map), false);
 
-        public Map() { }
-        public Map(MapSpan region) { MoveToRegion(region); }
+        public Map(MapSpan region) { VisibleRegion = region ?? throw new ArgumentNullException(nameof(region)); }
 
         public MapType MapType { get => (MapType)GetValue(MapTypeProperty); set => SetValue(MapTypeProperty, value); }
         public bool IsShowingUser { get => (bool)GetValue(IsShowingUserProperty); set => SetValue(IsShowingUserProperty, value); }
-        public MapSpan VisibleRegion { get; private set; }
-
-        public void MoveToRegion(MapSpan mapSpan)
-        {
-            VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
-            OnPropertyChanged(nameof(VisibleRegion));
-        }
+        public MapSpan VisibleRegion { get; }
     }
 }
