@@ -243,7 +243,7 @@ namespace QuadeVio.Catalyst.Tests
         [Fact]
         public void SavingRunsTheFormsValidationsThenKeepsTheNote()
         {
-            SoapWorld();
+            SoapWorld(requireSoapNotes: true);
             DroidApp.Open<SoapNotePhoneActivity>();
             CreateFromTheEmptyPage();
             var note = Bound<CreateEditSoapNoteViewModel>();
@@ -265,6 +265,9 @@ namespace QuadeVio.Catalyst.Tests
             Assert.IsType<SoapNoteListPage>(Page);
             Assert.False(Notes().Single().IsDraft);
             Assert.Equal(("Calm and focused", "45", "7", "School"), (Answered(Subjective), Answered(Minutes), Answered(Engagement), Answered(Setting)));
+            var kept = store.SoapNoteRepository.GetSoapNoteResponsesForStudent(student).Single();
+            Assert.Equal((template, Teacher), (kept.SoapNoteTemplateId, kept.PortalUserId));
+            Assert.False(TeachingService.Instance.Student.RequireSoapNotes);
         }
 
         [Fact]
@@ -277,13 +280,19 @@ namespace QuadeVio.Catalyst.Tests
             Bound<CreateEditSoapNoteViewModel>().SaveDraftCommand.Execute(null);
 
             Assert.IsType<SoapNoteListPage>(Page);
-            Assert.True(Notes().Single().IsDraft);
-            Bound<SoapNoteViewModel>().SelectedNote = Bound<SoapNoteViewModel>().SoapNoteItems.Single();
-            Bound<SoapNoteViewModel>().EditCommand.Execute(null);
-            var resumed = Bound<CreateEditSoapNoteViewModel>();
+            Assert.Equal((true, true), (Notes().Single().IsDraft, AppSingleton.Instance.SoapDraftAccepted));
+            CreateEditSoapNoteViewModel Resume()
+            {
+                Bound<SoapNoteViewModel>().SelectedNote = Bound<SoapNoteViewModel>().SoapNoteItems.Single();
+                Bound<SoapNoteViewModel>().EditCommand.Execute(null);
+                return Bound<CreateEditSoapNoteViewModel>();
+            }
+            var resumed = Resume();
             Assert.Equal("Half done", resumed.GetControl(Subjective).Answer);
             Answer(resumed, subjective: "All done");
-            resumed.SaveCommand.Execute(null);
+            resumed.SaveDraftCommand.Execute(null);
+            Assert.Equal(("All done", true), (Answered(Subjective), Notes().Single().IsDraft));
+            Resume().SaveCommand.Execute(null);
 
             Assert.IsType<SoapNoteListPage>(Page);
             Assert.False(Notes().Single().IsDraft);
@@ -380,17 +389,23 @@ namespace QuadeVio.Catalyst.Tests
 
             notes.CreateCommand.Execute(null);
             Assert.IsType<EditPhonePage>(Page);
+            notes.SaveDraftCommand.Execute(null);
+            Assert.Contains("Title required", DroidApp.Texts);
+            DroidApp.Tap("OK");
             (notes.SelectedNote.Title, notes.SelectedNote.Body) = ("Good day", "Played well");
             notes.SaveDraftCommand.Execute(null);
             Assert.IsType<ListPage>(Page);
+            Realm.Note Stored() => store.NoteRepository.GetNotes(student).Single(x => x.Title == "Good day");
+            Assert.True(Stored().IsDraft);
             notes.SelectedNote = notes.Notes.Single(x => x.Title == "Good day");
             notes.EditNoteCommand.Execute(null);
             notes.SelectedNote.Body = "Played very well";
             notes.PublishCommand.Execute(null);
+            Assert.True(Stored().IsDraft);
             DroidApp.Tap("Publish");
 
-            var published = store.NoteRepository.GetNotes(student).Single(x => x.Title == "Good day");
-            Assert.Equal(("Played very well", false), (published.Body, published.IsDraft));
+            Assert.Equal(("Played very well", false), (Stored().Body, Stored().IsDraft));
+            Assert.False(notes.EditNoteCommand.CanExecute(null));
             Assert.Equal(new[] { "AddNote" }, Synced());
         }
 

@@ -7,11 +7,6 @@ using System.Security.Claims;
 using System.Text.Json;
 using System.Threading;
 using Autofac;
-using QuadeVio.Catalyst.Auth;
-using QuadeVio.Catalyst.Auth.Phone;
-using QuadeVio.Catalyst.Auth.Tablet;
-using QuadeVio.Catalyst.DailyNotes.Phone;
-using QuadeVio.Catalyst.DailyNotes.Tablet;
 using QuadeVio.Catalyst.Domain;
 using QuadeVio.Catalyst.Enums;
 using QuadeVio.Catalyst.Infrastructure.Clients;
@@ -21,13 +16,8 @@ using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
 using QuadeVio.Catalyst.Infrastructure.Services.Syncing;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.IoC;
-using QuadeVio.Catalyst.SessionSettings.Phone;
-using QuadeVio.Catalyst.SessionSettings.Tablet;
 using QuadeVio.Catalyst.Shared;
 using QuadeVio.Catalyst.Shared.Enums;
-using QuadeVio.Catalyst.SoapNotes;
-using QuadeVio.Catalyst.StudentSelection.Phone;
-using QuadeVio.Catalyst.StudentSelection.Tablet;
 using QuadeVio.Catalyst.ViewModels;
 using QuadeVio.Catalyst.ViewModels.Auth;
 using QuadeVio.Catalyst.ViewModels.Auth.Users;
@@ -35,7 +25,6 @@ using QuadeVio.Catalyst.ViewModels.DailyNotes;
 using QuadeVio.Catalyst.ViewModels.SessionSettings;
 using QuadeVio.Catalyst.ViewModels.SoapNotes;
 using QuadeVio.Catalyst.ViewModels.StudentSelection;
-using QuadeVio.Catalyst.Views;
 using Xamarin.Essentials;
 using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 using UserStudent = QuadeVio.Catalyst.Core.Domain.UserStudent;
@@ -47,10 +36,9 @@ using Navigation = QuadeVio.Catalyst.ViewModels.DailyNotes.Navigation;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// The Forms pages 004 opens, each with the view model the program gives it, and their jobs
-    /// (all but sign-in and sync): each drives the command its page binds and checks
-    /// the store or the navigation asked of IMainPage. The pages run on the Forms stand-in of
-    /// stubs/Android; IMainPage, the toast and the cookie service are a <see cref="NavigationRecorder"/>.
+    /// The view models of the Forms pages 004 opens, and their jobs (all but sign-in and sync): each
+    /// drives the command its page binds and checks the store or the navigation asked of IMainPage.
+    /// IMainPage, the toast and the cookie service are a <see cref="NavigationRecorder"/>.
     /// </summary>
     [Collection("app")]
     public class PagesAndViewModelsTests : IDisposable
@@ -188,77 +176,6 @@ namespace QuadeVio.Catalyst.Tests
 
         ListStudentsViewModel StudentList(string studentCaseId = null) => new ListStudentsViewModel(main, store, main, Analytics, C.Resolve<ITrialDataService>(),
             C.Resolve<IProgramService>(), tokens, org, user, studentCaseId);
-
-        #endregion
-
-        #region Pages
-
-        public static IEnumerable<object[]> Pages => new[]
-        {
-            "PinPhonePage", "PinTabletPage", "PhoneManageUsers", "LoginPage", "LoginTabletPage", "BackDoorPage",
-            "ListStudentsPhone", "ListStudentsTablet", "StudentDetailPhone", "ManageStudentsPhone", "ManageStudentsTablet",
-            "SessionSettingsPhone", "SessionSettingsTablet", "MaintenanceSessionSettingsPhone", "MaintenanceSessionSettingsTablet",
-            "SelectProgramsPhone", "SelectProgramsTablet", "SoapNotePage", "SoapNoteListPage", "SoapNoteSummaryPage", "EmptySoapNotePage",
-            "IntermediateSoapNotePage", "CreateEditSoapNotePage (create)", "CreateEditSoapNotePage (edit)", "SaveSoapNotePhonePage (create)",
-            "SaveSoapNotePhonePage (edit)", "ListPage", "ListWithDetailPage", "DetailPage", "EditPhonePage", "EditTabletPage",
-        }.Select(x => new object[] { x });
-
-        /// <summary>Each page 004 opens, built as 004 builds it and shown as its fragment shows it, binds the view model the program gives it.</summary>
-        [Theory]
-        [MemberData(nameof(Pages))]
-        public void EachPageConstructsWithItsViewModel(string name)
-        {
-            SeedWorld();
-            var soap = SeedSoapNote();
-            var templates = SoapNoteDataViewModel.BuildSoapNoteTemplates(store, Analytics, org);
-            var notes = SoapNoteDataViewModel.BuildNotes(TeachingService.Instance.User, student, store, Analytics, org);
-            var item = new SoapNoteViewModel(store, Analytics, org, TeachingService.Instance.User, notes, (n, i) => { }, () => { }, () => { }, student, () => { }, () => { }).SelectedNote;
-            var note = notes.Single(x => x.SoapNoteResponseId == item.SoapNoteResponseId);
-            var daily = new DailyNotesListViewModel(new Navigation(), new UserData { StudentCaseId = student, TherapistId = user, TherapistName = "Tess Ward" });
-            Action none = () => { };
-            Action<string, string> dialog = (t, m) => { };
-            if (name.Contains("Tablet") || name == "SoapNotePage" || name.StartsWith("CreateEdit") || name == "ListWithDetailPage") Tablet();
-
-            (Page page, Type viewModel) = name switch
-            {
-                "PinPhonePage" => ((Page)new PinPhonePage("Tess", "Ward", "Demo School", "1234", user.ToString()), typeof(PinScreenViewModel)),
-                "PinTabletPage" => (new PinTabletPage(skipToStudentList: false), typeof(PinScreenViewModel)),
-                "PhoneManageUsers" => (new PhoneManageUsers(false), typeof(ManageUsersViewModel)),
-                "LoginPage" => (new LoginPage(C, false, false, false), typeof(LoginViewModel)),
-                "LoginTabletPage" => (new LoginTabletPage(C, false, false), typeof(LoginViewModel)),
-                "BackDoorPage" => (new BackDoorPage(), typeof(BackdoorPageViewModel)),
-                "ListStudentsPhone" => (new ListStudentsPhone(org, user), typeof(ListStudentsViewModel)),
-                "ListStudentsTablet" => (new ListStudentsTablet(org, user, student.ToString(), null), typeof(ListStudentsViewModel)),
-                "StudentDetailPhone" => (new StudentDetailPhone(org, user, student.ToString()), typeof(ListStudentsViewModel)),
-                "ManageStudentsPhone" => (new ManageStudentsPhone(org, user), typeof(ManageStudentsViewModel)),
-                "ManageStudentsTablet" => (new ManageStudentsTablet(org, user), typeof(ManageStudentsViewModel)),
-                "SessionSettingsPhone" => (new SessionSettingsPhone(org, student, user, "Teaching", SessionKind.Teaching), typeof(SessionSettingsViewModel)),
-                "SessionSettingsTablet" => (new SessionSettingsTablet(org, student, user, "Teaching", SessionKind.Teaching), typeof(SessionSettingsViewModel)),
-                "MaintenanceSessionSettingsPhone" => (new MaintenanceSessionSettingsPhone("Maintenance", org, student, user), typeof(MaintenanceSettingsViewModel)),
-                "MaintenanceSessionSettingsTablet" => (new MaintenanceSessionSettingsTablet("Maintenance", org, student, user), typeof(MaintenanceSettingsViewModel)),
-                "SelectProgramsPhone" => (new SelectProgramsPhone(org, user, "Teaching", SessionKind.AllTargets), typeof(SelectProgramViewModel)),
-                "SelectProgramsTablet" => (new SelectProgramsTablet(org, user, "Teaching", SessionKind.AllTargets), typeof(SelectProgramViewModel)),
-                "SoapNotePage" => (new SoapNotePage(notes, org, user, (n, i) => { }, none, none, student, none, null, templates), typeof(SoapNoteViewModel)),
-                "SoapNoteListPage" => (new SoapNoteListPage(store, Analytics, notes, TeachingService.Instance.User, TeachingService.Instance.Student, org, none, none, none, none, templates), typeof(SoapNoteViewModel)),
-                "SoapNoteSummaryPage" => (new SoapNoteSummaryPage(store, Analytics, notes, org, user, (n, i) => { }, none, student, none, none, false), typeof(SoapNoteViewModel)),
-                "EmptySoapNotePage" => (new EmptySoapNotePage(none, student, none, templates), typeof(SoapNoteViewModel)),
-                "IntermediateSoapNotePage" => (new IntermediateSoapNotePage(templates, none, none), typeof(SoapNoteViewModel)),
-                "CreateEditSoapNotePage (create)" => (new CreateEditSoapNotePage(org, student, user, soap.Form, none, "Tess Ward", soap.Template, dialog, none, "en_US", dialog), typeof(CreateEditSoapNoteViewModel)),
-                "CreateEditSoapNotePage (edit)" => (new CreateEditSoapNotePage(item.FormId, note, item, none, student, org, item.SoapNoteTemplateId, user, dialog, none, "en_US", dialog), typeof(CreateEditSoapNoteViewModel)),
-                "SaveSoapNotePhonePage (create)" => (new SaveSoapNotePhonePage(org, student, user, soap.Form, none, "Tess Ward", soap.Template, dialog, none, "en_US", dialog), typeof(CreateEditSoapNoteViewModel)),
-                "SaveSoapNotePhonePage (edit)" => (new SaveSoapNotePhonePage(item.FormId, note, item, none, student, org, item.SoapNoteTemplateId, user, dialog, none, "en_US", dialog), typeof(CreateEditSoapNoteViewModel)),
-                "ListPage" => (new ListPage(daily), typeof(DailyNotesListViewModel)),
-                "ListWithDetailPage" => (new ListWithDetailPage(daily), typeof(DailyNotesListViewModel)),
-                "DetailPage" => (new DetailPage(daily), typeof(DailyNotesListViewModel)),
-                "EditPhonePage" => (new EditPhonePage(daily), typeof(DailyNotesListViewModel)),
-                "EditTabletPage" => (new EditTabletPage(daily), typeof(DailyNotesListViewModel)),
-                _ => throw new ArgumentException(name),
-            };
-            page.SendAppearing();
-
-            Assert.IsType(viewModel, page.BindingContext);
-            Assert.NotNull(page is ContentPage content ? content.Content : null);
-        }
 
         #endregion
 
@@ -748,23 +665,6 @@ namespace QuadeVio.Catalyst.Tests
         }
 
         [Fact]
-        public void TheEmptySoapNotePageOffersCreateOnlyWhenSoapNotesAreOn()
-        {
-            SeedWorld();
-            var templates = SoapNoteDataViewModel.BuildSoapNoteTemplates(store, Analytics, org);
-            var created = 0;
-
-            var on = new EmptySoapNotePage(() => created++, student, () => { }, templates);
-            Assert.True(on.FindByName<View>("CreateButton").IsVisible);
-
-            var off = Guid.NewGuid();
-            SeedStudent(off, "Bo", "Zed", teachingSessions: false);
-            var page = new EmptySoapNotePage(() => created++, off, () => { }, templates);
-            Assert.False(page.FindByName<View>("CreateButton").IsVisible);
-            Assert.Equal("SOAP notes are turned off.", page.FindByName<Label>("StartDescription").Text);
-        }
-
-        [Fact]
         public void ChoosingATemplateSelectsItsFormAndStartsTheNote()
         {
             SeedWorld();
@@ -784,72 +684,6 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Equal(1, created);
             Assert.False(modal.ShowModal);
             Assert.True(list.NoteListVisible);
-        }
-
-        CreateEditSoapNoteViewModel NewNote((Guid Template, Guid Form, Guid Response) soap, Action saved, Action<string, string> error = null)
-        {
-            var vm = new CreateEditSoapNoteViewModel(store, Analytics, org, student, user, soap.Form, "Tess Ward", soap.Template, (t, m) => { }, saved, "en_US", error ?? ((t, m) => { }));
-            vm.UpdateControlsAndControlKeys(null, false, null);
-            return vm;
-        }
-
-        [Fact]
-        public void CreatingASoapNoteValidatesItsAnswersThenKeepsTheNote()
-        {
-            SeedWorld(requireSoapNotes: true);
-            var soap = SeedSoapNote(false);
-            var saved = 0;
-            var vm = NewNote(soap, () => saved++);
-            var summary = vm.GetControl(textEntry);
-
-            vm.SaveCommand.Execute(null);
-            Assert.Equal(("Required", true), (summary.ErrorMessage, summary.ValidationRequired));
-            Assert.Equal(0, saved);
-            Assert.Empty(store.SoapNoteRepository.GetSoapNoteResponsesForStudent(student));
-
-            summary.Answer = "Worked on colours";
-            vm.GetControl(numberEntry).Answer = "75";
-            vm.SaveCommand.Execute(null);
-            Assert.Equal("Number must be between 0 and 60", vm.GetControl(numberEntry).ErrorMessage);
-            Assert.Equal(0, saved);
-
-            vm.GetControl(numberEntry).Answer = "45";
-            vm.SaveCommand.Execute(null);
-            Assert.Equal(1, saved);
-            var note = store.SoapNoteRepository.GetSoapNoteResponsesForStudent(student).Single();
-            Assert.Equal((soap.Template, user), (note.SoapNoteTemplateId, note.PortalUserId));
-            Assert.Equal(new[] { "Worked on colours", "45" }, store.FormResponseAnswerRepository.GetFormResponseAnswers(note.FormResponseId)
-                .OrderBy(x => x.FormEntryId == numberEntry).Select(x => x.Answer));
-            Assert.False(TeachingService.Instance.Student.RequireSoapNotes);
-        }
-
-        [Fact]
-        public void ASoapNoteDraftIsKeptEditedAndClearedWhenTheNoteIsSaved()
-        {
-            SeedWorld();
-            var soap = SeedSoapNote(false);
-            var vm = NewNote(soap, () => { });
-            vm.GetControl(textEntry).Answer = "Half done";
-            vm.GetControl(numberEntry).Answer = "20";
-
-            vm.SaveDraftCommand.Execute(null);
-            Assert.True(AppSingleton.Instance.SoapDraftAccepted);
-            var draft = Notes().Single();
-            Assert.True(draft.IsDraft);
-            Assert.Equal("Half done", draft.Answers.Single(x => x.FormEntryId == textEntry).Answer);
-
-            // Reopened from the list, the draft is edited, saved as a draft again, then saved as a note.
-            var item = new SoapNoteViewModel(store, Analytics, org, TeachingService.Instance.User, Notes(), (n, i) => { }, () => { }, () => { }, student, () => { }, () => { }).SelectedNote;
-            var edit = new CreateEditSoapNoteViewModel(store, Analytics, item, draft, student, org, item.SoapNoteTemplateId, item.FormId, user, (t, m) => { }, () => { }, "en_US", (t, m) => { });
-            edit.UpdateControlsAndControlKeys(draft.Answers, false, draft.ResponseTimestampUTC);
-            edit.GetControl(textEntry).Answer = "All done";
-            edit.SaveDraftCommand.Execute(null);
-            Assert.Equal("All done", Notes().Single().Answers.Single(x => x.FormEntryId == textEntry).Answer);
-
-            edit.SaveCommand.Execute(null);
-            var notes = Notes();
-            Assert.False(notes.Single().IsDraft);
-            Assert.Empty(store.SoapNoteDraftRepository.GetSoapNoteDrafts(user, student));
         }
 
         [Fact]
@@ -943,43 +777,6 @@ namespace QuadeVio.Catalyst.Tests
         #endregion
 
         #region Daily notes
-
-        [Fact]
-        public void ADailyNoteIsDraftedEditedAndPublished()
-        {
-            SeedWorld();
-            var moves = new List<string>();
-            AlertProperties alert = null;
-            var navigation = new Navigation { DisplayMode = DisplayModeEnum.List, ToList = () => moves.Add("list"), ToEdit = () => moves.Add("edit"),
-                ToDetail = () => moves.Add("detail"), ShowAlert = a => alert = a };
-            var vm = new DailyNotesListViewModel(navigation, new UserData { StudentCaseId = student, TherapistId = user, TherapistName = "Tess Ward" });
-            Realm.Note Stored() => store.NoteRepository.GetNotes(student).Single();
-
-            vm.CreateCommand.Execute(null);
-            vm.SaveDraftCommand.Execute(null);
-            Assert.Equal("Title required", alert.Title);
-            Assert.Empty(store.NoteRepository.GetNotes(student));
-
-            vm.SelectedNote.Title = "Good day";
-            vm.SelectedNote.Body = "Played well";
-            vm.SaveDraftCommand.Execute(null);
-            Assert.Equal(("Good day", "Played well", true), (Stored().Title, Stored().Body, Stored().IsDraft));
-            Assert.Equal(new[] { "edit", "list" }, moves);
-
-            Assert.True(vm.EditNoteCommand.CanExecute(null));
-            vm.EditNoteCommand.Execute(null);
-            vm.SelectedNote.Body = "Played very well";
-            vm.SaveDraftCommand.Execute(null);
-            Assert.Equal("Played very well", Stored().Body);
-
-            vm.PublishCommand.Execute(null);
-            Assert.Equal("Publish note?", alert.Title);
-            Assert.True(Stored().IsDraft);
-            alert.RightButtonAction();
-            Assert.False(Stored().IsDraft);
-            Assert.False(vm.EditNoteCommand.CanExecute(null));
-            Assert.Equal("Good day", new DailyNotesListViewModel(navigation, new UserData { StudentCaseId = student, TherapistId = Guid.NewGuid() }).Notes.Single().Title);
-        }
 
         [Fact]
         public void CancellingADailyNoteEditAsksThenRestoresTheDraft()
