@@ -268,6 +268,24 @@ namespace QuadeVio.Catalyst.Tests
         }
 
         [Fact]
+        public void ANewNoteMarksItsRequiredFieldsAndKeepsTheDevicesLocation()
+        {
+            SoapWorld();
+            DroidApp.Open<SoapNotePhoneActivity>();
+            CreateFromTheEmptyPage();
+            var note = Bound<CreateEditSoapNoteViewModel>();
+            Assert.True(note.GetControl(Subjective).ShowAsterisk);
+            Environment.SetEnvironmentVariable("CATALYST_LOCATION", "40.71,-74.00");
+            try { new LocationMapTemplate { BindingContext = note.GetControl(Where) }; }
+            finally { Environment.SetEnvironmentVariable("CATALYST_LOCATION", null); }
+
+            Assert.Equal("Captured", note.GetControl(Where).LocationStatus);
+            Answer(note);
+            note.SaveCommand.Execute(null);
+            Assert.Equal("40.71,-74", Answered(Where));
+        }
+
+        [Fact]
         public void ADraftIsResumedFromTheListAndThenSavedAsTheNote()
         {
             SoapWorld();

@@ -1,6 +1,6 @@
 /*
- * Says whether a form is shown for viewing, editing or creating, numbered from 1. New is another
- * name for Create; the long-hand and short-hand add modes follow as 4 and 5.
+ * Says whether a form is shown for viewing, editing or creating, numbered from 1. New and the
+ * long-hand and short-hand add modes are other names for Create.
  */
 namespace QuadeVio.Catalyst.Enums
 {
@@ -13,7 +13,9 @@ namespace QuadeVio.Catalyst.Enums
         // CreateEditSoapNotePage sets New in the constructor that logs "Entering Create Mode".
         New = Create,
 
-        AddLonghand = 4,
-        AddShorthand = 5
+        // a new SOAP note is made in Create: LocationMapViewModel captures its location and
+        // SoapNoteControlsViewModel marks its required fields in these modes.
+        AddLonghand = Create,
+        AddShorthand = Create
     }
 }
