@@ -122,6 +122,19 @@ namespace QuadeVio.Catalyst.Tests
         }
 
         [Fact]
+        public void ThePhonesManageStudentsSearchFiltersTheStudentsAvailableForDownload()
+        {
+            foreach (var (first, last) in new[] { ("Ava", "Diaz"), ("Leo", "Park") })
+                store.AssignedStudentRepository.Save(new Realm.AssignedStudent(Guid.NewGuid(), user, first, last, null, "batch"));
+            var page = new ManageStudentsPhone(org, user);
+            page.SendAppearing();
+
+            All(page).OfType<Entry>().Single(x => x.Placeholder == "Search...").Text = "par";
+
+            Assert.Equal(new[] { "Park, Leo" }, ((ManageStudentsViewModel)page.BindingContext).AvailableStudents.Select(x => x.Name));
+        }
+
+        [Fact]
         public void AFavouriteOutlastsTheRefreshOfTheUserWhenThePinUnlocks()
         {
             // teacher1 of the server stand-in, registered on this device, with Sam as a favourite.

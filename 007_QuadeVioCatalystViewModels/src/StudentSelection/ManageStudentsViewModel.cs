@@ -158,7 +158,14 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
 
         public ICommand HandleRightDropdown => new Command(() => RightListVisible = !RightListVisible);
 
-        public ICommand SearchEntryChangedCommand => new Command(ShowAvailable);
+        /// <summary>Filters the available students by the typed text: the phone's page hands the text-changed
+        /// event and binds no text, the tablet's binds SearchText.</summary>
+        public ICommand SearchEntryChangedCommand => new Command<object>(typed =>
+        {
+            if (typed is TextChangedEventArgs args)
+                SearchText = args.NewTextValue;
+            ShowAvailable();
+        });
 
         public ICommand AddStudentCommand => new Command<string>(AddStudent);
 
