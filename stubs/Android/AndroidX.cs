@@ -196,8 +196,14 @@ namespace AndroidX.Core.Content
     }
     public class FileProvider : Java.Lang.Object
     {
-        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) =>
-            Android.Net.Uri.Parse("content://" + authority + "/" + System.IO.Path.GetFileName(file.Path));
+        /// <summary>The files named so far, by their content URI, for the app that is handed one.</summary>
+        internal static readonly System.Collections.Generic.Dictionary<string, string> Files = new();
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            var uri = Android.Net.Uri.Parse("content://" + authority + "/" + System.IO.Path.GetFileName(file.Path));
+            Files[uri.ToString()] = file.Path;
+            return uri;
+        }
     }
 }
 

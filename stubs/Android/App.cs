@@ -1,4 +1,4 @@
-// Stand-in for the Android platform: Android.App (application, activities and their lifecycle, dialogs).
+// Stand-in for the Android platform: Android.App (application, activities and their lifecycle, dialogs) and the device's camera app.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +23,8 @@ namespace Android.App
         public SoftInput WindowSoftInputMode { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
     }
+
+    public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute { public string Name { get; set; } }
@@ -70,10 +72,16 @@ namespace Android.App
         internal static readonly List<Intent> External = new();
         internal static Activity Top => Activities.LastOrDefault();
 
-        internal static void Start(Intent intent, Activity caller) => MainLoop.Post(() =>
+        internal static void Start(Intent intent, Activity caller, int requestCode = -1) => MainLoop.Post(() =>
         {
             // Another app's screen (a document viewer): the app's own activity pauses under it until the user comes back.
-            if (intent.Component == null) { External.Add(intent); if (Top is { IsResumed: true } under) { under.Pause(); under.Stop(); } return; }
+            if (intent.Component == null)
+            {
+                External.Add(intent);
+                if (Top is { IsResumed: true } under) { under.Pause(); under.Stop(); }
+                if (intent.Action == Provider.MediaStore.ActionVideoCapture && requestCode >= 0) RecordVideo(intent, caller, requestCode);
+                return;
+            }
             if (intent.Flags.HasFlag(ActivityFlags.ClearTask))
                 foreach (var a in Activities.ToList()) Destroy(a);
             else if (intent.Flags.HasFlag(ActivityFlags.ClearTop) && Activities.FindLastIndex(a => a.GetType() == intent.Component) is int i && i >= 0)
@@ -103,6 +111,18 @@ namespace Android.App
                 next.Resume();
             }
         });
+
+        /// <summary>Stands in for the device's camera app: asked for a video, it records a small clip (the header of an MP4
+        /// file) at the output the intent names and returns to the activity that asked with Result.Ok.</summary>
+        static void RecordVideo(Intent intent, Activity caller, int requestCode)
+        {
+            var output = (Net.Uri)intent.Extra(Provider.MediaStore.ExtraOutput);
+            System.IO.File.WriteAllBytes(AndroidX.Core.Content.FileProvider.Files[output.ToString()],
+                new byte[] { 0, 0, 0, 0x18, (byte)'f', (byte)'t', (byte)'y', (byte)'p', (byte)'m', (byte)'p', (byte)'4', (byte)'2' });
+            caller.Restart();
+            caller.ActivityResult(requestCode, Result.Ok, new Intent(null, output));
+            caller.Resume();
+        }
 
         static void Destroy(Activity a)
         {
@@ -140,6 +160,8 @@ namespace Android.App
         public void RunOnUiThread(Action action) => action();
         public void Finish() { IsFinishing = true; ActivityStack.Finish(this); }
         public override void StartActivity(Intent intent) => ActivityStack.Start(intent, this);
+        public void StartActivityForResult(Intent intent, int requestCode) => ActivityStack.Start(intent, this, requestCode);
+        protected virtual void OnActivityResult(int requestCode, [Runtime.GeneratedEnum] Result resultCode, Intent data) { }
         public void RequestPermissions(string[] permissions, int requestCode) =>
             OnRequestPermissionsResult(requestCode, permissions, permissions.Select(_ => Permission.Granted).ToArray());
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Runtime.GeneratedEnum] Permission[] grantResults) { }
@@ -160,6 +182,7 @@ namespace Android.App
         internal void Stop() => OnStop();
         internal void Destroy() => OnDestroy();
         internal void Restart() => OnRestart();
+        internal void ActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
         internal void Resume() { OnStart(); IsResumed = true; OnResume(); SupportFragments?.DispatchResume(); }
         internal void Pause() { IsResumed = false; SupportFragments?.DispatchPause(); OnPause(); }
     }

@@ -41,7 +41,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        GrantReadUriPermission = 0x1, NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000,
+        GrantReadUriPermission = 0x1, GrantWriteUriPermission = 0x2, NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000,
         ReorderToFront = 0x20000, ClearWhenTaskReset = 0x80000, ClearTask = 0x8000, NoHistory = 0x40000000
     }
 
@@ -64,6 +64,8 @@ namespace Android.Content
         public Intent SetDataAndType(Net.Uri data, string type) { Data = data; Type = type; return this; }
         public Intent PutExtra(string name, string value) { extras.PutString(name, value); return this; }
         public Intent PutExtra(string name, bool value) { extras.PutBoolean(name, value); return this; }
+        public Intent PutExtra(string name, Net.Uri value) { extras.Values[name] = value; return this; }
+        internal object Extra(string name) => extras.Values.GetValueOrDefault(name);
         public string GetStringExtra(string name) => extras.GetString(name);
         public bool GetBooleanExtra(string name, bool fallback) => extras.GetBoolean(name, fallback);
     }

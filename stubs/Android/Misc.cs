@@ -295,7 +295,10 @@ namespace Android.Provider
 
 namespace Android.Provider
 {
-    public static class MediaStore { }
+    public static class MediaStore
+    {
+        public const string ActionVideoCapture = "android.media.action.VIDEO_CAPTURE", ExtraOutput = "output";
+    }
 }
 
 namespace Android.Gestures

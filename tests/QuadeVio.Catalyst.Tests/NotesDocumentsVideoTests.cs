@@ -449,6 +449,7 @@ namespace QuadeVio.Catalyst.Tests
 
             DroidApp.Open<TargetPhoneActivity>();
             DroidApp.Tap("video_button");
+            Assert.Equal(Android.Provider.MediaStore.ActionVideoCapture, ActivityStack.External.Last().Action);
             Assert.IsType<SaveVideoActivity>(DroidApp.Top);
             var file = DroidApp.Top.Intent.GetStringExtra("fileId") + ".mp4";
             DroidApp.Views.OfType<EditText>().Single(v => DroidApp.Name(v) == "titleLabel").Text = "Snack time";

@@ -5,6 +5,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using Android.Provider;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
@@ -15,15 +16,17 @@ using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
 namespace QuadeVio.Catalyst.Mobile.Droid.Activities
 {
     /// <summary>
-    /// Records a video of the session (with camera and microphone permission) into the video cache, then
-    /// lets the user name it in SaveVideoActivity; without permission it returns to the notebook, which says so.
-    /// The device's camera is not here: the host's stand-in records a short placeholder clip.
+    /// Has the device's camera app record a video of the session (with camera and microphone permission) into the
+    /// video cache, then lets the user name it in SaveVideoActivity; without permission it returns to the notebook,
+    /// which says so.
     /// </summary>
     [Activity(Label = "CameraActivity", Theme = "@style/LegacyTheme")]
     public class CameraActivity : AppCompatActivity
     {
-        const int RequestCode = 7;
+        const int RequestCode = 7, CaptureCode = 8;
         static readonly string[] Needed = { Manifest.Permission.Camera, Manifest.Permission.RecordAudio };
+
+        string fileId, videoCachedPath;
 
         public CameraActivity() { }
 
@@ -60,19 +63,34 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
 
         void Record()
         {
-            var fileId = Guid.NewGuid().ToString();
-            var fileName = fileId + ".mp4";
+            fileId = Guid.NewGuid().ToString();
             Directory.CreateDirectory(Paths.VideoCacheFolder);
             Directory.CreateDirectory(Paths.VideoFolder);
-            var videoCachedPath = Path.Combine(Paths.VideoCacheFolder, fileName);
-            File.WriteAllBytes(videoCachedPath, new byte[] { 0, 0, 0, 0x18, (byte)'f', (byte)'t', (byte)'y', (byte)'p', (byte)'m', (byte)'p', (byte)'4', (byte)'2' });
+            videoCachedPath = Path.Combine(Paths.VideoCacheFolder, fileId + ".mp4");
 
-            var intent = new Intent();
-            intent.SetClass(this, typeof(SaveVideoActivity));
-            intent.PutExtra("fileId", fileId);
-            intent.PutExtra("videoCachedPath", videoCachedPath);
-            intent.PutExtra("path", Path.Combine(Paths.VideoFolder, fileName));
-            StartActivity(intent);
+            var capture = new Intent(MediaStore.ActionVideoCapture);
+            capture.PutExtra(MediaStore.ExtraOutput, FileProvider.GetUriForFile(ApplicationContext, ApplicationContext.PackageName + ".provider", new Java.IO.File(videoCachedPath)));
+            capture.AddFlags(ActivityFlags.GrantWriteUriPermission);
+            StartActivityForResult(capture, CaptureCode);
+        }
+
+        /// <summary>Once the camera app has recorded the video, the user names it; without one, back to the notebook.</summary>
+        protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            if (requestCode != CaptureCode)
+            {
+                return;
+            }
+            if (resultCode == Result.Ok)
+            {
+                var intent = new Intent();
+                intent.SetClass(this, typeof(SaveVideoActivity));
+                intent.PutExtra("fileId", fileId);
+                intent.PutExtra("videoCachedPath", videoCachedPath);
+                intent.PutExtra("path", Path.Combine(Paths.VideoFolder, fileId + ".mp4"));
+                StartActivity(intent);
+            }
             Finish();
         }
     }
