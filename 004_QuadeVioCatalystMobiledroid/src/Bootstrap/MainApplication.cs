@@ -240,7 +240,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
                     apiAddress = "https://api-staging.vendor.example";
                     break;
             }
-            serverAddress = apiAddress = await SecureStorage.GetAsync(ApiKeys.ServerAddress) ?? serverAddress;
+            if (await SecureStorage.GetAsync(ApiKeys.ServerAddress) is string address) serverAddress = apiAddress = address;
 
             if (setting != null)
             {
