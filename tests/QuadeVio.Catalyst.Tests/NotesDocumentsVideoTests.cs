@@ -274,11 +274,11 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Open<SoapNotePhoneActivity>();
             CreateFromTheEmptyPage();
             var note = Bound<CreateEditSoapNoteViewModel>();
-            Assert.True(note.GetControl(Subjective).ShowAsterisk);
             Environment.SetEnvironmentVariable("CATALYST_LOCATION", "40.71,-74.00");
             try { new LocationMapTemplate { BindingContext = note.GetControl(Where) }; }
             finally { Environment.SetEnvironmentVariable("CATALYST_LOCATION", null); }
 
+            Assert.True(note.GetControl(Subjective).ShowAsterisk);
             Assert.Equal("Captured", note.GetControl(Where).LocationStatus);
             Answer(note);
             note.SaveCommand.Execute(null);
