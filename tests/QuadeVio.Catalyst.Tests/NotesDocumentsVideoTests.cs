@@ -271,6 +271,24 @@ namespace QuadeVio.Catalyst.Tests
         }
 
         [Fact]
+        public void ANewNoteMarksItsRequiredFieldsAndKeepsTheDevicesLocation()
+        {
+            SoapWorld();
+            DroidApp.Open<SoapNotePhoneActivity>();
+            CreateFromTheEmptyPage();
+            var note = Bound<CreateEditSoapNoteViewModel>();
+            Environment.SetEnvironmentVariable("CATALYST_LOCATION", "40.71,-74.00");
+            try { new LocationMapTemplate { BindingContext = note.GetControl(Where) }; }
+            finally { Environment.SetEnvironmentVariable("CATALYST_LOCATION", null); }
+
+            Assert.True(note.GetControl(Subjective).ShowAsterisk);
+            Assert.Equal("Captured", note.GetControl(Where).LocationStatus);
+            Answer(note);
+            note.SaveCommand.Execute(null);
+            Assert.Equal("40.71,-74", Answered(Where));
+        }
+
+        [Fact]
         public void ADraftIsResumedFromTheListAndThenSavedAsTheNote()
         {
             SoapWorld();
@@ -446,6 +464,7 @@ namespace QuadeVio.Catalyst.Tests
 
             DroidApp.Open<TargetPhoneActivity>();
             DroidApp.Tap("video_button");
+            Assert.Equal(Android.Provider.MediaStore.ActionVideoCapture, ActivityStack.External.Last().Action);
             Assert.IsType<SaveVideoActivity>(DroidApp.Top);
             var file = DroidApp.Top.Intent.GetStringExtra("fileId") + ".mp4";
             DroidApp.Views.OfType<EditText>().Single(v => DroidApp.Name(v) == "titleLabel").Text = "Snack time";
