@@ -109,6 +109,9 @@ namespace QuadeVio.Catalyst.Tests
         public static void Type(string label, string text) =>
             ((EditText)(Find(label) ?? throw new InvalidOperationException("nothing to type into: " + label))).Text = text;
 
+        /// <summary>The Forms page shown last on screen.</summary>
+        public static Xamarin.Forms.Page Page => Views.OfType<Xamarin.Forms.Platform.Android.PageView>().Last().Page;
+
         /// <summary>The texts on screen, dialogs first.</summary>
         public static IList<string> Texts => Views.OfType<TextView>().Select(t => t.Text).Where(t => !string.IsNullOrEmpty(t)).ToList();
 

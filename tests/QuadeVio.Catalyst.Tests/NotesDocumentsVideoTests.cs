@@ -28,7 +28,6 @@ using QuadeVio.Catalyst.SoapNotes;
 using QuadeVio.Catalyst.ViewModels.DailyNotes;
 using QuadeVio.Catalyst.ViewModels.SoapNotes;
 using Xamarin.Essentials;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 using Realm = QuadeVio.Catalyst.RealmDomain;
 using XF = Xamarin.Forms;
@@ -79,7 +78,7 @@ namespace QuadeVio.Catalyst.Tests
         }
 
         /// <summary>The Forms page the activity shows now.</summary>
-        static XF.Page Page => DroidApp.Views.OfType<PageView>().Last().Page;
+        static XF.Page Page => DroidApp.Page;
 
         static T Bound<T>() => (T)Page.BindingContext;
 

@@ -32,7 +32,6 @@ using Xamarin.Essentials;
 using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 using UserStudent = QuadeVio.Catalyst.Core.Domain.UserStudent;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 using Realm = QuadeVio.Catalyst.RealmDomain;
 using Navigation = QuadeVio.Catalyst.ViewModels.DailyNotes.Navigation;
@@ -286,8 +285,7 @@ namespace QuadeVio.Catalyst.Tests
                     store.OrganizationRepository.Save(new Realm.Organization(org, true, false, 1, "demo", (int)status, null));
                     DroidApp.Open<MainActivity>();
                     DependencyService.Get<IMainPage>().NavigateToPinScreen("Tess", "Ward", "Demo School", "1234", user.ToString());
-                    Page Shown() => DroidApp.Views.OfType<PageView>().Last().Page;
-                    var vm = Assert.IsType<PinScreenViewModel>(Shown().BindingContext);
+                    var vm = Assert.IsType<PinScreenViewModel>(DroidApp.Page.BindingContext);
 
                     if (status == AccountStatus.Active)
                     {
@@ -300,15 +298,15 @@ namespace QuadeVio.Catalyst.Tests
                     vm.UnlockCommand.Execute(null);
                     if (status == AccountStatus.Active)
                     {
-                        Until(() => Shown() is ListStudentsPhone);
-                        Assert.IsType<ListStudentsPhone>(Shown());
+                        Until(() => DroidApp.Page is ListStudentsPhone);
+                        Assert.IsType<ListStudentsPhone>(DroidApp.Page);
                         Assert.DoesNotContain("Account Locked", DroidApp.Texts);
                     }
                     else
                     {
                         Until(() => DroidApp.Texts.Contains("Account Locked"));
                         Assert.Contains("Your organization's account is locked. Please contact your administrator.", DroidApp.Texts);
-                        Assert.IsType<PinPhonePage>(Shown());
+                        Assert.IsType<PinPhonePage>(DroidApp.Page);
                     }
                     DroidApp.Close();
                 }
