@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -197,11 +198,26 @@ namespace AndroidX.Core.Content
     {
         /// <summary>The files named so far, by their content URI, for the app that is handed one.</summary>
         internal static readonly System.Collections.Generic.Dictionary<string, string> Files = new();
+        /// <summary>A content URI through the folders that the provider's paths resource in the manifest lists. The files
+        /// folder and external storage are both the app's data folder here, as the stand-in's other members use them.</summary>
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
-            var uri = Android.Net.Uri.Parse("content://" + authority + "/" + System.IO.Path.GetFileName(file.Path));
-            Files[uri.ToString()] = file.Path;
-            return uri;
+            var ns = Android.Content.R.Ns;
+            var paths = PackageManager.Manifest.Descendants("provider").Where(p => (string)p.Attribute(ns + "authorities") == authority)
+                .Elements("meta-data").FirstOrDefault(m => (string)m.Attribute(ns + "name") == "android.support.FILE_PROVIDER_PATHS")?.Attribute(ns + "resource")?.Value;
+            var entries = paths == null ? Enumerable.Empty<XElement>()
+                : XElement.Load(System.IO.Path.Combine(Android.Content.R.Dir, "Resources", "xml", paths.Substring("@xml/".Length) + ".xml")).Elements();
+            foreach (var entry in entries.Where(e => e.Name.LocalName is "files-path" or "external-path"))
+            {
+                var below = System.IO.Path.GetRelativePath(System.IO.Path.Combine(Android.Content.R.DataDir, (string)entry.Attribute("path") ?? ""), file.AbsolutePath);
+                if (below.StartsWith("..") || System.IO.Path.IsPathRooted(below))
+                    continue;
+                var uri = Android.Net.Uri.Parse("content://" + authority + "/" + Uri.EscapeDataString((string)entry.Attribute("name"))
+                    + "/" + string.Join("/", below.Split(System.IO.Path.DirectorySeparatorChar).Select(Uri.EscapeDataString)));
+                Files[uri.ToString()] = file.Path;
+                return uri;
+            }
+            throw new Java.Lang.IllegalArgumentException("Failed to find configured root that contains " + file.AbsolutePath);
         }
     }
 }

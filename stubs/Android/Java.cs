@@ -25,6 +25,7 @@ namespace Java.Lang
         public override int GetHashCode() => Value?.GetHashCode() ?? base.GetHashCode();
         public override string ToString() => Value?.ToString() ?? base.ToString();
     }
+    public class IllegalArgumentException : Exception { public IllegalArgumentException(string message) : base(message) { } }
 }
 
 namespace Java.IO

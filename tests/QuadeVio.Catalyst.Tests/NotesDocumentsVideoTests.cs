@@ -449,7 +449,7 @@ namespace QuadeVio.Catalyst.Tests
             Assert.StartsWith("January report for Sam Roe.", File.ReadAllText(report));
             var intent = ActivityStack.External.Skip(opened).Single();
             Assert.Equal((Android.Content.Intent.ActionView, "text/plain"), (intent.Action, intent.Type));
-            Assert.EndsWith("Catalyst_January report.txt", intent.Data.ToString());
+            Assert.Equal("content://com.quadevio.catalyst.provider/downloads/Catalyst_January%20report.txt", intent.Data.ToString());
         }
 
         [Fact]
