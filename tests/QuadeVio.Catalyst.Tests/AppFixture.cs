@@ -59,6 +59,22 @@ namespace QuadeVio.Catalyst.Tests
 
         public static string Server { get; private set; }
 
+        /// <summary>Saves the entities to the app's store in one transaction.</summary>
+        public static void Save(params IEntity[] entities)
+        {
+            var session = AppSingleton.Instance.Session;
+            session.BeginTransaction();
+            foreach (var entity in entities) session.Save(entity);
+            session.Commit();
+        }
+
+        /// <summary>Waits until the condition holds or the time is up.</summary>
+        public static void Until(Func<bool> condition, int milliseconds = 10000)
+        {
+            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (!condition() && DateTime.UtcNow < until) System.Threading.Thread.Sleep(20);
+        }
+
         /// <summary>The server stand-in's log, a line at a time (each request's line shows its method, path, query and status).</summary>
         public static readonly System.Collections.Concurrent.ConcurrentQueue<string> ServerLog = new();
 

@@ -19,6 +19,7 @@ using QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences;
 using QuadeVio.Catalyst.Shared.Enums;
 using Xamarin.Essentials;
 using Xunit;
+using static QuadeVio.Catalyst.Tests.AppFixture;
 
 namespace QuadeVio.Catalyst.Tests
 {
@@ -304,9 +305,9 @@ namespace QuadeVio.Catalyst.Tests
             Pick("Parent training");
             Connectivity.NetworkAccess = NetworkAccess.Internet;
             DroidApp.Tap("btn_past_data");
-            for (var i = 0; i < 100 && DroidApp.Find("formResponseList") == null; i++) Thread.Sleep(50);
+            Until(() => DroidApp.Find("formResponseList") != null, 5000);
             DroidApp.Tap("01/08/2024");
-            for (var i = 0; i < 100 && DroidApp.Find("Yes") == null; i++) Thread.Sleep(50);
+            Until(() => DroidApp.Find("Yes") != null, 5000);
             DroidApp.Tap("Yes");
             Assert.Equal("Using a visual schedule", DroidApp.Find<EditText>("1").Text);
             Assert.Equal(7, DroidApp.Views.OfType<SeekBar>().Single().Progress);
@@ -344,7 +345,7 @@ namespace QuadeVio.Catalyst.Tests
             // The graph is downloaded on a thread.
             Bitmap Picture(Bitmap before = null)
             {
-                for (var i = 0; i < 100 && (graph.Drawable as BitmapDrawable)?.Bitmap is var b && (b == null || b == before); i++) Thread.Sleep(50);
+                Until(() => (graph.Drawable as BitmapDrawable)?.Bitmap is var b && b != null && b != before, 5000);
                 return ((BitmapDrawable)graph.Drawable).Bitmap;
             }
             var picture = Picture();
@@ -354,7 +355,7 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Tap("graph_button");
             DroidApp.Tap("Average Duration");
             var request = new System.Text.RegularExpressions.Regex($"GET /Charting/TargetChart\\?targetId={sitting.TargetId}&.*&graphMode=AverageDuration&.*&chartRange=MAX&");
-            for (var i = 0; i < 100 && !AppFixture.ServerLog.Any(request.IsMatch); i++) Thread.Sleep(50);
+            Until(() => ServerLog.Any(request.IsMatch), 5000);
             Assert.Contains(AppFixture.ServerLog, request.IsMatch);
 
             SecureStorage.SetAsync(Shared.ApiKeys.ServerAddress, "http://127.0.0.1:1").Wait(); // nothing answers there
@@ -362,7 +363,7 @@ namespace QuadeVio.Catalyst.Tests
             {
                 DroidApp.Tap("1Y");
                 const string error = "Unable to fetch the desired graph.  Please check your internet connection.";
-                for (var i = 0; i < 100 && !DroidApp.Texts.Contains(error); i++) Thread.Sleep(50);
+                Until(() => DroidApp.Texts.Contains(error), 5000);
                 Assert.Contains(error, DroidApp.Texts);
             }
             finally { SecureStorage.SetAsync(Shared.ApiKeys.ServerAddress, AppFixture.Server).Wait(); }

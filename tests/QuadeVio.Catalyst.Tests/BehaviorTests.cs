@@ -15,6 +15,7 @@ using QuadeVio.Catalyst.IoC;
 using QuadeVio.Catalyst.Mobile.Droid.Activities;
 using QuadeVio.Catalyst.Mobile.Droid.Activities.Phone;
 using Xunit;
+using static QuadeVio.Catalyst.Tests.AppFixture;
 
 namespace QuadeVio.Catalyst.Tests
 {
@@ -61,19 +62,6 @@ namespace QuadeVio.Catalyst.Tests
             TeachingService.Instance.StopMomentary(Guid.Empty);
             TeachingService.Instance.Cleanup();
             DroidApp.Phone();
-        }
-
-        static void Save(params IEntity[] entities)
-        {
-            var session = AppSingleton.Instance.Session;
-            session.BeginTransaction();
-            foreach (var entity in entities) session.Save(entity);
-            session.Commit();
-        }
-
-        static void Until(Func<bool> condition)
-        {
-            for (var until = DateTime.UtcNow.AddSeconds(10); !condition() && DateTime.UtcNow < until;) Thread.Sleep(20);
         }
 
         /// <summary>The teacher, the student (momentary samples every second) with the behaviours, one target and a tally

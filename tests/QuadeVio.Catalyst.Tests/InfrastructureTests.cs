@@ -10,6 +10,7 @@ using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.V1.Commands;
 using QuadeVio.Catalyst.Shared;
 using Xunit;
+using static QuadeVio.Catalyst.Tests.AppFixture;
 
 namespace QuadeVio.Catalyst.Tests
 {
@@ -24,14 +25,6 @@ namespace QuadeVio.Catalyst.Tests
         {
             Save(new Domain.Student { StudentCaseId = studentId, OrganizationId = Org, FirstName = "Ann", LastName = "Lee", StudentCode = "A1" },
                  new Domain.User { PortalUserId = userId, OrganizationId = Org, FirstName = "Tess", LastName = "Ward" });
-        }
-
-        static void Save(params IEntity[] entities)
-        {
-            var session = AppSingleton.Instance.Session;
-            session.BeginTransaction();
-            foreach (var entity in entities) session.Save(entity);
-            session.Commit();
         }
 
         static void Send(ICommand command) => CommandLogService.Instance.AddToCommandLog(command, Guid.NewGuid(), Org);

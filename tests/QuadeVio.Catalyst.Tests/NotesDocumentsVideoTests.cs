@@ -29,6 +29,7 @@ using QuadeVio.Catalyst.ViewModels.DailyNotes;
 using QuadeVio.Catalyst.ViewModels.SoapNotes;
 using Xamarin.Essentials;
 using Xunit;
+using static QuadeVio.Catalyst.Tests.AppFixture;
 using Realm = QuadeVio.Catalyst.RealmDomain;
 using XF = Xamarin.Forms;
 
@@ -67,14 +68,6 @@ namespace QuadeVio.Catalyst.Tests
             TeachingService.Instance.Cleanup();
             Connectivity.NetworkAccess = NetworkAccess.None;
             DroidApp.Phone();
-        }
-
-        static void Save(params IEntity[] entities)
-        {
-            var session = AppSingleton.Instance.Session;
-            session.BeginTransaction();
-            foreach (var entity in entities) session.Save(entity);
-            session.Commit();
         }
 
         /// <summary>The Forms page the activity shows now.</summary>
@@ -472,7 +465,7 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Contains(CommandLogService.Instance.GetAllCommandLogs(), x => x.CommandType == "SaveVideo" && x.CommandText.Contains(Path.GetFileNameWithoutExtension(file))
                 && x.CommandText.Contains("Snack time"));
             Realm.VideoTransmissionLog Log() => store.VideoLogRepository.GetByName(file);
-            for (var i = 0; i < 100 && Log()?.Status != (int)Realm.VideoTransmissionLog.VideoSyncStatus.SyncHardwareFailed; i++) Thread.Sleep(50);
+            Until(() => Log()?.Status == (int)Realm.VideoTransmissionLog.VideoSyncStatus.SyncHardwareFailed, 5000);
             Assert.True(File.Exists(Path.Combine(Paths.VideoFolder, file)));
 
             sas.SaveVideoSAS(Sam, C.Resolve<IAzureClient>().GetSASForContainer(C.Resolve<IRequestProvider>(), new[] { Sam }, "video", token).Result).Wait();

@@ -33,6 +33,7 @@ using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 using UserStudent = QuadeVio.Catalyst.Core.Domain.UserStudent;
 using Xamarin.Forms;
 using Xunit;
+using static QuadeVio.Catalyst.Tests.AppFixture;
 using Realm = QuadeVio.Catalyst.RealmDomain;
 using Navigation = QuadeVio.Catalyst.ViewModels.DailyNotes.Navigation;
 
@@ -96,14 +97,6 @@ namespace QuadeVio.Catalyst.Tests
         static void Tablet() { DeviceInfo.Idiom = DeviceIdiom.Tablet; Device.SetIdiom(TargetIdiom.Tablet); }
 
         #region Seeding
-
-        static void Save(params IEntity[] entities)
-        {
-            var session = AppSingleton.Instance.Session;
-            session.BeginTransaction();
-            foreach (var entity in entities) session.Save(entity);
-            session.Commit();
-        }
 
         /// <summary>The organization and its registration, as the sign-in keeps them.</summary>
         void SeedOrganization(Guid organizationId)
@@ -169,12 +162,6 @@ namespace QuadeVio.Catalyst.Tests
                 Status = (int)status, TrialCount = trialCount, MaintenanceLevelName = level, CanCollectMaintenance = canCollect, CurrentBaselineCount = baselineCount };
             Save(target);
             return target;
-        }
-
-        static void Until(Func<bool> condition, int milliseconds = 10000)
-        {
-            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (!condition() && DateTime.UtcNow < until) Thread.Sleep(20);
         }
 
         ListStudentsViewModel StudentList(string studentCaseId = null) => new ListStudentsViewModel(main, store, main, Analytics, C.Resolve<ITrialDataService>(),

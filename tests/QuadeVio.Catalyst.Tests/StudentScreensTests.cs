@@ -17,6 +17,7 @@ using QuadeVio.Catalyst.ViewModels.StudentSelection;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
+using static QuadeVio.Catalyst.Tests.AppFixture;
 using Realm = QuadeVio.Catalyst.RealmDomain;
 
 namespace QuadeVio.Catalyst.Tests
@@ -71,14 +72,6 @@ namespace QuadeVio.Catalyst.Tests
         {
             Xamarin.Essentials.DeviceInfo.Idiom = tablet ? Xamarin.Essentials.DeviceIdiom.Tablet : Xamarin.Essentials.DeviceIdiom.Phone;
             Device.SetIdiom(tablet ? TargetIdiom.Tablet : TargetIdiom.Phone);
-        }
-
-        static void Save(params IEntity[] entities)
-        {
-            var session = AppSingleton.Instance.Session;
-            session.BeginTransaction();
-            foreach (var entity in entities) session.Save(entity);
-            session.Commit();
         }
 
         static IEnumerable<Element> All(Element element) =>

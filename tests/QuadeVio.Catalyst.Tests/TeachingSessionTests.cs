@@ -20,6 +20,7 @@ using QuadeVio.Catalyst.Mobile.Droid.Activities;
 using QuadeVio.Catalyst.Shared;
 using Xamarin.Essentials;
 using Xunit;
+using static QuadeVio.Catalyst.Tests.AppFixture;
 
 namespace QuadeVio.Catalyst.Tests
 {
@@ -53,14 +54,6 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Close();
             TeachingService.Instance.Cleanup();
             DroidApp.Phone();
-        }
-
-        static void Save(params IEntity[] entities)
-        {
-            var session = AppSingleton.Instance.Session;
-            session.BeginTransaction();
-            foreach (var entity in entities) session.Save(entity);
-            session.Commit();
         }
 
         /// <summary>teacher1, the organization's prompt codes and a student with these targets, then a session of them
@@ -427,12 +420,6 @@ namespace QuadeVio.Catalyst.Tests
 
             Assert.Equal((0, 1), (AppSingleton.Repository.Get<Target>(hit.TargetId).FrequencyCount, AppSingleton.Repository.Get<Target>(kick.TargetId).FrequencyCount));
             Assert.Equal(3, Synced().Count(x => x == "RecordTargetFrequency"));
-        }
-
-        static void Until(Func<bool> condition, int milliseconds = 10000)
-        {
-            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (!condition() && DateTime.UtcNow < until) Thread.Sleep(20);
         }
 
         (IntervalSchedule schedule, Target play, Target turns) IntervalWorld()
