@@ -2,8 +2,7 @@
  * Builds a LoginViewModel from services that mostly come from the Autofac container and makes it
  * the page's binding source. The view model's handlers are added each time the page appears and
  * removed when it disappears. After disappearing, the page drops both the view model and its
- * binding context. Nothing here rebuilds them, so a later OnAppearing finds vm null and does
- * nothing.
+ * binding context. A later OnAppearing restores both from the view model kept at construction.
  */
 using Autofac;
 using QuadeVio.Catalyst.ViewModels.Auth;
@@ -19,6 +18,7 @@ namespace QuadeVio.Catalyst.Auth
     public partial class LoginPage : ContentPage
     {
         private LoginViewModel vm;
+        private readonly LoginViewModel pageViewModel;
 
         public LoginPage(IContainer container, bool isAddingUser = false, bool fromLogOut = false, bool skipToStudentList = false)
         {
@@ -48,11 +48,18 @@ namespace QuadeVio.Catalyst.Auth
                                     skipToStudentList);
 
             BindingContext = vm;
+            pageViewModel = vm;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
+
+            if (vm == null)
+            {
+                vm = pageViewModel;
+                BindingContext = vm;
+            }
 
             // Handlers are attached before the user-selection check runs.
             vm?.AddHandlers();
