@@ -3,7 +3,7 @@
  * DependencyService and the other services from the Autofac container, then passing them, with the
  * two flags, into a LoginViewModel that becomes the binding context. Each time the page appears it
  * hooks up the view model's handlers and then asks whether to go to user selection. When the page
- * disappears it unhooks those handlers and drops both references.
+ * disappears it unhooks those handlers and clears the binding context.
  */
 using QuadeVio.Catalyst.ViewModels.Auth;
 using Autofac;
@@ -39,6 +39,7 @@ namespace QuadeVio.Catalyst.Auth.Tablet
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            BindingContext = vm;
             vm?.AddHandlers();
             // Runs after AddHandlers, so whatever that call registers is already in place.
             vm?.ShouldNavigateToUserSelection();
@@ -48,9 +49,7 @@ namespace QuadeVio.Catalyst.Auth.Tablet
         {
             base.OnDisappearing();
             vm?.RemoveHandlers();
-            // Once this is cleared, a later OnAppearing does nothing, because both
-            // null-conditional calls are skipped and the bindings have no source left.
-            vm = null;
+            // The view model is kept so a later OnAppearing can rebind it and add its handlers again.
             BindingContext = null;
         }
     }
