@@ -24,6 +24,7 @@ namespace QuadeVio.Catalyst.Auth.Phone
     {
         PinScreenViewModel vm;
         readonly bool skipToStudentList;
+        readonly Func<PinScreenViewModel> createViewModel;
 
         public PinPhonePage(string firstName, string lastName, string location, string pin, string userId, bool skipToStudentList = false)
         {
@@ -32,10 +33,11 @@ namespace QuadeVio.Catalyst.Auth.Phone
             var container = DependencySingleton.Instance.Container;
             try
             {
-                vm = new PinScreenViewModel(container.Resolve<IOrganizationClient>(), container.Resolve<IAuthService>(), container.Resolve<IUnitOfWork>(),
+                createViewModel = () => new PinScreenViewModel(container.Resolve<IOrganizationClient>(), container.Resolve<IAuthService>(), container.Resolve<IUnitOfWork>(),
                     DependencyService.Get<IMainPage>(), container.Resolve<IAuthTokenService>(), container.Resolve<IAnalyticsService>(),
                     container.Resolve<IRequestProvider>(), container.Resolve<IUserClient>(), container.Resolve<ISupportedMobileVersionsClient>(),
                     firstName, lastName, location, pin, userId, skipToStudentList);
+                vm = createViewModel();
                 BindingContext = vm;
             }
             catch (Exception ex)
@@ -47,6 +49,11 @@ namespace QuadeVio.Catalyst.Auth.Phone
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            if (vm == null)
+            {
+                vm = createViewModel?.Invoke();
+                BindingContext = vm;
+            }
             if (skipToStudentList)
             {
                 vm?.ShouldSkipToStudentList();

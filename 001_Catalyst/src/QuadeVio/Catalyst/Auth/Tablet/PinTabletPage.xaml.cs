@@ -21,11 +21,20 @@ namespace QuadeVio.Catalyst.Auth.Tablet
         public PinScreenViewModel PinScreenViewModel { get; set; }
 
         bool skipToStudentList;
+        string userId;
         public PinTabletPage(
             string userId = null,
             bool skipToStudentList = false)
         {
             InitializeComponent();
+
+            this.userId = userId;
+            this.skipToStudentList = skipToStudentList;
+            CreateViewModels();
+        }
+
+        void CreateViewModels()
+        {
 
             var container = DependencySingleton.Instance.Container;
             var devOptions = DependencyService.Get<IMainPage>();
@@ -38,7 +47,6 @@ namespace QuadeVio.Catalyst.Auth.Tablet
             var userService = container.Resolve<IUserClient>();
             var supportedMobileVersionsClient = container.Resolve<ISupportedMobileVersionsClient>();
 
-            this.skipToStudentList = skipToStudentList;
             try
             {
                 vm = new PinScreenViewModel(organizationClient, authService, unitOfWork, devOptions, authTokenService, analyticsService, requestProvider, userService, supportedMobileVersionsClient, "", "", "", "", "", skipToStudentList);
@@ -79,6 +87,10 @@ namespace QuadeVio.Catalyst.Auth.Tablet
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            if (vm == null)
+            {
+                CreateViewModels();
+            }
             if (skipToStudentList)
             {
                 vm?.ShouldSkipToStudentList();
