@@ -23,11 +23,13 @@ namespace QuadeVio.Catalyst.SoapNotes
         private IAnalyticsService analyticsService;
         private List<Tuple<Guid, SoapNoteControlsViewModel>> itemsToAdd;
         private FormMode mode;
+        private View pageContent;
 
         public CreateEditSoapNotePage(Guid organizationId, Guid studentCaseId, Guid therapistId, Guid formId, Action loadResponses, string therapistName,
             Guid soapNoteTemplateId, Action<string, string> cancelDialog, Action resetTimeout, string locale, Action<string, string> errorDialog, bool isKindle = false)
         {
             InitializeComponent();
+            pageContent = Content;
             this.mode = FormMode.New;
             Initialize();
             Log.Information("Entering Create Mode of SOAP Note. StudentId | OrganizationId | TherapistId", studentCaseId, organizationId, therapistId);
@@ -43,6 +45,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         {
 
             InitializeComponent();
+            pageContent = Content;
             this.mode = FormMode.Edit;
             resetTimeout();
             Initialize();
@@ -89,6 +92,7 @@ namespace QuadeVio.Catalyst.SoapNotes
             try
             {
                 base.OnAppearing();
+                Content = pageContent;
 
                 BindingContext = viewModel;
             }

@@ -16,11 +16,13 @@ namespace QuadeVio.Catalyst.SoapNotes
 
         SoapNoteViewModel viewModel;
         SoapNoteTemplatesModalViewModel templateModalViewModel;
+        View pageContent;
 
         public EmptySoapNotePage(Action create, Guid studentCaseId, 
             Action exitClick, List<SoapNoteTemplates> templates)
         {
             InitializeComponent();
+            pageContent = Content;
 
             var studentDefaults = DependencySingleton.Instance.Container.Resolve<IUnitOfWork>()
                 .StudentRepository.Get(studentCaseId);
@@ -54,6 +56,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = viewModel;
             TemplateModal.BindingContext = templateModalViewModel;
 

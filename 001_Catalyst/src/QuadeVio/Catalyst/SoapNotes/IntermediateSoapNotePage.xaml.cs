@@ -15,9 +15,11 @@ namespace QuadeVio.Catalyst.SoapNotes
     {
         SoapNoteTemplatesModalViewModel modalViewModel;
         SoapNoteViewModel model;
+        View pageContent;
         public IntermediateSoapNotePage(List<SoapNoteTemplates> templates, Action create, Action ExitSoapNote)
         {
             InitializeComponent();
+            pageContent = this.Content;
             model = new SoapNoteViewModel(null, ExitSoapNote);
             modalViewModel = new SoapNoteTemplatesModalViewModel(templates, create, ExitSoapNote, model);
             if (Device.Idiom == TargetIdiom.Tablet)
@@ -33,6 +35,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            this.Content = pageContent;
             this.BindingContext = model;
             TemplateModal.BindingContext = modalViewModel;
             modalViewModel.ShowTemplateModal();

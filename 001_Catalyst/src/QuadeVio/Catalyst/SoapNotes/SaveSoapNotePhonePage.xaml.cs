@@ -26,11 +26,13 @@ namespace QuadeVio.Catalyst.SoapNotes
         private IUnitOfWork unitOfWork;
         private IAnalyticsService analyticsService;
         private bool loadingStrokes;
+        private View pageContent;
 
         public SaveSoapNotePhonePage(Guid organizationId, Guid studentCaseId, Guid therapistId, Guid formId, Action loadResponses, string therapistName,
             Guid soapNoteTemplateId, Action<string, string> cancelDialog, Action resetTimeout, string locale, Action<string, string> errorDialog, bool isKindle = false)
         {
             InitializeComponent();
+            pageContent = Content;
             Initialize();
             Log.Information("Entering Create Mode of SOAP Note. StudentId {0} | OrganizationId {1} | TherapistId {2}", studentCaseId, organizationId, therapistId);
             resetTimeout();
@@ -44,6 +46,7 @@ namespace QuadeVio.Catalyst.SoapNotes
             Guid studentCaseId, Guid organizationId, Guid soapNoteTemplateId, Guid therapistId, Action<string, string> cancelDialog, Action resetTimeout, string locale, Action<string, string> errorDialog, bool isKindle = false)
         {
             InitializeComponent();
+            pageContent = Content;
             resetTimeout();
             Initialize();
             Log.Information("Entering Edit Mode of SOAP Note. StudentId {0} | OrganizationId {1} | TherapistId {2}", studentCaseId, organizationId, therapistId);
@@ -58,8 +61,6 @@ namespace QuadeVio.Catalyst.SoapNotes
             var container = DependencySingleton.Instance.Container;
             unitOfWork = container.Resolve<IUnitOfWork>();
             analyticsService = container.Resolve<IAnalyticsService>();
-            signaturePad.StrokeCompleted += SignaturePad_StrokeCompleted;
-            signaturePad.Cleared += SignaturePad_Cleared;
         }
 
         private void AddCreateButton()
@@ -115,6 +116,9 @@ namespace QuadeVio.Catalyst.SoapNotes
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
+            signaturePad.StrokeCompleted += SignaturePad_StrokeCompleted;
+            signaturePad.Cleared += SignaturePad_Cleared;
             BindingContext = viewModel;
         }
 

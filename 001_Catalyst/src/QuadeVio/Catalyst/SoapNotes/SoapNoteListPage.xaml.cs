@@ -23,10 +23,12 @@ namespace QuadeVio.Catalyst.SoapNotes
         private SoapNoteTemplatesModalViewModel templateModalViewModel;
         private bool isUsingTeachingSession = false;
         private Guid organizationId;
+        private View pageContent;
 
         public SoapNoteListPage(IUnitOfWork unitOfWork, IAnalyticsService analyticsService, List<SoapNoteListViewModel> soapNotes, User user, Student student, Guid organizationId, Action create, Action resetTimeout, Action loadSummary, Action exitClick, List<SoapNoteTemplates> templates)
         {
             InitializeComponent();
+            pageContent = this.Content;
             soapNoteViewModel = new SoapNoteViewModel(unitOfWork, analyticsService, organizationId, user, soapNotes, templates.Count == 1 ? create : ShowModal, student.StudentCaseId, resetTimeout, loadSummary, exitClick);
             templateModalViewModel = new SoapNoteTemplatesModalViewModel(templates, create, CancelModal, soapNoteViewModel);
             if (student != null)
@@ -49,6 +51,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            this.Content = pageContent;
             BindingContext = soapNoteViewModel;
             TemplateModal.BindingContext = templateModalViewModel;
         }

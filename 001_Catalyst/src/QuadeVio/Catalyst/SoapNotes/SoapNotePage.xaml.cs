@@ -29,6 +29,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         private User user;
         private bool isUsingTeschingSession;
         private Guid organizationId;
+        private View pageContent;
         /// <summary>
         /// Constructor.
         /// </summary>
@@ -57,6 +58,7 @@ namespace QuadeVio.Catalyst.SoapNotes
             bool isKindle = false)
         {
             InitializeComponent();
+            pageContent = Content;
             unitOfWork = DependencySingleton.Instance.Container.Resolve<IUnitOfWork>();
             analyticsService = DependencySingleton.Instance.Container.Resolve<IAnalyticsService>();
             Student student = unitOfWork.StudentRepository.Get(studentCaseId);
@@ -109,6 +111,7 @@ namespace QuadeVio.Catalyst.SoapNotes
             try
             {
                 base.OnAppearing();
+                Content = pageContent;
                 BindingContext = soapNoteViewModel;
                 TemplateModal.BindingContext = templateModalViewModel;
             }

@@ -16,6 +16,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         private User user;
         private bool isUsingTeschingSession;
         private Guid organizationId;
+        private View pageContent;
 
 
         public SoapNoteSummaryPage(
@@ -33,6 +34,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         )
         {
             InitializeComponent();
+            pageContent = Content;
             user = unitOfWork.UserRepository.Get(userId);
             soapNoteViewModel = new SoapNoteViewModel(unitOfWork, analyticsService, organizationId, user, soapNotes, edit, create, null, studentCaseId, loadListPage, resetTimeout, isKindle);
             var student = unitOfWork.StudentRepository.Get(studentCaseId);
@@ -45,6 +47,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = soapNoteViewModel;
         }
 

@@ -8,15 +8,18 @@ namespace QuadeVio.Catalyst.DailyNotes.Phone
     public partial class DetailPage : ContentPage
     {
         DailyNotesListViewModel _viewModel;
+        View pageContent;
         public DetailPage(DailyNotesListViewModel ViewModel)
         {
             InitializeComponent();
+            pageContent = this.Content;
             _viewModel = ViewModel;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            this.Content = pageContent;
             this.BindingContext = _viewModel;
         }
 

@@ -12,16 +12,19 @@ namespace QuadeVio.Catalyst.DailyNotes.Phone
     public partial class EditPhonePage : ContentPage
     {
         readonly DailyNotesListViewModel viewModel;
+        View pageContent;
 
         public EditPhonePage(DailyNotesListViewModel viewModel)
         {
             InitializeComponent();
+            pageContent = Content;
             this.viewModel = viewModel;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = viewModel;
         }
 

@@ -8,6 +8,7 @@ namespace QuadeVio.Catalyst.DailyNotes.Phone
     public partial class ListPage : ContentPage
     {
         DailyNotesListViewModel dailyNoteViewModel = null;
+        View pageContent = null;
 
         /// <summary>
         /// Constructor of the class.
@@ -16,6 +17,7 @@ namespace QuadeVio.Catalyst.DailyNotes.Phone
         public ListPage(DailyNotesListViewModel viewModel)
         {
             InitializeComponent();
+            pageContent = Content;
             dailyNoteViewModel = viewModel;
         }
 
@@ -25,6 +27,7 @@ namespace QuadeVio.Catalyst.DailyNotes.Phone
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = dailyNoteViewModel;
         }
 

@@ -13,16 +13,19 @@ namespace QuadeVio.Catalyst.DailyNotes.Tablet
     public partial class EditTabletPage : ContentPage
     {
         readonly DailyNotesListViewModel viewModel;
+        View pageContent;
 
         public EditTabletPage(DailyNotesListViewModel viewModel)
         {
             InitializeComponent();
+            pageContent = Content;
             this.viewModel = viewModel;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = viewModel;
         }
 
