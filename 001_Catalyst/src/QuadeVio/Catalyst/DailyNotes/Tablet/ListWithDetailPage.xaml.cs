@@ -11,6 +11,7 @@ namespace QuadeVio.Catalyst.DailyNotes.Tablet
         #region Fields
 
         private DailyNotesListViewModel displayViewModel;
+        private View pageContent;
 
         #endregion Fields
 
@@ -21,6 +22,7 @@ namespace QuadeVio.Catalyst.DailyNotes.Tablet
             try
             {
                 InitializeComponent();
+                pageContent = Content;
                 displayViewModel = DisplayViewModel;
             }
             catch (Exception e)
@@ -36,6 +38,7 @@ namespace QuadeVio.Catalyst.DailyNotes.Tablet
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = displayViewModel;
         }
 
