@@ -36,14 +36,16 @@ namespace QuadeVio.Catalyst.DataTemplates.SoapNoteDataTemplates
             viewModel = BindingContext as SoapNoteControlsViewModel;
             if (viewModel != null)
             {
-                mapViewModel = new LocationMapViewModel(viewModel, viewModel.FormMode, viewModel.IsDraft);
+                var boundViewModel = viewModel;
+                var boundMapViewModel = new LocationMapViewModel(viewModel, viewModel.FormMode, viewModel.IsDraft);
+                mapViewModel = boundMapViewModel;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    // viewModel is checked again because a later binding change can reset the
-                    // field while LoadMap is awaited.
-                    if (await mapViewModel.LoadMap() && viewModel != null)
+                    // The fields are checked again because a later binding change can replace
+                    // them while LoadMap is awaited.
+                    if (await boundMapViewModel.LoadMap() && mapViewModel == boundMapViewModel && viewModel == boundViewModel)
                     {
-                        DisplayMap(viewModel);
+                        DisplayMap(boundViewModel);
                     }
                 });
             }
@@ -59,16 +61,17 @@ namespace QuadeVio.Catalyst.DataTemplates.SoapNoteDataTemplates
             {
                 try
                 {
+                    var loadedMapViewModel = mapViewModel;
                     Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                     {
                         // going to set position and range to 10 miles
                         var map = new Xamarin.Forms.Maps.Map(MapSpan.FromCenterAndRadius(
-                                    new Position(mapViewModel.latitude, mapViewModel.longitude), Distance.FromMiles(10)))
+                                    new Position(loadedMapViewModel.latitude, loadedMapViewModel.longitude), Distance.FromMiles(10)))
                         {
                             IsShowingUser = true,
                             MapType = MapType.Hybrid,
-                            WidthRequest = mapViewModel.mapWidth,
-                            HeightRequest = mapViewModel.mapHeight,
+                            WidthRequest = loadedMapViewModel.mapWidth,
+                            HeightRequest = loadedMapViewModel.mapHeight,
                         };
 
                         // adding the map to a container
