@@ -55,7 +55,7 @@ namespace QuadeVio.Catalyst
         private static void LeftButtonTextChanged(BindableObject header, object oldValue, object newValue)
         {
             var self = (TopNavigationHeader)header;
-            var text = newValue.ToString();
+            var text = (string)newValue;
             self.LeftButton.Text = text;
             SetVisibleIfNotEmpty(self.LeftButton, text);
         }
@@ -112,7 +112,7 @@ namespace QuadeVio.Catalyst
         private static void CenterLabelTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var self = (TopNavigationHeader)bindable;
-            self.CenterLabel.Text = newValue.ToString();
+            self.CenterLabel.Text = (string)newValue;
             SetVisibleIfNotEmpty(self.CenterLabel, (string)newValue);
         }
 
@@ -138,7 +138,7 @@ namespace QuadeVio.Catalyst
         private static void RightButtonTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var self = (TopNavigationHeader)bindable;
-            var text = newValue.ToString();
+            var text = (string)newValue;
             self.RightButton.Text = text;
             SetVisibleIfNotEmpty(self.RightButton, text);
         }
