@@ -17,9 +17,11 @@ namespace QuadeVio.Catalyst.SessionSettings.Phone
     {        
         public SelectProgramViewModel viewModel;
         public IContainer container;
+        private View pageContent;
         public SelectProgramsPhone(Guid orgId, Guid userId, string sessionGroupID, SessionKind kind)
         {
             InitializeComponent();
+            pageContent = Content;
 
             container = IoC.DependencySingleton.Instance.Container;
 
@@ -30,6 +32,15 @@ namespace QuadeVio.Catalyst.SessionSettings.Phone
             viewModel = new SelectProgramViewModel(main, unitOfWork, orgId, userId, sessionGroupID, kind, programService);
 
             BindingContext = viewModel;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (Content == null)
+                Content = pageContent;
+            if (BindingContext == null)
+                BindingContext = viewModel;
         }
 
         protected override void OnDisappearing()
