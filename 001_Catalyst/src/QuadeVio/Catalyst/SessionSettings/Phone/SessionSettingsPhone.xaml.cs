@@ -19,10 +19,12 @@ namespace QuadeVio.Catalyst.SessionSettings.Phone
     public partial class SessionSettingsPhone : ContentPage
     {
         SessionSettingsViewModel vm;
+        View pageContent;
 
         public SessionSettingsPhone(Guid orgId, Guid studentCaseId, Guid therapistId, string sessionGroupId, SessionKind sessionKind)
         {
             InitializeComponent();
+            pageContent = Content;
 
             var container = DependencySingleton.Instance.Container;
 
@@ -36,6 +38,7 @@ namespace QuadeVio.Catalyst.SessionSettings.Phone
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = vm;
         }
 
