@@ -41,10 +41,19 @@ namespace QuadeVio.Catalyst.SessionSettings.Tablet
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // Content is only built by InitializeComponent in the constructor, so this instance
-            // shows nothing if it is displayed again.
+            // Content is only built by InitializeComponent, so OnAppearing rebuilds it if this
+            // instance is displayed again.
             BindingContext = null;
             Content = null;
+        }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (Content == null)
+            {
+                InitializeComponent();
+            }
+            BindingContext = viewModel;
         }
     }
 }
