@@ -15,10 +15,12 @@ namespace QuadeVio.Catalyst.SessionSettings.Tablet
     public partial class SessionSettingsTablet : ContentPage
     {
         SessionSettingsViewModel vm;
+        View pageContent;
 
         public SessionSettingsTablet(Guid orgId, Guid studentCaseId, Guid therapistId, string sessionGroupId, SessionKind sessionKind)
         {
             InitializeComponent();
+            pageContent = Content;
 
             var container = DependencySingleton.Instance.Container;
 
@@ -31,6 +33,7 @@ namespace QuadeVio.Catalyst.SessionSettings.Tablet
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             BindingContext = vm;
         }
 
