@@ -13,7 +13,6 @@ namespace QuadeVio.Catalyst.SoapNotes
     public partial class CaptureSignatureView : ContentView
     {
         private SoapNoteControlsViewModel controlViewModel;
-        private Stream stream;
 
         public CaptureSignatureView(Guid entryId, CreateEditSoapNoteViewModel viewModel)
         {
@@ -36,6 +35,7 @@ namespace QuadeVio.Catalyst.SoapNotes
 
         private async Task LoadImage()
         {
+            Stream stream = null;
             try
             {
                 stream = await signaturePad.GetImageStreamAsync(SignatureImageFormat.Png, true, true);
