@@ -32,7 +32,7 @@ namespace QuadeVio.Catalyst.SoapNotes
             pageContent = Content;
             this.mode = FormMode.New;
             Initialize();
-            Log.Information("Entering Create Mode of SOAP Note. StudentId | OrganizationId | TherapistId", studentCaseId, organizationId, therapistId);
+            Log.Information("Entering Create Mode of SOAP Note. StudentId {StudentId} | OrganizationId {OrganizationId} | TherapistId {TherapistId}", studentCaseId, organizationId, therapistId);
 
             resetTimeout();
             viewModel = new CreateEditSoapNoteViewModel(unitOfWork, analyticsService, organizationId, studentCaseId, therapistId, formId, therapistName, soapNoteTemplateId, cancelDialog, loadResponses, locale, errorDialog);
@@ -49,7 +49,7 @@ namespace QuadeVio.Catalyst.SoapNotes
             this.mode = FormMode.Edit;
             resetTimeout();
             Initialize();
-            Log.Information("Entering Edit Mode of SOAP Note. StudentId | OrganizationId | TherapistId", studentCaseId, organizationId, therapistId);
+            Log.Information("Entering Edit Mode of SOAP Note. StudentId {StudentId} | OrganizationId {OrganizationId} | TherapistId {TherapistId}", studentCaseId, organizationId, therapistId);
 
             var properties = new Dictionary<string, string>
                 {
