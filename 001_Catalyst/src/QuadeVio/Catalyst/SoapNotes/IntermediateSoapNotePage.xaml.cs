@@ -24,10 +24,10 @@ namespace QuadeVio.Catalyst.SoapNotes
             modalViewModel = new SoapNoteTemplatesModalViewModel(templates, create, ExitSoapNote, model);
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                AbsoluteLayout.SetLayoutBounds(TemplateModal, new Rectangle(0.5, 0.2, DeviceDisplay.MainDisplayInfo.Width * 0.75, 400));
+                AbsoluteLayout.SetLayoutBounds(TemplateModal, new Rectangle(0.5, 0.2, DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density * 0.75, 400));
                 if (Device.RuntimePlatform == Device.iOS)
                 {
-                    AbsoluteLayout.SetLayoutBounds(TemplateModal, new Rectangle(0.5, 0.2, DeviceDisplay.MainDisplayInfo.Width * 0.49, 400));
+                    AbsoluteLayout.SetLayoutBounds(TemplateModal, new Rectangle(0.5, 0.2, DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density * 0.49, 400));
                 }
             }
         }
