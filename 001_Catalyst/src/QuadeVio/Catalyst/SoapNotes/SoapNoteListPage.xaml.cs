@@ -29,7 +29,7 @@ namespace QuadeVio.Catalyst.SoapNotes
         {
             InitializeComponent();
             pageContent = this.Content;
-            soapNoteViewModel = new SoapNoteViewModel(unitOfWork, analyticsService, organizationId, user, soapNotes, templates.Count == 1 ? create : ShowModal, student.StudentCaseId, resetTimeout, loadSummary, exitClick);
+            soapNoteViewModel = new SoapNoteViewModel(unitOfWork, analyticsService, organizationId, user, soapNotes, templates.Count == 1 ? create : ShowModal, student != null ? student.StudentCaseId : default, resetTimeout, loadSummary, exitClick);
             templateModalViewModel = new SoapNoteTemplatesModalViewModel(templates, create, CancelModal, soapNoteViewModel);
             if (student != null)
             {
