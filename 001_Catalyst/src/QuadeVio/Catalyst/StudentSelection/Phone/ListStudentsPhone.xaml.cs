@@ -15,10 +15,12 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
     public partial class ListStudentsPhone : ContentPage
     {
         ListStudentsViewModel vm;
+        View pageContent;
 
         public ListStudentsPhone(Guid orgId, Guid userId)
         {
             this.InitializeComponent();
+            pageContent = Content;
 
             var mainPage = DependencyService.Get<IMainPage>();
             var container = DependencySingleton.Instance.Container;
@@ -30,6 +32,13 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
             var tokenService = container.Resolve<IAuthTokenService>();
 
             vm = new ListStudentsViewModel(mainPage, unitOfWork, toast, analytics, dataService, programService, tokenService, orgId, userId, null, null);
+            BindingContext = vm;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Content = pageContent;
             BindingContext = vm;
         }
 

@@ -13,6 +13,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone {
     public partial class ManageStudentsPhone : ContentPage {
 
         private ManageStudentsViewModel vm;
+        private View pageContent;
 
         private IContainer container;
         private IUnitOfWork unitOfWork;
@@ -38,11 +39,18 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone {
             base.OnDisappearing();
             this.vm?.Cleanup();
             this.BindingContext = null;
+            if (this.Content != null) {
+                this.pageContent = this.Content;
+            }
             this.Content = null;
         }
 
         protected override void OnAppearing() {
             base.OnAppearing();
+
+            if (this.Content == null && this.pageContent != null) {
+                this.Content = this.pageContent;
+            }
 
             this.vm = new ManageStudentsViewModel(this.mainPage, this.unitOfWork, this.analyticsService, this.orgId, this.userId);
             this.BindingContext = this.vm;

@@ -18,9 +18,11 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
     public partial class StudentDetailPhone : ContentPage
     {
         private ListStudentsViewModel vm;
+        private View pageContent;
         public StudentDetailPhone(Guid orgId, Guid userId, string studentCaseId, string sessionGroupId = null)
         {
             InitializeComponent();
+            pageContent = Content;
 
             var mainPage = DependencyService.Get<IMainPage>();
             var container = DependencySingleton.Instance.Container;
@@ -37,6 +39,17 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
             BindingContext = vm;
         }
         
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (Content == null)
+            {
+                Content = pageContent;
+                BindingContext = vm;
+                vm?.RegisterHandlers();
+            }
+        }
+
         protected override void OnDisappearing()
         {
             base.OnDisappearing();

@@ -15,12 +15,14 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
     public partial class ListStudentsTablet : ContentPage
     {
         private readonly ListStudentsViewModel vm;
+        private View pageContent;
         private Guid orgId;
         private Guid userId;
 
         public ListStudentsTablet(Guid orgId, Guid userId, string studentcaseId = null, string sessionGroupId = null)
         {
             InitializeComponent();
+            pageContent = Content;
 
             var mainPage = DependencyService.Get<IMainPage>();
 
@@ -49,6 +51,17 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
                 await TrialDataFetchedText.FadeTo(1, 1500);
                 await TrialDataFetchedText.FadeTo(0, 1500);
                 vm.TrialDataFetched = false;
+            }
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (Content == null)
+            {
+                Content = pageContent;
+                BindingContext = vm;
+                vm?.RegisterHandlers();
             }
         }
 
