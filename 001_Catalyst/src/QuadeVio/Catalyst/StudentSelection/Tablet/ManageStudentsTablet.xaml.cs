@@ -14,6 +14,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
     public partial class ManageStudentsTablet : ContentPage
     {
         private ManageStudentsViewModel vm;
+        private View pageContent;
 
         private readonly IContainer container;
         private readonly IUnitOfWork unitOfWork;
@@ -25,6 +26,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
         public ManageStudentsTablet(Guid orgid, Guid userid)
         {
             InitializeComponent();
+            pageContent = Content;
 
             container = DependencySingleton.Instance.Container;
             unitOfWork = container.Resolve<IUnitOfWork>();
@@ -45,6 +47,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Content = pageContent;
             vm = new ManageStudentsViewModel(mainPage, unitOfWork, analyticsService, orgId, userId);
             BindingContext = vm;
         }
