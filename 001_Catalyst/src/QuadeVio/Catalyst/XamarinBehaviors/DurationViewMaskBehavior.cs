@@ -7,6 +7,7 @@
  */
 using QuadeVio.Catalyst.CustomControls;
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
 
@@ -16,11 +17,11 @@ namespace QuadeVio.Catalyst.XamarinBehaviors
     {
         public static DurationViewMaskBehavior Instance = new DurationViewMaskBehavior();
         /// <summary>
-        /// Static, so the cursor target and hook state are shared by every entry using this
-        /// behavior.
+        /// Static, and the cursor target and hook state are kept per entry in the maps below,
+        /// keyed by each entry using this behavior.
         /// </summary>
-        private static int cursorPosition = 0;
-        private static bool isRegistered = false;
+        private static readonly Dictionary<BorderlessEntry, int> cursorPositions = new Dictionary<BorderlessEntry, int>();
+        private static readonly HashSet<BorderlessEntry> registeredEntries = new HashSet<BorderlessEntry>();
         protected override void OnAttachedTo(BorderlessEntry entry)
         {
             entry.TextChanged += OnInput;
@@ -31,6 +32,8 @@ namespace QuadeVio.Catalyst.XamarinBehaviors
         {
             entry.TextChanged -= OnInput;
             entry.TextChanged -= SetCursor;
+            registeredEntries.Remove(entry);
+            cursorPositions.Remove(entry);
             base.OnDetachingFrom(entry);
         }
 
@@ -44,7 +47,9 @@ namespace QuadeVio.Catalyst.XamarinBehaviors
 
         private void SetCursor(object sender, TextChangedEventArgs args)
         {
-            (sender as BorderlessEntry).CursorPosition = cursorPosition;
+            var entry = sender as BorderlessEntry;
+            cursorPositions.TryGetValue(entry, out int position);
+            entry.CursorPosition = position;
         }
 
         void OnInput(object sender, TextChangedEventArgs args)
@@ -66,7 +71,7 @@ namespace QuadeVio.Catalyst.XamarinBehaviors
                     // A first digit such as "5" becomes "5_ Min, __ Sec", with the cursor after
                     // it.
                     entry.Text = $"{text}_ Min, __ Sec";
-                    cursorPosition = 1;
+                    cursorPositions[entry] = 1;
                 }
 
                 if (text.Contains("_"))
@@ -81,7 +86,7 @@ namespace QuadeVio.Catalyst.XamarinBehaviors
                             if (text[2] == '_' && text[0] != '_')
                             {
                                 entry.Text = $"{text.Substring(0, 2)} Min, __ Sec";
-                                cursorPosition = 8;
+                                cursorPositions[entry] = 8;
                             }
                         }
                     }
@@ -92,27 +97,27 @@ namespace QuadeVio.Catalyst.XamarinBehaviors
                         // Typing "3" at position 8 yields "57 Min, 3__ Sec", which is rewritten as
                         // "57 Min, 3_ Sec".
                         entry.Text = $"{text.Substring(0,2)} Min, {text[8]}_ Sec";
-                        cursorPosition = 9;
+                        cursorPositions[entry] = 9;
                     }
 
-                    if (text.Length > 1 && text[8] != '_' && text[9] != '_')
+                    if (text.Length > 1 && text[8] != '_' && text[9] != '_' && text[8] != ' ')
                     {
                         entry.Text = $"{text.Substring(0, 2)} Min, {text.Substring(8, 2)} Sec";
-                        cursorPosition = text.Length - 1;
+                        cursorPositions[entry] = text.Length - 1;
                     }                    
                 }
 
                 // Because of this toggle, SetCursor runs on every other text change, after
                 // OnInput, since it subscribes later.
-                if (isRegistered)
+                if (registeredEntries.Contains(entry))
                 {
                     entry.TextChanged -= SetCursor;
-                    isRegistered = false;
+                    registeredEntries.Remove(entry);
                 }
                 else
                 {
                     entry.TextChanged += SetCursor;
-                    isRegistered = true;
+                    registeredEntries.Add(entry);
                 }
             }
         }
