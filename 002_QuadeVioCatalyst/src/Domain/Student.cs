@@ -116,14 +116,16 @@ namespace QuadeVio.Catalyst.Domain
 
         public DateTime ConvertDateTimeToStudentTimezone(DateTime dateTimeUTC)
         {
-            var local = dateTimeUTC.AddMinutes(TimeZoneOffset);
+            var nodaInstant = Instant.FromDateTimeUtc(DateTime.SpecifyKind(dateTimeUTC, DateTimeKind.Utc));
+            var offset = DateTimeZoneProviders.Tzdb[TimeZone].GetUtcOffset(nodaInstant).ToTimeSpan();
+            var local = dateTimeUTC.Add(offset);
             var locald = DateTime.SpecifyKind(local, DateTimeKind.Local);
             return locald;
         }
 
         public DateTime ConvertDateTimeToUTC(DateTime dateTimeLocal)
         {
-            var utc = dateTimeLocal.AddMinutes(-1 * TimeZoneOffset);
+            var utc = LocalDateTime.FromDateTime(dateTimeLocal).InZoneLeniently(DateTimeZoneProviders.Tzdb[TimeZone]).ToDateTimeUtc();
             var utcd = DateTime.SpecifyKind(utc, DateTimeKind.Utc);
             return utcd;
         }
