@@ -91,6 +91,7 @@ namespace QuadeVio.Catalyst.Domain
         {
             if (SecurityPolicy != null && SecurityPolicy.Any()) return true;
             if (PromptCodes.Any()) return true;
+            if (PromptScheduleCodes != null && PromptScheduleCodes.Any()) return true;
             if (Organization != null) return true;
             if (Students.Any()) return true;
             if (Users.Any()) return true;
