@@ -125,7 +125,7 @@ namespace QuadeVio.Catalyst.Domain
         {
             var thermometer = new ThermometerCompletion();
             var desTrials = DesiredTrials ?? 5;
-            if (Status != (int)TargetStatus.Mastered)
+            if (Status == (int)TargetStatus.Mastered)
             {
                 desTrials = 1;
             }
