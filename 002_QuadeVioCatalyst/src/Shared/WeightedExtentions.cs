@@ -25,6 +25,10 @@ namespace QuadeVio.Catalyst.Shared
             }
 
             totalWeight = a_source.Sum(i => i.Weight);
+            if (totalWeight <= 0)
+            {
+                return default(TItem);
+            }
             do
             {
                 var num = r.NextDouble() * totalWeight;
