@@ -61,22 +61,32 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                     throw new StorageException(string.Format("{0} does not exist in container available at {1}", storageId, container.Uri));
                 }
 
-                using (var fsStream = File.OpenWrite(filePath))
+                try
                 {
-                    await blockBlob.DownloadToStreamAsync(fsStream, null, null, null, token.Token);
-                    if (token.IsCancellationRequested)
+                    using (var fsStream = File.OpenWrite(filePath))
                     {
-                        token.Token.ThrowIfCancellationRequested();
+                        await blockBlob.DownloadToStreamAsync(fsStream, null, null, null, token.Token);
+                        if (token.IsCancellationRequested)
+                        {
+                            token.Token.ThrowIfCancellationRequested();
+                        }
                     }
                 }
-
-                token.Dispose();
+                catch
+                {
+                    File.Delete(filePath);
+                    throw;
+                }
 
                 return true;
             }
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                token.Dispose();
             }
         }
 
