@@ -79,7 +79,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 var deletedFormEntries = apiFormEntries.Where(formEntry => formEntryIdsDeletedToUpdate.Contains(formEntry.FormEntryId)).ToList();
                 UpdateFormEntries(deletedFormEntries);
                 #endregion
-            });
+            }).GetAwaiter().GetResult();
             #endregion
         }
 
@@ -120,6 +120,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 catch (Exception ex)
                 {
                     Console.WriteLine("Exception " + ex.Message);
+                    throw;
                 }
             }
         }
