@@ -67,7 +67,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             InsertFormEntryParameter(formEntryParameters);
 
             #region SaveOrUpdate Form Entry Parameters
-            Task.Run(() =>
+            Action updateAndDelete = () =>
             {
                 var formEntryParameterIdsToUpdate = sqlFormEntryParameterIds.Intersect(apiFormEntryParameterIds).ToList();
                 var originalFormEntryParameters = eligibleFormEntryParameters.Where(formEntryParameter => formEntryParameterIdsToUpdate.Contains(formEntryParameter.Id)).ToList();
@@ -85,7 +85,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                     }
                 }
                 #endregion
-            });
+            };
+            updateAndDelete();
             #endregion
         }
 
@@ -131,9 +132,9 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
                     }
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
-
+                    Log.Error(ex, $"Error updating form entry parameters batch {i + 1} of {batches}");
                 }
                 
             }
