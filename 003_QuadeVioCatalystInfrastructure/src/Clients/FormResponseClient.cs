@@ -30,7 +30,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             try
             {
                 var token = await authTokenService.GetToken();
-                var url = $"{ GlobalSetting.Instance.ApiEndPointUrl}{ baseUrl}/{formId}/student/{studentCaseId}";
+                var url = $"{ GlobalSetting.Instance.ApiEndPointUrl}{ baseUrl}{formId}/student/{studentCaseId}";
                 var data = requestProvider.GetAsync<List<FormResponseModel>>(url, token).GetAwaiter().GetResult();
 
                 if (data != null)
