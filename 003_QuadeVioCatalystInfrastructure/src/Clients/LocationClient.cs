@@ -38,7 +38,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
                 var authToken = await authTokenService.GetToken();
                 string apiUrl = $"{GlobalSetting.Instance.ApiEndPointUrl}{baseUrl}/{organizationId}/student/{studentCaseId}/behaviorlocations?updated={ticks}";
-                var locations = requestProvider.GetAsync<System.Collections.Generic.List<LocationModel>>(apiUrl, authToken).GetAwaiter().GetResult();
+                var locations = await requestProvider.GetAsync<System.Collections.Generic.List<LocationModel>>(apiUrl, authToken);
 
                 watch.Stop();
                 DebugLog("GetLocationsAsync", apiUrl, locations.Count, "Locations");
