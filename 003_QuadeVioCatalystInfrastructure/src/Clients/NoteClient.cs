@@ -36,7 +36,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
                 var authToken = await authTokenService.GetToken();
                 string apiUrl = $"{GlobalSetting.Instance.ApiEndPointUrl}{baseUrl}/{organizationId}/student/{studentCaseId}/notes?updated={ticks}";
-                var notes = requestProvider.GetAsync<System.Collections.Generic.List<NoteModel>>(apiUrl, authToken).GetAwaiter().GetResult();
+                var notes = await requestProvider.GetAsync<System.Collections.Generic.List<NoteModel>>(apiUrl, authToken);
 
                 watch.Stop();
                 DebugLog("GetNoteAsync", apiUrl, notes.Count, "Notes");
