@@ -37,7 +37,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
                 var authToken = await authTokenService.GetToken();
                 string apiUrl = $"{GlobalSetting.Instance.ApiEndPointUrl}{baseUrl}/{organizationId}/student/{studentCaseId}/preferenceassessments?updated={ticks}";
-                var preferences = requestProvider.GetAsync<System.Collections.Generic.List<PreferenceModel>>(apiUrl, authToken).GetAwaiter().GetResult();
+                var preferences = await requestProvider.GetAsync<System.Collections.Generic.List<PreferenceModel>>(apiUrl, authToken);
 
                 watch.Stop();
                 DebugLog("GetPreferenceAssessmentsAsync", apiUrl, preferences.Count, "Preferences");
