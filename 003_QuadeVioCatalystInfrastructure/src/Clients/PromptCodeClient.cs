@@ -86,7 +86,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 		        {
 			        unitOfWork.PromptCodeRepository.Delete(promptCodeId);
 		        }
-	        });
+	        }).GetAwaiter().GetResult();
         }
 
         public void UpdatePromptCodes(List<PromptCodeModel> promptCodes)
@@ -123,8 +123,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 				        unitOfWork.PromptCodeRepository.Update(promptCode);
 			        }
 		        }
-		        catch (Exception)
+		        catch (Exception e)
 		        {
+			        TrackException(e, nameof(UpdatePromptCodes));
+			        Log.Error(e, "Error updating promptcodes batch");
 		        }
 	        }
         }
@@ -151,7 +153,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 				watch.Stop();
 
 				DebugLog(nameof(GetPromptCodesByStudentAsync), uri, model.Count, "Prompt Codes");
-				HttpCallLog(nameof(GetPromptCodesByStudentAsync), watch.Elapsed, organizationId, default);
+				HttpCallLog(nameof(GetPromptCodesByStudentAsync), watch.Elapsed, organizationId, studentCaseId);
 
 				var promptCodes = unitOfWork.PromptCodeRepository.GetStudentPromptCodes(organizationId, studentCaseId);
 
