@@ -51,8 +51,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             
 	        var eligiblePromptScheduleCodes = apiPromptScheduleCodes;
 
-	        var sqlPromptScheduleCodeIds = sqlPromptScheduleCodes.Select(x => x.PromptScheduleId).ToList();
-            var apiPromptScheduleCodeIds = eligiblePromptScheduleCodes.Select(x => x.PromptScheduleId).ToList();
+	        var sqlPromptScheduleCodeIds = sqlPromptScheduleCodes.Select(x => x.Id).ToList();
+            var apiPromptScheduleCodeIds = eligiblePromptScheduleCodes.Select(x => x.Id).ToList();
 
             if (sqlPromptScheduleCodes.Count == 0)
 	        {
@@ -61,17 +61,14 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             }
 	        
 	        var promtpScheduleCodeIdsNotInSQL = apiPromptScheduleCodeIds.Except(sqlPromptScheduleCodeIds).ToList();
-	        var missingPromptScheduleCodes = eligiblePromptScheduleCodes.Where(promptCode => promtpScheduleCodeIdsNotInSQL.Contains(promptCode.PromptScheduleId)).ToList();
+	        var missingPromptScheduleCodes = eligiblePromptScheduleCodes.Where(promptCode => promtpScheduleCodeIdsNotInSQL.Contains(promptCode.Id)).ToList();
 
 	        InsertPromptScheduleCodes(missingPromptScheduleCodes);
 
-	        Task.Run(() =>
-	        {
-		        var promptCodeScheduleIdsToUpdate = sqlPromptScheduleCodeIds.Intersect(apiPromptScheduleCodeIds).ToList();
-                var promptCodesSchedulesToUpdate = eligiblePromptScheduleCodes.Where(promptCodeSchedule => promptCodeScheduleIdsToUpdate.Contains(promptCodeSchedule.PromptScheduleId)).ToList();
-		        
-		        UpdatePromptCodes(promptCodesSchedulesToUpdate);
-	        });
+	        var promptCodeScheduleIdsToUpdate = sqlPromptScheduleCodeIds.Intersect(apiPromptScheduleCodeIds).ToList();
+            var promptCodesSchedulesToUpdate = eligiblePromptScheduleCodes.Where(promptCodeSchedule => promptCodeScheduleIdsToUpdate.Contains(promptCodeSchedule.Id)).ToList();
+	        
+	        UpdatePromptCodes(promptCodesSchedulesToUpdate);
         }
 
         private void InsertPromptScheduleCodes(List<PromptScheduleCodeModel> promptScheduleCodes)
@@ -92,10 +89,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
 	        for (var i = 0; i < batches; i++)
 	        {
-		        try
+		        var batchPromptScheduleCodes = promptScheduleCodes.Skip(500 * i).Take(500).ToList();
+		        foreach (var item in batchPromptScheduleCodes)
 		        {
-			        var batchPromptScheduleCodes = promptScheduleCodes.Skip(500 * i).Take(500).ToList();
-			        foreach (var item in batchPromptScheduleCodes)
+			        try
 			        {
 				        var promptScheduleCode = AppSingleton.Repository.Session.Get<Domain.PromptScheduleCode>(item.Id);
 
@@ -106,10 +103,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 						promptScheduleCode.PromptCodeId = item.PromptCodeId;
 						unitOfWork.PromptScheduleCodeRepository.Update(promptScheduleCode);
 			        }
-		        }
-		        catch (Exception e)
-		        {
-					System.Console.WriteLine("Exception : " + e.Message);
+			        catch (Exception e)
+			        {
+						Log.Error(e, "Error updating prompt schedule code {PromptScheduleCodeId}", item.Id);
+			        }
 		        }
 	        }
         }
