@@ -64,7 +64,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 					Log.Error("Error " + httpCallResult.StatusCode.ToString() + " " + httpCallResult.RequestMessage?.ToString());
 				}
 
-				isCompleted = true;
+				isCompleted = httpCallResult.IsSuccessStatusCode;
 			}
 			catch (Exception e)
 			{
