@@ -39,7 +39,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
                 var token = await this.authTokenService.GetToken();
 
-                var uri = $"{GlobalSetting.Instance.ApiEndPointUrl}{baseUrl}/getsoapnoteresponses/new/organization/{organizationId}/student/{studentCaseId}?updated={ticks}";
+                var uri = $"{GlobalSetting.Instance.ApiEndPointUrl}{baseUrl}getsoapnoteresponses/new/organization/{organizationId}/student/{studentCaseId}?updated={ticks}";
 
                 var items = requestProvider.GetAsync<System.Collections.Generic.List<SoapNoteResponseModel>>(uri, token).GetAwaiter().GetResult();
 
