@@ -108,6 +108,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 			user.LoginId = userModel.LoginId;
 			user.NotebookFilter = userModel.NotebookFilter;
 			user.NotebookView = userModel.NotebookView;
+			user.OrgName = userModel.OrgName;
 
 			unitOfWork.UserRepository.Update(user);
 		}

@@ -218,11 +218,11 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             {
                 string sql = "UPDATE User set Active = ?, FirstName = ?,LastName = ?,  IPadPin = ?,  CanViewAllStudents = ?," +
                              "IsCompassAdmin = ?, CanViewAllForms = ?, IsDeleted = ?, FavoritesAsString = ?,  AssignedSecurityGroups = ?," +
-                             " CanEditSoapNotes = ?, LoginId = ?,  NotebookView = ?,  NotebookFilter = ?  WHERE PortalUserId = ?";
+                             " CanEditSoapNotes = ?, LoginId = ?,  NotebookView = ?,  NotebookFilter = ?, OrgName = ?  WHERE PortalUserId = ?";
                 AppSingleton.Repository.BatchQuery(sql, user.Active, user.FirstName, user.LastName, user.IPadPin, user.CanViewAllStudents,
                      user.IsCompassAdmin, user.CanViewAllForms, user.IsDeleted, user.FavoritesAsString, user.AssignedSecurityGroups, user.CanEditSoapNotes,
                     user.LoginId,
-                    user.NotebookView, user.NotebookFilter, user.PortalUserId);
+                    user.NotebookView, user.NotebookFilter, user.OrgName, user.PortalUserId);
             }
             catch (System.Exception e)
             {
