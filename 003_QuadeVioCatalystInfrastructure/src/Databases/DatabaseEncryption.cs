@@ -53,6 +53,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Databases
                 }
                 key = Convert.ToBase64String(encryptionKey);
                 SaveEncryptionKey(key);
+                return GetEncryptionKey();
             }
             catch (Exception e) { Log.Error(e, "Error generating or storing encryption key"); }
             return "";
