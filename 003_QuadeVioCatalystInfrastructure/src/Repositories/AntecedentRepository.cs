@@ -87,7 +87,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<RealmDomain.Antecedent>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.Antecedent>().Count();
+                }
             }
             catch(Exception e)
             {

@@ -89,9 +89,11 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
 
         public int LogCount()
         {
-            var realm = Realm.GetInstance(config);
-            // Loads every entry into a list before counting, and errors are not caught.
-            return realm.All<EventLogR>().ToList().Count();
+            using (var realm = Realm.GetInstance(config))
+            {
+                // Loads every entry into a list before counting, and errors are not caught.
+                return realm.All<EventLogR>().ToList().Count();
+            }
         }
     }
 }
