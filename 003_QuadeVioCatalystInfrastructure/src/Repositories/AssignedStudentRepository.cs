@@ -76,7 +76,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<RealmDomain.AssignedStudent>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.AssignedStudent>().Count();
+                }
             }
             catch (Exception e)
             {
