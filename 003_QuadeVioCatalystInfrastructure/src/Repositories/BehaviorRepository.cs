@@ -143,8 +143,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                var realm = Realm.GetInstance(config);
-                return realm.All<QuadeVio.Catalyst.RealmDomain.Behavior>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<QuadeVio.Catalyst.RealmDomain.Behavior>().Count();
+                }
             }
             catch (Exception ex)
             {
