@@ -103,8 +103,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                var realm = Realm.GetInstance(config);
-                return realm.All<QuadeVio.Catalyst.RealmDomain.Condition>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<QuadeVio.Catalyst.RealmDomain.Condition>().Count();
+                }
             }
             catch (Exception ex)
             {
