@@ -108,8 +108,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                var realm = Realm.GetInstance(config);
-                return realm.All<QuadeVio.Catalyst.RealmDomain.Consequence>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<QuadeVio.Catalyst.RealmDomain.Consequence>().Count();
+                }
             }
             catch (Exception ex)
             {
