@@ -102,8 +102,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                var realm = Realm.GetInstance(config);
-                return realm.All<Document>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<Document>().Count();
+                }
             }
             catch (Exception ex)
             {
