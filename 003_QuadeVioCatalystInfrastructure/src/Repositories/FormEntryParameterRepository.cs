@@ -71,7 +71,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.FormBuilder.FormEntryParameters>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<QuadeVio.Catalyst.RealmDomain.FormBuilder.FormEntryParameters>().Count();
+                }
             }
             catch (Exception ex)
             {
