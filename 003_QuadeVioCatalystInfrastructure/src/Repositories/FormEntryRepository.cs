@@ -65,7 +65,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.FormBuilder.FormEntries>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<QuadeVio.Catalyst.RealmDomain.FormBuilder.FormEntries>().Count();
+                }
             }
             catch (Exception ex)
             {
@@ -111,8 +114,9 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             {
                 return AppSingleton.Repository.Get<QuadeVio.Catalyst.Domain.FormEntries>(id);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error(ex, "Error retrieving form entry");
                 return null;
             }
         }
