@@ -64,7 +64,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<FormResponseAnswer>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<FormResponseAnswer>().Count();
+                }
             }
             catch (Exception ex)
             {
