@@ -32,7 +32,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<FormResponses>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<FormResponses>().Count();
+                }
             }
             catch (Exception ex)
             {
