@@ -72,7 +72,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<Forms>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<Forms>().Count();
+                }
             }
             catch (Exception ex)
             {
