@@ -121,8 +121,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                var realm = Realm.GetInstance(config);
-                return realm.All<FunctionalAnalysisOrderedSession>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<FunctionalAnalysisOrderedSession>().Count();
+                }
             }
             catch (Exception ex)
             {

@@ -75,7 +75,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.Assessments.FunctionalAnalysis>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<QuadeVio.Catalyst.RealmDomain.Assessments.FunctionalAnalysis>().Count();
+                }
             }
             catch (Exception ex)
             {
