@@ -72,7 +72,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.IntervalSchedule>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<QuadeVio.Catalyst.RealmDomain.IntervalSchedule>().Count();
+                }
             }
             catch (Exception ex)
             {
