@@ -27,7 +27,14 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                Save(noteId, studentCaseId, title, body, therapistId, therapistName, timestamp, offset);
+                using (var realm = Realm.GetInstance(config))
+                {
+                    var note = new QuadeVio.Catalyst.RealmDomain.Note(noteId, studentCaseId, timestamp, offset, title, body, therapistId, therapistName, false);
+                    realm.Write(() =>
+                    {
+                        realm.Add(note, true);
+                    });
+                }
 
                 var command = new AddNote(
                         noteId,
@@ -152,7 +159,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.Note>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<QuadeVio.Catalyst.RealmDomain.Note>().Count();
+                }
             }
             catch (Exception ex)
             {
