@@ -41,7 +41,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.Organization>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<QuadeVio.Catalyst.RealmDomain.Organization>().Count();
+                }
             }
             catch (Exception ex)
             {
@@ -110,6 +113,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             catch (Exception ex)
             {
                 Log.Error(ex, "Error saving organization");
+                throw;
             }
         }
     }
