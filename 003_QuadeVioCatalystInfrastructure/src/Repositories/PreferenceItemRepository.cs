@@ -98,7 +98,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.Assessments.PreferenceItem>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<QuadeVio.Catalyst.RealmDomain.Assessments.PreferenceItem>().Count();
+                }
             }
             catch (Exception ex)
             {
