@@ -83,7 +83,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<QuadeVio.Catalyst.RealmDomain.Assessments.Preference>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<QuadeVio.Catalyst.RealmDomain.Assessments.Preference>().Count();
+                }
             }
             catch (Exception ex)
             {
