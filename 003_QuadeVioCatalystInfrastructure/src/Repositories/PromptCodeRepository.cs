@@ -55,7 +55,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             }
             catch (Exception exc)
             {
-                System.Console.WriteLine("Batch Insert Error : "+ exc.Message);
+                Log.Error(exc, "Batch Insert Error");
             }
 
         }
@@ -118,7 +118,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<RealmDomain.PromptCode>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.PromptCode>().Count();
+                }
             }
             catch (Exception exc)
             {
