@@ -71,6 +71,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             catch (Exception exc)
             {
                 Log.Error(exc, "Error saving registration");
+                throw;
             }
         }
 
