@@ -90,7 +90,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<RealmDomain.Reminder>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.Reminder>().Count();
+                }
             }
             catch (Exception exc)
             {
