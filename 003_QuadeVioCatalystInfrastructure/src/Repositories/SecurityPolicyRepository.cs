@@ -39,7 +39,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<RealmDomain.SecurityPolicy>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.SecurityPolicy>().Count();
+                }
             }
             catch (Exception exc)
             {
