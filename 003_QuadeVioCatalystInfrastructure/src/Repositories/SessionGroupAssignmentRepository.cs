@@ -83,7 +83,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<RealmDomain.SessionGroupAssignment>().Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.SessionGroupAssignment>().Count();
+                }
             }
             catch (System.Exception exc)
             {
