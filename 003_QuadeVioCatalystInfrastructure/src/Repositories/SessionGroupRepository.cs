@@ -191,7 +191,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realms.Realm.GetInstance(config).All<RealmDomain.SessionGroup>().Count();
+                using (var realm = Realms.Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.SessionGroup>().Count();
+                }
             }
             catch(Exception e)
             {
