@@ -149,7 +149,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realms.Realm.GetInstance(config).All<RealmDomain.SoapNoteResponse>().Count();
+                using (var realm = Realms.Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.SoapNoteResponse>().Count();
+                }
             }
             catch (Exception e)
             {
