@@ -43,7 +43,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realms.Realm.GetInstance(config).All<RealmDomain.SoapNoteTemplates>().Count();
+                using (var realm = Realms.Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.SoapNoteTemplates>().Count();
+                }
             }
             catch (Exception e)
             {
