@@ -109,7 +109,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realms.Realm.GetInstance(config).All<RealmDomain.Step>().Count();
+                using (var realm = Realms.Realm.GetInstance(config))
+                {
+                    return realm.All<RealmDomain.Step>().Count();
+                }
             }
             catch (Exception e)
             {
