@@ -110,9 +110,11 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                var realm = Realm.GetInstance(config);
-                var student = realm.All<QuadeVio.Catalyst.RealmDomain.Student>();
-                return student.Count();
+                using (var realm = Realm.GetInstance(config))
+                {
+                    var student = realm.All<QuadeVio.Catalyst.RealmDomain.Student>();
+                    return student.Count();
+                }
             }
             catch (Exception ex)
             {
@@ -156,6 +158,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             catch (Exception ex)
             {
                 Log.Error(ex, "Error saving student");
+                throw;
             }
         }
     }
