@@ -87,6 +87,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                         catch (Exception e)
                         {
                             System.Console.WriteLine(e);
+                            throw;
                         }
                     });
                 }
