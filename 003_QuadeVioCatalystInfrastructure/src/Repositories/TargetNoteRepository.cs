@@ -76,7 +76,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                return Realm.GetInstance(config).All<TargetNote>().Count();
+                using (var db = Realm.GetInstance(config))
+                {
+                    return db.All<TargetNote>().Count();
+                }
             }
             catch (Exception ex)
             {
