@@ -142,7 +142,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             var LastFirstOf2Months = now.GetLast1stXMonths(2);
             var LastFirstOf6Months = now.GetLast1stXMonths(6);
             var LastFirstOfTheYear = new DateTime(now.Year - 1, 1, 1);
-            var LastFirstOfCurrentYear = DateTime.Today;
+            var LastFirstOfCurrentYear = new DateTime(now.Year, 1, 1);
             var LastTwoWeeks = now.GetLastXWeeks(2);
             var yesterday = now.AddDays(-2);
 
