@@ -84,11 +84,14 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                var realmTeachingSessions = Realm.GetInstance(config).All<RealmDomain.TeachingSessions>();
-
-                if (realmTeachingSessions != null)
+                using (var realm = Realm.GetInstance(config))
                 {
-                    return realmTeachingSessions.Count();
+                    var realmTeachingSessions = realm.All<RealmDomain.TeachingSessions>();
+
+                    if (realmTeachingSessions != null)
+                    {
+                        return realmTeachingSessions.Count();
+                    }
                 }
             }
             catch (Exception ex)
