@@ -28,6 +28,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             catch (System.Exception e)
             {
                 Log.Error(e, "Error saving user registration");
+                throw;
             }
         }
 
