@@ -143,6 +143,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             catch (Exception e)
             {
                 Log.Error(e, "Error saving user");
+                throw;
             }
         }
 
