@@ -129,6 +129,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 return false;
             }
             Guid? organizationId = tokenService.GetOrganizationId(token);
+            if (!organizationId.HasValue)
+            {
+                return false;
+            }
             var history = unitOfWork.AuthHistoryRepository.GetOrganizationHistory(organizationId.Value);
             if (history != null)
             {

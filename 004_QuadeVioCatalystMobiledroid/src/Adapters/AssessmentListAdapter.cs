@@ -59,7 +59,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             var authTokenService = container.Resolve<IAuthTokenService>();
             formSecurityService = container.Resolve<IFormSecurityService>();
             var authToken = authTokenService.GetToken().Result;
-            organizationId = authTokenService.GetOrganizationId(authToken).Value;
+            organizationId = authTokenService.GetOrganizationId(authToken).GetValueOrDefault();
 
             this.totalGroupCount = 3;
             this.LoadData();
