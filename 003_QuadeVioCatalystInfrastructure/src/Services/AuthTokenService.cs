@@ -32,13 +32,14 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         /// <summary>
         /// Returns true when an error occurred, so false means success. An existing entry is
         /// deserialized and updated, which keeps other users' tokens; with no entry a new
-        /// UserTokens is started. SaveTokenToStorage catches its own exceptions, so the catch here
-        /// runs only when reading or deserializing the entry fails. It then overwrites the entry
+        /// UserTokens is started. A failed write in SaveTokenToStorage is rethrown and also ends in
+        /// true; only when reading or deserializing the entry fails is the entry overwritten
         /// with an empty string, which drops every stored user.
         /// </summary>
         public async Task<bool> Save(Guid userId, string accessToken, string refreshToken)
         {
             bool isError = false;
+            bool entryRead = false;
             try
             {
                 var tokenValues = await SecureStorage.GetAsync("Token");
@@ -46,10 +47,12 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 if (!string.IsNullOrEmpty(tokenValues))
                 {
                     var userTokens = JsonConvert.DeserializeObject<UserTokens>(tokenValues);
+                    entryRead = true;
                     await SaveTokenToStorage(userTokens, userId, accessToken, refreshToken);
                     return isError;
                 }
 
+                entryRead = true;
                 var userToken = new UserTokens();
                 await SaveTokenToStorage(userToken, userId, accessToken, refreshToken);
 
@@ -57,7 +60,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             catch (Exception ex)
             {
                 isError = true;
-                await SecureStorage.SetAsync("Token", "");
+                if (!entryRead)
+                    await SecureStorage.SetAsync("Token", "");
                 Log.Error(ex, "Error saving token");
             }
 
@@ -159,7 +163,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
         /// <summary>
         /// Mutates the passed UserTokens through SaveToken and replaces the whole entry with it;
-        /// errors are only logged, so Save does not learn that this write failed.
+        /// errors are logged and rethrown, so Save learns that this write failed.
         /// </summary>
         private async Task SaveTokenToStorage(UserTokens userToken, Guid userId, string accessToken, string refreshToken)
         {
@@ -174,6 +178,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             catch (Exception ex)
             {
                 Log.Error(ex, "Error serializing tokens");
+                throw;
             }
         }
 
@@ -410,8 +415,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         }
 
         /// <summary>
-        /// Calls Logout for the user on the deserialized object; read and call errors are logged,
-        /// not thrown.
+        /// Calls Logout for the user on the deserialized object and writes it back; read, call and
+        /// write errors are logged, not thrown.
         /// </summary>
         public async System.Threading.Tasks.Task Logout(Guid userId)
         {
@@ -422,7 +427,12 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 var userToken = JsonConvert.DeserializeObject<UserTokens>(tokenValues);
 
                 if (userToken is not null)
-                { userToken.Logout(userId); }
+                {
+                    userToken.Logout(userId);
+
+                    string userTokenJson = JsonConvert.SerializeObject(userToken, Newtonsoft.Json.Formatting.Indented);
+                    await SecureStorage.SetAsync("Token", userTokenJson);
+                }
             }
             catch (Exception ex)
             {
