@@ -76,7 +76,6 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             // Dictionary with values for the authorize request
             var dictionary = new Dictionary<string, string>();
             dictionary.Add("client_id", clientId);
-            dictionary.Add("client_secret", secret);
             dictionary.Add("response_type", "code id_token");
             dictionary.Add("scope", "openid profile DeviceService offline_access");
             dictionary.Add("redirect_uri", "catalyst-auth://localhost/");
@@ -147,7 +146,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 clientId = "<android-client-id>";
             }
 
-            string data = string.Format("grant_type=authorization_code&code={0}&redirect_uri={1}&code_verifier{2}", code, "catalyst-auth://localhost/", codeVerifier);
+            string data = string.Format("grant_type=authorization_code&code={0}&redirect_uri={1}&code_verifier={2}", code, "catalyst-auth://localhost/", codeVerifier);
 
             return await requestProvider.PostAsync<UserToken>(Shared.GlobalSetting.Instance.TokenUrl, data, clientId, secret);
         }
