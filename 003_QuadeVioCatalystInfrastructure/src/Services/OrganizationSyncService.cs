@@ -41,6 +41,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         /// together with the subscription.
         /// </summary>
         static bool IsInternetConnectivityEventHandlerAttached = false;
+        private int syncClaimed;
         #endregion
 
         #region Properties
@@ -94,7 +95,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         public async Task<bool> Sync(string token, bool firstTimeLogin = false)
         {
             //if sync is already running then return
-            if (IsSyncing == true)
+            if (Interlocked.CompareExchange(ref syncClaimed, 1, 0) != 0)
             {
                 await Task.CompletedTask;
                 return false;
@@ -172,6 +173,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             finally
             {
                 IsSyncing = false;
+                Interlocked.Exchange(ref syncClaimed, 0);
             }
 
             return true;
@@ -226,7 +228,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         public async void SyncFormsForNewSoapNoteTemplate(Guid organizationId, Guid userId)
         {
             var token = await authTokenService.GetToken();
-            long ticks = unitOfWork.SyncLogRepository.GetSyncLog(organizationId, SyncLogType.Default).LastSyncDate.ToUniversalTime().Ticks;
+            SyncLog log = unitOfWork.SyncLogRepository.GetSyncLog(organizationId, SyncLogType.Default);
+            long ticks = log == null ? 0 : log.LastSyncDate.ToUniversalTime().Ticks;
             provider.FormEntryParameterClient.GetFormEntryParameterAsync(organizationId, userId, token, ticks);
             provider.FormEntryClient.GetFormEntriesAsync(organizationId, token, ticks);
         }
@@ -237,7 +240,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         public async void SyncNewSoapNoteTeamplate(Guid organizationId, Guid userId)
         {
             var token = await authTokenService.GetToken();
-            long ticks = unitOfWork.SyncLogRepository.GetSyncLog(organizationId, SyncLogType.Default).LastSyncDate.ToUniversalTime().Ticks;
+            SyncLog log = unitOfWork.SyncLogRepository.GetSyncLog(organizationId, SyncLogType.Default);
+            long ticks = log == null ? 0 : log.LastSyncDate.ToUniversalTime().Ticks;
 
             provider.TemplateClient.GetTemplateAsync(organizationId, token, ticks);
         }
