@@ -62,9 +62,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             {
                 // With a last check at 10:00:00 and the default delay of 30, this becomes true
                 // once the time of day passes 10:00:30.
-                var nextCheck = TimeSpan.FromSeconds(lastCheckTime.TotalSeconds + ReminderCheckDelay);
                 var now = DateTime.Now.TimeOfDay;
-                return now > nextCheck;
+                var elapsed = now - lastCheckTime;
+                if (elapsed < TimeSpan.Zero) { elapsed += TimeSpan.FromDays(1); }
+                return elapsed.TotalSeconds > ReminderCheckDelay;
             }
         }
 
