@@ -65,7 +65,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
         /// <summary>
         /// Waits synchronously for a GET and reports its status. Any exception, such as a failed
-        /// connection or a timeout, makes it return true.
+        /// connection or a timeout, makes it return false.
         /// </summary>
         public bool IsSuccessful(string uri, string token = "")
         {
@@ -76,7 +76,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             }
             catch
             {
-                return true;
+                return false;
             }
         }
 
