@@ -115,8 +115,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         {
             try
             {
-                await provider.SaveVideoService.UploadVideoQueue()
-                    .ContinueWith(production => provider.SaveVideoService.CheckVideoInProduction(userId, organizationId));
+                await provider.SaveVideoService.UploadVideoQueue();
+                await provider.SaveVideoService.CheckVideoInProduction(userId, organizationId);
                 await provider.SaveVideoService.UpdateLegacyVideos();
                 await provider.SaveVideoService.RemoveLogItems();
             }
@@ -138,7 +138,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
             bool isLoggedIn = await authTokenService.IsLoggedIn();
             SyncingQueue syncQueueItem = unitOfWork.QueueRepository.GetById(studentCaseId);
-            if (!isLoggedIn || !syncQueueItem.OnDevice)
+            if (!isLoggedIn || syncQueueItem == null || !syncQueueItem.OnDevice)
             {
                 //We don't want to keep syncing for other students
                 //Need some exit path.
@@ -353,8 +353,17 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         /// </summary>
         public async Task SyncVideosAndData(Guid organizationId, Guid userId, Action completionJob = null, Action errorHandler = null)
         {
-            await syncTokenService.Refresh(PageNameAnalytics);
-            await provider.SaveVideoService.UploadVideoQueue();
+            try
+            {
+                await syncTokenService.Refresh(PageNameAnalytics);
+                await provider.SaveVideoService.UploadVideoQueue();
+            }
+            catch (Exception e) when (errorHandler != null)
+            {
+                Log.Error(e, "Error syncing videos and data");
+                errorHandler.Invoke();
+                return;
+            }
             completionJob?.Invoke();
         }
 
@@ -555,10 +564,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 return; //It is assumed that no documents got new URLs if there aren't dirty Documents records to check
 
             // Records that are deleted or no longer sent to the device are removed locally, and
-            // every record not deleted is downloaded. Both sets are lazy queries over
+            // every other record is downloaded. Both sets are lazy queries over
             // dirtyDocuments and are evaluated in the loops below.
             var markedForDelDocuments = dirtyDocuments.Where(doc => doc.IsDeleted || !doc.SendToDevice);
-            var filesToDownload = dirtyDocuments.Where(doc => !doc.IsDeleted);
+            var filesToDownload = dirtyDocuments.Where(doc => !doc.IsDeleted && doc.SendToDevice);
             var studentCaseIds = filesToDownload.GroupBy(doc => doc.StudentCaseIdGuid)
                 .Select(studentGroups => studentGroups.Key).ToList();
 
@@ -571,7 +580,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 try
                 {
                     var sasDict = azureClient.GetSASForContainer(requestProvider, new Guid[] { x }, "documents", token).Result;
-                    azureTokenService.SaveDocumentSAS(x, sasDict);
+                    if (!azureTokenService.SaveDocumentSAS(x, sasDict).Result)
+                    {
+                        Log.Error("Documents will not sync there was an error saving Azure SAS token");
+                    }
                 }
                 catch (Exception e)
                 {
