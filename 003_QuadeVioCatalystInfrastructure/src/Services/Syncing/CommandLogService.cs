@@ -228,9 +228,19 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             IsUploadInProgress = true;
-            await this.UploadToAPI();
-            // The flag is cleared only after UploadToAPI has returned.
-            IsUploadInProgress = false;
+            try
+            {
+                await this.UploadToAPI();
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "StartUpload");
+            }
+            finally
+            {
+                // The flag is cleared only after UploadToAPI has returned or thrown.
+                IsUploadInProgress = false;
+            }
         }
 
         /// <summary>
@@ -427,17 +437,25 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             // The transaction opens before the handler lookup. Commit runs only when Execute
             // returns without throwing.
             AppSingleton.Instance.Session.BeginTransaction();
-            var type = command.GetType();
-            if (!commandHandlers.ContainsKey(type))
+            try
             {
-                throw new InvalidOperationException("Could not find command handler for command type [" + type.Name + "]");
+                var type = command.GetType();
+                if (!commandHandlers.ContainsKey(type))
+                {
+                    throw new InvalidOperationException("Could not find command handler for command type [" + type.Name + "]");
+                }
+                // A new handler is built for each command, with the session passed as its one
+                // constructor argument. Handler classes therefore need a constructor that takes the
+                // session.
+                ICommandHandler commandHandler = Activator.CreateInstance(commandHandlers[type], AppSingleton.Instance.Session) as ICommandHandler;
+                commandHandler.Execute(command);
+                AppSingleton.Instance.Session.Commit();
             }
-            // A new handler is built for each command, with the session passed as its one
-            // constructor argument. Handler classes therefore need a constructor that takes the
-            // session.
-            ICommandHandler commandHandler = Activator.CreateInstance(commandHandlers[type], AppSingleton.Instance.Session) as ICommandHandler;
-            commandHandler.Execute(command);
-            AppSingleton.Instance.Session.Commit();
+            catch
+            {
+                AppSingleton.Instance.Session.RollBack();
+                throw;
+            }
         }
 
         #endregion Private Methods
