@@ -106,6 +106,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
         /// count on every pass.
         /// </summary>
         static bool IsDownloadInProgress;
+        private static readonly object DownloadLock = new object();
 
         #region Constants
         /// <summary>
@@ -205,10 +206,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
         /// </summary>
         private async Task DownloadFromAPI(Guid userId)
         {
-            if (IsDownloadInProgress)
-                return;
+            lock (DownloadLock)
+            {
+                if (IsDownloadInProgress)
+                    return;
 
-            IsDownloadInProgress = true;
+                IsDownloadInProgress = true;
+            }
 
             // The count is re-read each pass, so learners queued while a download runs are picked
             // up before the loop ends.
@@ -248,7 +252,17 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
                 // connectivity, and links the learner to the user.
                 if (syncQueue.Instruction == (int)StudentSyncAction.Sync)
                 {
-                    bool success = (await SyncStudentData(syncQueue));
+                    bool success;
+                    try
+                    {
+                        success = (await SyncStudentData(syncQueue));
+                    }
+                    catch (Exception e)
+                    {
+                        analyticsService.TrackErrorByMethodName(e, "SyncStudentData");
+                        Log.Error(e, "SyncStudentData");
+                        success = false;
+                    }
 
                     if (!success)
                     {
@@ -279,9 +293,19 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
                 } // we may want to check if there is another process for the student already when changing the SyncLog
                 else if (syncQueue.Instruction == (int)StudentSyncAction.DeltaSync)
                 {
-                    // There is no success flag here. An exception from any fetch propagates out of
-                    // DownloadFromAPI instead of being turned into a removal.
-                    await SyncStudentDeltaData(syncQueue);
+                    // There is no success flag here. An exception from any fetch is logged and
+                    // the entry removed, as with a failed full sync.
+                    try
+                    {
+                        await SyncStudentDeltaData(syncQueue);
+                    }
+                    catch (Exception e)
+                    {
+                        analyticsService.TrackErrorByMethodName(e, "SyncStudentDeltaData");
+                        Log.Error(e, "SyncStudentDeltaData");
+                        unitOfWork.StudentSyncQueueRepository.RemoveStudentSyncQueue(syncQueue.StudentId, syncQueue.UserId);
+                        continue;
+                    }
                     unitOfWork.StudentSyncQueueRepository.UpdateStatusStudentSyncQueue(syncQueue.StudentId, (int)StudentSyncStatus.Downloaded, syncQueue.UserId);
                     BackgroundRefreshSasTokens(syncStartDate, syncQueue.StudentId);
 
@@ -426,14 +450,14 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             // IncrementCount, so the last step brings the count to the total.
             CurrentSyncProgress = new SyncProgress(22);
 
-            // ContinueWith runs the increment whether the fetch completed, faulted or was
-            // cancelled. Awaiting the continuation does not rethrow the fetch's exception, so
-            // progress still advances and the sequence carries on past a failed fetch.
+            // ContinueWith runs the increment only when the fetch completed. Otherwise the
+            // continuation is cancelled, awaiting it throws, and the sequence stops at the failed
+            // fetch.
             await provider.StudentClient.GetStudentsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(studentIncrement => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(studentIncrement => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.TargetClient.GetTargetsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             // Connectivity is checked only between groups. A drop during a fetch is noticed at the
             // next check, after the remaining fetches of that group have run.
@@ -444,10 +468,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.TargetNoteClient.GetTargetNotesAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.StepClient.GetStepsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -456,10 +480,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.AntecedentClient.GetAntecedentsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.SessionGroupClient.GetSessionGroupsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -468,13 +492,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.SessionGroupAssignmentClient.GetSessionGroupAssignmentAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.IntervalScheduleClient.GetIntervalSchedulesAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.ReminderClient.GetRemindersAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -483,10 +507,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.NoteClient.GetNoteAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.BehaviorClient.GetBehaviorAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -495,10 +519,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.LocationClient.GetLocationsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.ConsequenceClient.GetConsequencesAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -507,10 +531,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.PromptCodeClient.GetPromptCodesByStudentAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.FunctionalAnalysisClient.GetFunctionalAnalysisAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -519,13 +543,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.FaOrderedSessionClient.GetFaOrderedSessionAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.PreferenceClient.GetPreferenceAssessmentsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.PreferenceItemClient.GetPreferenceItemsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -534,13 +558,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             }
 
             await provider.TeachingSessionClient.GetTeachingAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.SoapNoteResponseClient.GetSoapNoteResponsesAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             await provider.FormResponseAnswerClient.GetAnswersAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith(incrementFunction => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             if (IsInternetDisconnected())
             {
@@ -552,8 +576,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             // The final increment therefore follows the start of the document pass, not the end of
             // its downloads.
             await provider.DocumentClient.GetDocumentsAsync(organizationId, studentCaseId, ticks)
-                .ContinueWith<Task>(download => DownloadDocuments())
-                .ContinueWith(documentIncrement => IncrementCount(studentCaseId, CurrentSyncProgress));
+                .ContinueWith<Task>(download => DownloadDocuments(), TaskContinuationOptions.OnlyOnRanToCompletion)
+                .ContinueWith(documentIncrement => IncrementCount(studentCaseId, CurrentSyncProgress), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             return await Task.FromResult(true);
         }
@@ -614,7 +638,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             // As in the full sync, the task returned by DownloadDocuments is not awaited, so this
             // method can return before document downloads finish.
             await provider.DocumentClient.GetDocumentsAsync(organizationId, studentCaseId, ticks)
-                  .ContinueWith<Task>(download => DownloadDocuments());
+                  .ContinueWith<Task>(download => DownloadDocuments(), TaskContinuationOptions.OnlyOnRanToCompletion);
         }
 
         /// <summary>
@@ -656,7 +680,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             // Both are deferred LINQ queries, evaluated against the list each time they are
             // enumerated below.
             var deleted = documents.Where(doc => doc.IsDeleted || !doc.SendToDevice);
-            var toDownload = documents.Where(doc => !doc.IsDeleted);
+            var toDownload = documents.Where(doc => !doc.IsDeleted && doc.SendToDevice);
 
             // One entry per distinct learner among the documents to download; learners whose
             // documents are all deleted get no SAS entry.
