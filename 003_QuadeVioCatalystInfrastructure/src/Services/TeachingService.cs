@@ -240,10 +240,9 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 var allPrograms = GetAllPrograms(sessionKind);
                 var progams_state = unitOfWork.TeachingStateRepository.GetState(Student.StudentCaseId);
 
-                // The merge is decided by count alone and counts saved entries across all session
-                // groups: 5 available against 4 saved triggers it, while equal counts skip it even
-                // if the names differ.
-                if (allPrograms.Count > progams_state.Programs.Count)
+                // The merge runs whenever an available program has no saved entry in any session
+                // group.
+                if (allPrograms.Any(x => !progams_state.Programs.Any(y => y.Name == x)))
                 {
                     //need to update
                    var newPrograms =  SaveNewSyncedPrograms(allPrograms, progams_state.Programs);
@@ -272,7 +271,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
                     var allPrograms = GetAllPrograms(sessionKind);
 
-                    if(allPrograms.Count > programsList.Count)
+                    if(allPrograms.Any(x => !programsList.Any(y => y.Name == x)))
                     {
                         var newPrograms = SaveNewSyncedPrograms(allPrograms, programsList);
                         selectedPrograms.AddRange(newPrograms);
@@ -577,6 +576,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             NumberOfMomentumProbes = 2;
             RunSpecificSessionGroup = null;
             selectedPrograms = null;
+            currentProgram = null;
             TargetSelectionMode = TargetSelectionMode.WeightedLeastFrequent;
         }
 
@@ -1192,6 +1192,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         {
             try
             {
+                lock (MomentaryOptions)
                 if (MomentaryOptions.TryGetValue(key, out var momentaryTimeOption))
                 {
                     momentaryTimeOption.IsRunning = true;
@@ -1220,6 +1221,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         /// </summary>
         public void StopMomentary(Guid key)
         {
+            lock (MomentaryOptions)
             if (MomentaryOptions.TryGetValue(key, out var momentaryTimeOption))
             {
                 momentaryTimeOption.IsRunning = false;
@@ -1310,7 +1312,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                         ShowMomentaryScreen(key);
 
                         momentaryTimeOption.LastTimeShown = SystemTime.UtcNow;
-                        MomentaryOptions[key] = momentaryTimeOption;
+                        lock (MomentaryOptions)
+                        {
+                            MomentaryOptions[key] = momentaryTimeOption;
+                        }
                     }
                 }
             }
@@ -1478,8 +1483,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
         /// <summary>
         /// Loads acquisition targets, then, if momentum is on, the momentum pool chosen by
-        /// MaintenaceLevelToPullFrom; CURRENT_PLAYLIST requires RunSpecificSessionGroup to be set,
-        /// since reading Value on null throws.
+        /// MaintenaceLevelToPullFrom; CURRENT_PLAYLIST without RunSpecificSessionGroup gives an
+        /// empty pool.
         /// </summary>
         void LoadTeachingTargets()
         {
@@ -1508,7 +1513,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             }
             else if (MaintenaceLevelToPullFrom == TeachingService.CURRENT_PLAYLIST)
             {
-                MomentumList = AppSingleton.Repository.GetMomentumTargetsForPlaylist(TargetKind.Target, studentCaseId, RunSpecificSessionGroup.Value);
+                MomentumList = RunSpecificSessionGroup.HasValue ? AppSingleton.Repository.GetMomentumTargetsForPlaylist(TargetKind.Target, studentCaseId, RunSpecificSessionGroup.Value) : new List<Target>();
             }
             else
             {
