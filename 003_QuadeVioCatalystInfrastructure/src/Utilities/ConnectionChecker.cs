@@ -11,10 +11,11 @@ namespace QuadeVio.Catalyst.Infrastructure.Utilities
             url = Xamarin.Essentials.SecureStorage.GetAsync(Shared.ApiKeys.ServerAddress).Result ?? url;
             try
             {
-                HttpClient client = new HttpClient();
-                client.Timeout = new System.TimeSpan(0, 0, 0, 15);
-                var response = client.GetStringAsync(url).Result;
-                client.Dispose();
+                using (HttpClient client = new HttpClient())
+                {
+                    client.Timeout = new System.TimeSpan(0, 0, 0, 15);
+                    var response = client.GetStringAsync(url).Result;
+                }
                 return true;
             }
             catch

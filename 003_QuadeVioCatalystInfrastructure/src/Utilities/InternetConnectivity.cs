@@ -18,10 +18,11 @@ namespace QuadeVio.Catalyst.Infrastructure.Utilities
             {
                 //ATTN: The ServerAddress setting, else hard-coded (rather than Const in Catalyst Shared) because Catalyst Shared has Database connection; when we have a pinging service with out another, we can use a constant value
                 string url = SecureStorage.GetAsync(Shared.ApiKeys.ServerAddress).Result ?? "https://www.google.com";
-                HttpClient client = new HttpClient();
-                client.Timeout = new System.TimeSpan(0, 0, 0, 15);
-                var response = client.GetStringAsync(url).Result;
-                client.Dispose();
+                using (HttpClient client = new HttpClient())
+                {
+                    client.Timeout = new System.TimeSpan(0, 0, 0, 15);
+                    var response = client.GetStringAsync(url).Result;
+                }
                 return true;
             }
             catch
