@@ -134,10 +134,10 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
 
                 #endregion
 
-                // SyncAttempts starts at 0 and UTCOffset is fixed at 0. CreatedDate is local time
-                // and decides upload order in GetNextCommand.
+                // SyncAttempts starts at 0 and UTCOffset is the local offset in minutes. CreatedDate is
+                // local time and decides upload order in GetNextCommand.
                 newCommand.CreatedDate = DateTime.Now;
-                newCommand.UTCOffset = 0;
+                newCommand.UTCOffset = (long)TimeZoneInfo.Local.GetUtcOffset(newCommand.CreatedDate).TotalMinutes;
                 newCommand.DeviceId = AppSingleton.Instance.DeviceInfo.UniqueIdentifier;
                 newCommand.SyncAttempts = 0;
                 unitOfWork.CommandLogRepository.CreateCommandLog(newCommand);

@@ -32,6 +32,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
         /// </summary>
         static Dictionary<Type, Type> commandHandlers = new Dictionary<Type, Type>();
         private ISession session;
+        private readonly ConcurrentDictionary<ICommand, Guid> sessionLogged = new ConcurrentDictionary<ICommand, Guid>();
         private static CommandBus instance;
 
         /// <summary>
@@ -195,11 +196,13 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
             
             string commandType = command.GetType().Name;
             string commandText = Newtonsoft.Json.JsonConvert.SerializeObject(command);
-            int utcOffset = 0;
+            int utcOffset = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes;
             string deviceId = AppSingleton.Instance.DeviceInfo.UniqueIdentifier;
             // The same new Guid is the RealmId of the session entry and the Id of the Realm entry,
             // which links the two copies of one command.
-            Guid realmId = Guid.NewGuid();
+            Guid realmId;
+            bool inSession = sessionLogged.TryGetValue(command, out realmId);
+            if (!inSession) { realmId = Guid.NewGuid(); }
 
             var eventLog = new Domain.EventLog
             {
@@ -211,7 +214,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
                 CommandText = commandText
             };
 
-            session.AddToEventLog(eventLog);
+            if (!inSession) { session.AddToEventLog(eventLog); sessionLogged[command] = realmId; }
 
             var eventLogRealm = new Domain.EventLogR()
             {
@@ -223,6 +226,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
                 CommandText = commandText,
             };
             unitOfWork.EventLogRepository.Save(eventLogRealm);
+            sessionLogged.TryRemove(command, out realmId);
         }
 
         private void ExecuteCommand(ICommand command)
