@@ -25,6 +25,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
                 if (currentTimers.ContainsKey(id))
                 {
                     currentTimers[id].StartTime = DateTime.Now;
+                    currentTimers[id].EndTime = null;
                     return;
                 }
 
