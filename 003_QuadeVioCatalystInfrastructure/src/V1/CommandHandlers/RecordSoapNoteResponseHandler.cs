@@ -54,7 +54,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.CommandHandlers
                     FormResponseAnswerId = Guid.NewGuid(),
                     FormEntryId = a.FormEntryId,
                     Answer = a.Answer,
-                    FormResponseId = a.FormResponseId
+                    FormResponseId = soapNote.FormResponseId
                 };
 
                 Session.Save(answers);
