@@ -26,6 +26,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Commands
             ImageAsBase64String = imageAsBase64String;
             Latitude = latitude;
             Longitude = longitude;
+            TimeStampOffset = timeStampOffset;
         }
 
         public void Validate()
