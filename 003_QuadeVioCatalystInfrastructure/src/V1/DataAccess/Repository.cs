@@ -180,7 +180,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
             var last1st2OrMoredMonths = now.GetLast1stXMonths(2);
             var last1st6OrMoredMonths = now.GetLast1stXMonths(6);
             var last1stOfYear = new DateTime(now.Year - 1, 1, 1);
-            var DayOf = DateTime.Today;
+            var DayOf = now.Date;
             var last2Weeks = now.GetLastXWeeks(2);
             var last2Days = now.AddDays(-2);
 
@@ -754,7 +754,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                     var trials = data.Select(x => x.PromptCodeAbbrev);
                     targetDataSummary.Trials = string.Join(" ", trials);
                     targetDataSummary.TrialCount = correctAnswers.Count();
-                    double percentage = ((correctAnswers.Where(x => x == true).Count() * 1.0) / (correctAnswers.Count() * 1.0)) * 100;
+                    double percentage = correctAnswers.Count() == 0 ? 0 : ((correctAnswers.Where(x => x == true).Count() * 1.0) / (correctAnswers.Count() * 1.0)) * 100;
                     targetDataSummary.Percentage = string.Format("{0:0.##}%", percentage);
                     break;
                 case 6: //Toilet
