@@ -171,7 +171,10 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
             }
             foreach (var entity in attachedBehaviors)
             {
-                attachedEntities.Remove(entity);
+                lock (attachedEntities)
+                {
+                    attachedEntities.Remove(entity);
+                }
                 try
                 {
                     int count = db.Update(entity);
@@ -197,7 +200,10 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
             }
             foreach (var entity in attachedTargets)
             {
-                attachedEntities.Remove(entity);
+                lock (attachedEntities)
+                {
+                    attachedEntities.Remove(entity);
+                }
                 try
                 {
                     int count = db.Update(entity);
