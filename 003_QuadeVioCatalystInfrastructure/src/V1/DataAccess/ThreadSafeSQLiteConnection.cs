@@ -34,6 +34,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public int Insert(object obj)
         {
+            lock (TRANSACTION_LOCK)
             lock (DB_LOCK)
             {
                 try
@@ -51,6 +52,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public int Update(object obj)
         {
+            lock (TRANSACTION_LOCK)
             lock (DB_LOCK)
             {
                 return connection.Update(obj);
@@ -59,6 +61,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public int Delete(object obj)
         {
+            lock (TRANSACTION_LOCK)
             lock (DB_LOCK)
             {
                 return connection.Delete(obj);
