@@ -6,6 +6,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Helpers
 {
     public class DateAndTimeParserHelper
     {
+        [ThreadStatic]
         private static DateTime dateHolder;  //Holds our parsed dates
 
         //Matches the format "MM/dd/yyyy" while taking into account when the user uses daily view & manually inputs values
