@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -255,19 +256,28 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
         {
             try
             {
-                Platform.FileSystem.DeleteFile(Paths.LocalDatabase);
                 var authResource = $"organizations/{organizationId}/Sites/{siteId}/InitialDatabaseCompressed";
 
-                var client = new HttpClient();
-                client.Timeout = new TimeSpan(0, 0, 10, 0);
-                client.DefaultRequestHeaders.Add("Authorization", this.authHeader);
-                var uri = restClient.FetchUrl() + authResource;
-                Platform.Console.WriteLine(uri);
-                Platform.Console.WriteLine(Paths.LocalDatabase);
-                var streamAwaiter = client.GetStreamAsync(uri);
-                var stream = streamAwaiter.Result;
-                Platform.Console.WriteLine("Stream Length:" + stream.Length);
-                Platform.FileSystem.WriteCompressedStreamToFile(stream, Paths.LocalDatabase);
+                using (var client = new HttpClient())
+                {
+                    client.Timeout = new TimeSpan(0, 0, 10, 0);
+                    client.DefaultRequestHeaders.Add("Authorization", this.authHeader);
+                    var uri = restClient.FetchUrl() + authResource;
+                    Platform.Console.WriteLine(uri);
+                    Platform.Console.WriteLine(Paths.LocalDatabase);
+                    var streamAwaiter = client.GetStreamAsync(uri);
+                    using (var stream = new MemoryStream())
+                    {
+                        using (var remoteStream = streamAwaiter.Result)
+                        {
+                            remoteStream.CopyTo(stream);
+                        }
+                        stream.Position = 0;
+                        Platform.Console.WriteLine("Stream Length:" + stream.Length);
+                        Platform.FileSystem.DeleteFile(Paths.LocalDatabase);
+                        Platform.FileSystem.WriteCompressedStreamToFile(stream, Paths.LocalDatabase);
+                    }
+                }
             }
             catch (Exception e)
             {
@@ -282,24 +292,31 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
         {
             try
             {
-                Platform.FileSystem.DeleteFile(Paths.LocalDatabase);
                 var authResource = $"organizations/{organizationId}/DatabaseForSelectedStudents";
 
-                var client = new HttpClient();
-                client.Timeout = new TimeSpan(0, 0, 10, 0);
-                client.DefaultRequestHeaders.Add("Authorization", this.authHeader);
-                var uri = restClient.FetchUrl() + authResource;
-                Platform.Console.WriteLine(uri);
-                Platform.Console.WriteLine(Paths.LocalDatabase);
-                var data = new { studentIds = studentCases };
-                var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
+                using (var client = new HttpClient())
+                {
+                    client.Timeout = new TimeSpan(0, 0, 10, 0);
+                    client.DefaultRequestHeaders.Add("Authorization", this.authHeader);
+                    var uri = restClient.FetchUrl() + authResource;
+                    Platform.Console.WriteLine(uri);
+                    Platform.Console.WriteLine(Paths.LocalDatabase);
+                    var data = new { studentIds = studentCases };
+                    var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
-                var responseAwaiter = client.PostAsync(uri, content);
-                var response = responseAwaiter.Result;
-                var streamAwaiter = response.Content.ReadAsStreamAsync();
-                var stream = streamAwaiter.Result;
-                Platform.Console.WriteLine("Stream Lenght:" + stream.Length);
-                Platform.FileSystem.WriteCompressedStreamToFile(stream, Paths.LocalDatabase);
+                    var responseAwaiter = client.PostAsync(uri, content);
+                    using (var response = responseAwaiter.Result)
+                    {
+                        response.EnsureSuccessStatusCode();
+                        var streamAwaiter = response.Content.ReadAsStreamAsync();
+                        using (var stream = streamAwaiter.Result)
+                        {
+                            Platform.Console.WriteLine("Stream Lenght:" + stream.Length);
+                            Platform.FileSystem.DeleteFile(Paths.LocalDatabase);
+                            Platform.FileSystem.WriteCompressedStreamToFile(stream, Paths.LocalDatabase);
+                        }
+                    }
+                }
 
             }
             catch (Exception e)
@@ -430,13 +447,22 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
                 {
                     Platform.FileSystem.DeleteFile(imagePath);
                 }
-                HttpClient client = new HttpClient();
-
-                string authResource = string.Format("/organizations/{0}/FetchCustomLogo/", organizationId);
-                client.DefaultRequestHeaders.Add("Authorization", this.authHeader);
-                var stream = client.GetStreamAsync(restClient.FetchUrl() + authResource).Result;
-                Platform.FileSystem.WriteStreamToFile(stream, imagePath);
-                client.Dispose();
+                using (HttpClient client = new HttpClient())
+                {
+                    string authResource = string.Format("/organizations/{0}/FetchCustomLogo/", organizationId);
+                    client.DefaultRequestHeaders.Add("Authorization", this.authHeader);
+                    using (var response = client.GetAsync(restClient.FetchUrl() + authResource).Result)
+                    {
+                        if (response.StatusCode == HttpStatusCode.NotFound)
+                            return false;
+                        response.EnsureSuccessStatusCode();
+                        using (var stream = response.Content.ReadAsStreamAsync().Result)
+                        {
+                            Platform.FileSystem.WriteStreamToFile(stream, imagePath);
+                        }
+                    }
+                    client.Dispose();
+                }
 
             }
             catch (WebException ex)
@@ -464,15 +490,15 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
         public APIResult<SyncDto> GetNewRemoteData(Guid organizationId, Guid siteId, DateTime sinceDate)
         {
             var request = new RestRequest();
-            request.Resource = $"organizations/{organizationId}/sites/{siteId}/sync?dateLastUpdated={sinceDate.ToString("MM/dd/yyyy HH:mm:ss")}";
+            request.Resource = $"organizations/{organizationId}/sites/{siteId}/sync?dateLastUpdated={sinceDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture)}";
             return ExecuteApiResult<SyncDto>(request);
         }
 
         public APIResult<SyncDto> GetNewRemoteDataForStudent(Guid organizationId, Guid studentCaseId, Guid userId, DateTime sinceDate)
         {
             var request = new RestRequest();
-            request.Resource = $"organizations/{organizationId}/students/{studentCaseId}/sync?dateLastUpdated={sinceDate.ToString("MM/dd/yyyy HH:mm:ss")}&userId={userId}";
-            request.AddParameter("dateLastUpdated",sinceDate.ToString("MM/dd/yyyy HH:mm:ss"));
+            request.Resource = $"organizations/{organizationId}/students/{studentCaseId}/sync?dateLastUpdated={sinceDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture)}&userId={userId}";
+            request.AddParameter("dateLastUpdated",sinceDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
             return ExecuteApiResult<SyncDto>(request);
         }
 
@@ -497,7 +523,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
         public APIResult<AccessibleStudentsDTO> GetAccessibleStudents(Guid organizationId, Guid registeredToUser, DateTime sinceDate)
         {
             var request = new RestRequest();
-            request.Resource = $"accessibleStudents/{registeredToUser}/{organizationId}?dateLastUpdated={sinceDate.ToString("MM/dd/yyyy HH:mm:ss")}";
+            request.Resource = $"accessibleStudents/{registeredToUser}/{organizationId}?dateLastUpdated={sinceDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture)}";
             return ExecuteApiResult<AccessibleStudentsDTO>(request);
         }
 
