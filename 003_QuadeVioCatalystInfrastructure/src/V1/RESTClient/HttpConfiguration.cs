@@ -46,7 +46,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
                 if(forceRecheck || string.IsNullOrEmpty(currentApiHostname))
                 {
                     var user = username ?? AppSingleton.Repository.GetUserRegistration().Username;
-                    var apiUrlFetchTask = Client.GetStringAsync(new Uri($"{AppSingleton.ServerAddress}/FetchEndpoint?userId={user}"));
+                    var apiUrlFetchTask = Client.GetStringAsync(new Uri($"{AppSingleton.ServerAddress}/FetchEndpoint?userId={Uri.EscapeDataString(user)}"));
                     if (apiUrlFetchTask != null 
                         && !apiUrlFetchTask.IsCanceled 
                         && !apiUrlFetchTask.IsFaulted)
@@ -71,7 +71,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
                 if(forceRecheck || string.IsNullOrEmpty(currentPortalHostname))
                 {
                     var user = username ?? AppSingleton.Repository.GetUserRegistration().Username;
-                    var apiUrlFetchTask = Client.GetStringAsync(new Uri($"{AppSingleton.ServerAddress}/FetchEndpoint/Portal?userId={user}"));
+                    var apiUrlFetchTask = Client.GetStringAsync(new Uri($"{AppSingleton.ServerAddress}/FetchEndpoint/Portal?userId={Uri.EscapeDataString(user)}"));
                     if (apiUrlFetchTask != null 
                         && !apiUrlFetchTask.IsCanceled 
                         && !apiUrlFetchTask.IsFaulted)
@@ -125,7 +125,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
 
         public static void ReconfigureClient()
         {
-            _client = ConfigureClient(_client);
+            Client = new HttpClient();
         }
 
         public static void UpdateAuthorization(string username, string password)
