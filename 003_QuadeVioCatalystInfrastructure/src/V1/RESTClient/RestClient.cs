@@ -148,6 +148,12 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
 
                 Platform.Console.WriteLine($"{ex}");
             }
+            finally
+            {
+                httpResponse?.Dispose();
+                httpRequest.Dispose();
+                client.Dispose();
+            }
 
             ResetHeaders();
 
