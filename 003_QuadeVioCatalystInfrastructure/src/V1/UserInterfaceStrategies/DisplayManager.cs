@@ -46,7 +46,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.UserInterfaceStrategies
 
         public Reminder CurrentlyDisplayed()
         {
-            return Reminders.FirstOrDefault(x => x.ReminderId == SetReminderToDisplay());
+            return Reminders?.FirstOrDefault(x => x.ReminderId == SetReminderToDisplay());
         }
 
         private void UpdateLastRun()
@@ -63,7 +63,10 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.UserInterfaceStrategies
         {
             var newScheduleTime = TimeSpan.FromSeconds(lastRun.TotalSeconds + delaySeconds);
 
-            if (DateTime.Now.TimeOfDay >= newScheduleTime)
+            var currentTime = DateTime.Now.TimeOfDay;
+            if (currentTime < lastRun) currentTime += TimeSpan.FromDays(1);
+
+            if (currentTime >= newScheduleTime)
             {
                 UpdateLastRun();
                 SetReminderToDisplay();
@@ -125,9 +128,9 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.UserInterfaceStrategies
                 var interval = Convert.ToInt32(reminder.Interval.GetValueOrDefault().TotalMinutes);
                 if (interval == 0) yield break;
 
-                var endInterval = Convert.ToInt32((reminder.ToTime.Value.TotalMinutes / interval) + 1);
+                var endInterval = (int)((reminder.ToTime.Value.TotalMinutes / interval) + 1);
 
-                var startInterval = Convert.ToInt32((nowInTimeSpan.TotalMinutes / interval) + 1);
+                var startInterval = (int)((nowInTimeSpan.TotalMinutes / interval) + 1);
                 for (var i = startInterval; i < endInterval; i++)
                 {
                     yield return new ReminderItem(reminder.ReminderId, new TimeSpan(0, i * interval, 0));
