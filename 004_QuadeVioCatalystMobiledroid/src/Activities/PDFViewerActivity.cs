@@ -123,7 +123,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
             currentPage = pdfRenderer.OpenPage(index);
 
             // Important: the destination bitmap must be ARGB (not RGB).
-            Bitmap bitmap = Bitmap.CreateBitmap(currentPage.Width, currentPage.Height, Bitmap.Config.Argb4444);
+            Bitmap bitmap = Bitmap.CreateBitmap(currentPage.Width, currentPage.Height, Bitmap.Config.Argb8888);
 
             // Here, we render the page onto the Bitmap.
             // To render a portion of the page, use the second and third parameter. Pass nulls to get the default result.
@@ -177,6 +177,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         public void OpenRenderer()
         {
             mFileDescriptor = GetDescriptor();
+            if (mFileDescriptor == null)
+            {
+                RunOnUiThread(HidePdfDialog);
+                return;
+            }
             pdfRenderer = new PdfRenderer(mFileDescriptor);
             ShowPage(0);
         }
@@ -201,9 +206,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
             if (null != currentPage)
             {
                 currentPage.Close();
+                currentPage = null;
             }
-            pdfRenderer.Close();
-            mFileDescriptor.Close();
+            pdfRenderer?.Close();
+            mFileDescriptor?.Close();
         }
 
         private void UpdateUI()
