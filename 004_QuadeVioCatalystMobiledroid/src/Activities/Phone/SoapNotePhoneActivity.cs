@@ -392,7 +392,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone
 
             analyticsService.TrackMethod(PageNameAnalytics, "ErrorDialog", data);
 
-            var alert = new AndroidX.AppCompat.App.AlertDialog.Builder(this).SetMessage(title).SetTitle(message);
+            var alert = new AndroidX.AppCompat.App.AlertDialog.Builder(this).SetMessage(message).SetTitle(title);
 
             alert.SetPositiveButton("Ok", (send, args) =>
             {
