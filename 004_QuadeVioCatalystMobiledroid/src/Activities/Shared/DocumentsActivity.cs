@@ -184,9 +184,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Shared
                     StudentSyncService.Instance.DownloadDocument(document.DocumentIdGuid);
                     bool isDownloaded = File.Exists(documentPath);
                     analytics.Add("isDownloaded", isDownloaded.ToString());
-                    analyticsService.TrackEvent(PageNameAnalytics, analytics);
                     if (!isDownloaded)
                     {
+                        analyticsService.TrackEvent(PageNameAnalytics, analytics);
                         ShowAlert("Download Error", "We cannot download your document at this time. Try again later.");
                         return;
                     }
@@ -201,7 +201,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Shared
             }
 
             string[] imageExtensions = { ".jpg", ".jpeg", ".png", ".tiff", ".bmp" };
-            if (imageExtensions.Contains(extension))
+            if (imageExtensions.Contains(extension, StringComparer.OrdinalIgnoreCase))
             {
                 if (activeFragment != null)
                 {
@@ -317,7 +317,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Shared
             }
 
             if (PackageManager.CheckPermission(Android.Manifest.Permission.ReadExternalStorage, PackageName) != (int)Android.Content.PM.Permission.Granted
-               &&
+               ||
                PackageManager.CheckPermission(Android.Manifest.Permission.WriteExternalStorage, PackageName) != (int)Android.Content.PM.Permission.Granted)
             {
                 string[] permissions = new string[]
