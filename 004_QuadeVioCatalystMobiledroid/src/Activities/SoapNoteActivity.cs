@@ -131,7 +131,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
 
                 // When the organization has a saved template, its form and template ids become the
                 // static selection that CreateSoapNote reads. Guid.Parse throws on a malformed id;
-                // the catch below only logs it, so the screen is left without a page fragment.
+                // the catch below logs it and closes the activity.
                 var template =
                     unitOfWork.SoapNoteTemplateRepository.GetRealmOrganizationTemplate(TeachingService.Instance
                         .OrganizationId);
@@ -149,8 +149,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
             }
             catch (Exception ex)
             {
-                // Any failure above ends here; it is logged and OnCreate returns normally.
+                // Any failure above ends here; it is logged and the activity is closed.
                 Log.Error(ex, "Error loading SOAP note page");
+                Finish();
             }
         }
 
@@ -340,7 +341,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         private void ErrorDialog(string title, string message)
         {
             var builder = new AlertDialog.Builder(this).
-                SetMessage(title).SetTitle(message).SetPositiveButton
+                SetMessage(message).SetTitle(title).SetPositiveButton
                     ("Ok", (send, args) => { });
             builder.Create();
             builder.Show();

@@ -117,8 +117,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone
             // The application decides the orientation, so phone screens follow one app-wide rule.
             this.RequestedOrientation = MainApplication.Instance.SetScreenOrientation();
 
-            // Any setup failure is logged and not rethrown, so the activity stays open with
-            // whatever view was already set.
+            // Any setup failure is logged and not rethrown, and the activity is closed.
             try
             {
                 var deviceInfo = MainApplication.Instance.GetDeviceInformation();
@@ -150,7 +149,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone
 
                 // When the organization has a template record, its string ids are parsed into the
                 // static selected ids that CreateSoapNote reads. A malformed id makes Guid.Parse
-                // throw, the catch below handles it, and LoadPages is skipped.
+                // throw, the catch below logs it and closes the activity.
                 var orgTemplates = unitOfWork.SoapNoteTemplateRepository.GetRealmOrganizationTemplate(TeachingService.Instance.OrganizationId);
                 if (orgTemplates != null) {
                     SoapNoteTemplateViewModel.SelectedFormId = Guid.Parse(orgTemplates.FormId);
@@ -163,6 +162,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Phone
             catch (Exception ex)
             {
                 Log.Error(ex, "Error loading SOAP note page");
+                Finish();
             }
 
         }
