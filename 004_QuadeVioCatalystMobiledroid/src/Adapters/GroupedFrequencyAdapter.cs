@@ -51,7 +51,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
                 view = context.LayoutInflater.Inflate(Resource.Layout.grouped_frequency_item, parent, false);
                 view.FindViewById<Button>(Resource.Id.incrementFrequencyButton).Click += IncrementBehavior;
 
-                if (cells.ContainsKey(position))
+                if (!cells.ContainsKey(position))
                 {
                     cells.Add(position, view);
                 }
@@ -115,9 +115,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             {
                 if (cells != null)
                 {
-                    for (int i = 0; i < cells.Count; i++)
+                    foreach (View view in cells.Values)
                     {
-                        View view = cells[i];
                         Button frequencyButton = view.FindViewById<Button>(Resource.Id.incrementFrequencyButton);
                         frequencyButton.Click -= IncrementBehavior;
                     }
