@@ -126,7 +126,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
                         if (buttons.ContainsKey(i + 1000))
                         {
                             Button button = buttons[i + 1000];
-                            button.Click -= BtnMinusClick;
+                            button.Click -= BtnPlusClick;
                             button.NullSafeDispose();
                             button = null;
                         }
