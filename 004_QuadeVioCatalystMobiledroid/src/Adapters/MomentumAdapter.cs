@@ -78,7 +78,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
                 var behaviorLabel = view.FindViewById<TextView>(Resource.Id.behaviorDefinitionLabel);
 
-                var textLength = behaviorLabel.Text.Length;
+                var textLength = (Targets[position].SD ?? "").Trim().Length;
                 if (textLength > 120)
                 {
                     var fontSize = behaviorLabel.TextSize;
@@ -122,7 +122,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             var index = (int)promptButton.Tag;
 
             var options = new[] { "N/A" };
-            var list = options.Concat(promptCodeList).Distinct();
+            var list = options.Concat(promptCodeList);
             var strings = list.ToArray();
 
             var popup = new PopupMenu(context, promptButton);
