@@ -74,6 +74,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
         {
+            this.GetChildrenCount(groupPosition);
             var result = this.durationResults.Where(x => x.Category == category).ToList()[childPosition];
             this.isOdd = !this.isOdd;
 
