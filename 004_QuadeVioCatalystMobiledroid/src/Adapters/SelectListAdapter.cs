@@ -62,7 +62,15 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             get
             {
                 //This is a safety check type of thing
-                if (position < ListSelections.Count)
+                if (EnableSearch && !string.IsNullOrEmpty(SearchText))
+                {
+                    var filtered = ListSelections.Where(x => x.Display.ToLower().Contains(SearchText.ToLower())).ToList();
+                    if (position < filtered.Count)
+                    {
+                        return filtered[position];
+                    }
+                }
+                else if (position < ListSelections.Count)
                 {
                     return ListSelections[position];
                 }
