@@ -136,6 +136,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             var prmptCdes = this.promptCodes.Where(x => x.Independent == independentPrompts).ToList();
 
             if (!btnPlus.Selected && !btnMinus.Selected) {
+                FireAlteredEvent(null);
                 return;
             }
 
@@ -149,6 +150,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
                 return;
             }
 
+            selectionMade = false;
             popup = new PopupMenu(context, buttonToPresentFrom);
             for (int i = 0; i < prmptCdes.Count; i++) {
                 menuprompts.Add(prmptCdes[i]);
@@ -167,7 +169,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
                 CurrentSelectedPromptCode = menuprompts[0];
                 FireAlteredEvent(CurrentSelectedPromptCode.Abbreviation, CurrentSelectedPromptCode.PromptCodeId);
             }
-            popup.DismissEvent += PopupDismiss;
+            popup.DismissEvent -= PopupDismiss;
         }
 
         private void PopupClick(object sender, PopupMenu.MenuItemClickEventArgs e)
