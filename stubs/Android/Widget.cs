@@ -38,6 +38,8 @@ namespace Android.Widget
         IInputFilter[] filters = System.Array.Empty<IInputFilter>();
         public void SetFilters(IInputFilter[] value) => filters = value;
         public void SetTextColor(Color color) => CurrentTextColor = color;
+        public Content.Res.ColorStateList TextColors => Content.Res.ColorStateList.ValueOf(CurrentTextColor);
+        public void SetTextColor(Content.Res.ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
     }
 
     public class Button : TextView

@@ -22,6 +22,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
         Activity context;
         Student student;
         int selectedPosition;
+        Android.Content.Res.ColorStateList labelTextColors;
 
         public override Step this[int position] {
             get { return StepList[position]; }
@@ -78,7 +79,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             if (view == null) {
                 view = context.LayoutInflater.Inflate(Resource.Layout.cell_task_analysis, null);
 
-                views.Add(position, view);
+                views[position] = view;
 
                 btnPlus = view.FindViewById<Button>(Resource.Id.btnPlus);
                 btnMinus = view.FindViewById<Button>(Resource.Id.btnMinus);
@@ -102,9 +103,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
             if (!rows.ContainsKey(position)) {
                 rows.Add(position, new RowPromptCode());
-                minusButtons.Add(position, btnMinus);
-                plusButtons.Add(position, btnPlus);
             }
+            minusButtons[position] = btnMinus;
+            plusButtons[position] = btnPlus;
 
             var row = rows[position];
             var posLabel = view.FindViewById<TextView>(Resource.Id.cell_stepposition);
@@ -115,8 +116,15 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             descriptionLabel.Text = step.SD;
             label.Text = step.Name;
 
+            if (convertView == null) {
+                labelTextColors = label.TextColors;
+            }
+
             if (!step.Enabled) {
                 label.SetTextColor(Color.Gray);
+            }
+            else if (labelTextColors != null) {
+                label.SetTextColor(labelTextColors);
             }
 
             if (step.Enabled) {
@@ -229,6 +237,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
                 }
             }
 
+            CurrentState = currentState;
+
             var cmd = new SaveInprocessTA(step.TargetId, currentState);
             
             var loggedInUser = TeachingService.Instance.User;
@@ -271,6 +281,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             }
 
             popup = independentPrompts ? new PopupMenu(context, btnPlus) : new PopupMenu(context, btnMinus);
+            rows[position].PromptCodes.Clear();
             for (int i = 0; i < prompts.Count; i++) {
                 rows[position].PromptCodes.Add(prompts[i]);
                 popup.Menu.Add(0, i, i + 1, prompts[i].Label);
