@@ -43,7 +43,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
         public string[] GetFilesInFolder(string path) => Directory.GetFiles(path);
         public void WriteStreamToFile(Stream stream, string path)
         {
-            using (var file = File.OpenWrite(path))
+            using (var file = File.Create(path))
                 stream.CopyTo(file);
         }
         public void WriteCompressedStreamToFile(Stream strm, string path)
@@ -51,7 +51,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
             using (var cstrm = new GZipStream(strm, CompressionMode.Decompress))
             {
                 var buffer = new byte[4096];
-                using (var file = File.OpenWrite(path))
+                using (var file = File.Create(path))
                 {
                     int read;
                     do
