@@ -166,7 +166,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
 
         }
 
-        public override async void OnCreate()
+        public override void OnCreate()
         {
             base.OnCreate();
             instance = this;
@@ -228,7 +228,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
             var serverAddress = "https://secure.vendor.example";
             var apiAddress = "https://api.vendor.example";
 
-            var environment = await SecureStorage.GetAsync("Environment"); 
+            var environment = SecureStorage.GetAsync("Environment").Result; 
             switch (environment)
             {
                 case "Environment-QA":
@@ -240,7 +240,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
                     apiAddress = "https://api-staging.vendor.example";
                     break;
             }
-            if (await SecureStorage.GetAsync(ApiKeys.ServerAddress) is string address) serverAddress = apiAddress = address;
+            if (SecureStorage.GetAsync(ApiKeys.ServerAddress).Result is string address) serverAddress = apiAddress = address;
 
             if (setting != null)
             {
@@ -267,10 +267,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
 
             RemoveOldTokens();
             
-            await Setup();
+            Setup();
         }
 
-        private async Task Setup()
+        private void Setup()
         {
             DependencySingleton.Instance.Register();
 
@@ -304,7 +304,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
 
             string serverAddress = "https://api.vendor.example";
 
-            var environment = await SecureStorage.GetAsync("Environment");
+            var environment = SecureStorage.GetAsync("Environment").Result;
             switch (environment)
             {
                 case "Environment-QA":
@@ -314,7 +314,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
                     serverAddress = "https://api-staging.vendor.example";
                     break;
             }
-            serverAddress = await SecureStorage.GetAsync(ApiKeys.ServerAddress) ?? serverAddress;
+            serverAddress = SecureStorage.GetAsync(ApiKeys.ServerAddress).Result ?? serverAddress;
 
             GlobalSetting.Instance.Bootstrap(
                 string.Concat(serverAddress, "/deviceservice"), 
