@@ -56,22 +56,12 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
                 }
                 catch (Exception e)
                 {
-                    if (action != null)
-                    {
-                        action();
-                    }
-
                     activity.RunOnUiThread(() =>
                     {
                         progressDialog.Dismiss();
                     });
 
-                    if (done != null)
-                    {
-                        done();
-                    }
-
-                    throw;
+                    Console.WriteLine(e);
                 }
 
             })).Start();
