@@ -22,7 +22,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
         private Button saveButton;
         private EditText editNote;
         private TextView title;
-        private Guid SessionId => Guid.Parse(this.Arguments.GetString(SessionIdKey, ""));
+        private Guid SessionId => Guid.TryParse(this.Arguments.GetString(SessionIdKey, ""), out var id) ? id : Guid.Empty;
 
         public FaNoteDialog()
         {
