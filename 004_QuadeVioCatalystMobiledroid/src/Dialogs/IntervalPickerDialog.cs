@@ -57,6 +57,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
             this.minutesAdapter = new MinuteAdapter(this.Activity);
             this.secondsList.Adapter = this.secondsAdapter;
             this.minutesList.Adapter = this.minutesAdapter;
+            this.secondsList.SetSelection(this.seconds);
+            this.minutesList.SetSelection(this.minutes);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
