@@ -37,7 +37,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
 
         public override void OnViewCreated (View view, Bundle savedInstanceState)
         {
-            base.OnCreate (savedInstanceState);
+            base.OnViewCreated (view, savedInstanceState);
 
             titleLabel.Text = "FA Note"; 
             messageLabel.Text = Note;
