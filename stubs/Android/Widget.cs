@@ -236,6 +236,7 @@ namespace Android.Widget
     /// <summary>A view whose children are the rows its adapter makes; tapping a row raises ItemClick.</summary>
     public abstract class AdapterView : ViewGroup
     {
+        public const int InvalidPosition = -1;
         protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         IAdapter adapter;

@@ -18,7 +18,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
 		#region Fields
 
 		private string selected;              
-		private int index;              
+		private int index = AdapterView.InvalidPosition;              
         private SpinnerAdapter spinnerAdapter;   
         private TextView spinnerLabel;
         private TextView titleLabel;
