@@ -24,7 +24,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
                var result = logic.Invoke();
                activity.RunOnUiThread(() =>
                {
-                    progressDialog.Hide();
+                    progressDialog.Dismiss();
                     if (!result)
                     {
                         DownloadError();
