@@ -112,6 +112,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.FA
 					{
 						CompleteFASession command = new CompleteFASession((Guid)orderedSessionId, assessment.FunctionalAnalysisId, (Guid)sessionIdentifier, SystemTime.UtcNow);
 						CommandLogService.Instance.AddToCommandLog(command, TeachingService.Instance.User.PortalUserId, TeachingService.Instance.User.OrganizationId);
+						endTimeUtc = null;
+						behaviorAdapter?.DataRecording(false);
 					}
 					parent.ListFragment.LockAssessmentList = false;
 					sessionIdentifier = null;
@@ -135,6 +137,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.FA
 
 			parent.RunOnUiThread(() =>
 			{
+				if (!endTimeUtc.HasValue || cancelSessionButton == null || behaviorAdapter == null)
+					return;
 				var diff = Math.Round((endTimeUtc.Value - eventTime).TotalSeconds);
 				if (diff >= 0)
 				{
@@ -394,7 +398,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.FA
 			CurrentSession.Idenitfier = (Guid)(sessionIdentifier = Guid.NewGuid());
 			infoMessage.Text = IN_SESSION_MSG;
 			behaviorAdapter.DataRecording(true);
-			parent.ListFragment.LockAssessmentList = false;
+			parent.ListFragment.LockAssessmentList = true;
 			OnStarted?.Invoke(this, new EventArgs());
 		}
 		public override void OnDestroy()
