@@ -31,6 +31,7 @@ namespace AndroidX.Fragment.App
         public FragmentManager FragmentManager => Manager;
         public FragmentManager ChildFragmentManager => children ??= new FragmentManager(() => Activity, this);
         public bool IsResumed => Resumed;
+        public bool IsAdded => Manager != null;
         public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
         public virtual void OnCreate(Bundle savedInstanceState) { }

@@ -162,27 +162,41 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                 var loading = new ActionLoading(Activity);
                 loading.RunActionAndShow("Please wait...", "Form response is loading");
 
+                var activity = Activity;
                 new Thread(() =>
                 {
-                    var student = TeachingService.Instance.Student;
-                    var caseStudentId = student.StudentCaseId;
-
-                    var container = DependencySingleton.Instance.Container;
-                    var formResponseClient = container.Resolve<IFormResponseClient>();
-
-                    var responses = formResponseClient.GetFormResponses(FormId, caseStudentId).Result;
-
-                    var responsesJson = JsonConvert.SerializeObject(responses);
-
-                    Activity.RunOnUiThread(() =>
+                    try
                     {
-                        pastDataDialog =
-                            FormBuilderDataDialog.NewInstance(responsesJson);
-                    
-                        pastDataDialog.SetCallBack(SelectResponse, ClearForm);
-                        ((TeachingActivity)Activity).LoadFragment(pastDataDialog, false, 0, true, "formBuilderData");
-                        loading.Dismiss();
-                    });
+                        var student = TeachingService.Instance.Student;
+                        var caseStudentId = student.StudentCaseId;
+
+                        var container = DependencySingleton.Instance.Container;
+                        var formResponseClient = container.Resolve<IFormResponseClient>();
+
+                        var responses = formResponseClient.GetFormResponses(FormId, caseStudentId).Result;
+
+                        var responsesJson = JsonConvert.SerializeObject(responses);
+
+                        activity.RunOnUiThread(() =>
+                        {
+                            if (!IsAdded || Activity == null)
+                            {
+                                loading.Dismiss();
+                                return;
+                            }
+
+                            pastDataDialog =
+                                FormBuilderDataDialog.NewInstance(responsesJson);
+                        
+                            pastDataDialog.SetCallBack(SelectResponse, ClearForm);
+                            ((TeachingActivity)Activity).LoadFragment(pastDataDialog, false, 0, true, "formBuilderData");
+                            loading.Dismiss();
+                        });
+                    }
+                    catch (Exception)
+                    {
+                        activity.RunOnUiThread(() => loading.Dismiss());
+                    }
 
                 }).Start();
             }
@@ -383,7 +397,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
             string[] sources,
             bool isMultiSelect)
         {
-            var selectedValues = new List<string>();
+            var selectedValues = string.IsNullOrEmpty(selectButton.Text) || selectButton.Text == defaultText
+                ? new List<string>()
+                : selectButton.Text.Split(',').ToList();
 
             var singleSelectDialog = SelectListDialog.NewInstance(sources, selectedValues.ToArray(), isMultiSelect);
 
