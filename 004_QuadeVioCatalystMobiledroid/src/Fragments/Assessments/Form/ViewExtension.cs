@@ -29,9 +29,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                 var contactTypeId = (int)view.Tag;
 
 
-                var isRequiredField = contactTypeId == requiredFields
-                    .Where(x => x == contactTypeId)
-                    .SingleOrDefault();
+                var isRequiredField = requiredFields
+                    .Contains(contactTypeId);
 
                 if (draftSignatures.ContainsKey(contactTypeId))
                 {
