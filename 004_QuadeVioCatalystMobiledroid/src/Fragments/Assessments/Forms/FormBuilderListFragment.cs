@@ -93,32 +93,41 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Forms
             var loading = new ActionLoading(Activity);
             loading.RunActionAndShow("Please wait...", "Form response is loading");
 
+            var activity = Activity;
             Thread thread = new Thread(() =>
             {
-                var getFormResponseResult = formResponseService.GetAnswersForFormResponse(selectedResponse.FormResponseId).Result;
-                var answers = getFormResponseResult.Select(x =>
+                try
                 {
-                    return new FormResponseAnswers
+                    var getFormResponseResult = formResponseService.GetAnswersForFormResponse(selectedResponse.FormResponseId).Result;
+                    var answers = getFormResponseResult.Select(x =>
                     {
-                        FormResponseAnswerId = x.FormResponseAnswerId,
-                        FormEntryId = x.FormEntryId,
-                        FormResponseId = x.FormResponseId,
-                        Answer = x.Answer,
-                        ResponseTimeStampUtc = x.ResponseTimeStampUtc
-                    };
-                }).ToList();
+                        return new FormResponseAnswers
+                        {
+                            FormResponseAnswerId = x.FormResponseAnswerId,
+                            FormEntryId = x.FormEntryId,
+                            FormResponseId = x.FormResponseId,
+                            Answer = x.Answer,
+                            ResponseTimeStampUtc = x.ResponseTimeStampUtc
+                        };
+                    }).ToList();
 
-                if (selectedResponse.ResponseTimeStampUtc != null)
-                {
-                    var date = TeachingService.Instance.Student.ConvertDateTimeToStudentTimezone(selectedResponse.ResponseTimeStampUtc.Value);
-                    Activity.RunOnUiThread(() => SelectResponse(new Tuple<IList<FormResponseAnswers>, string>(answers, date.ToString()), selectedResponse.WasEnteredOnPortal));
+                    if (selectedResponse.ResponseTimeStampUtc != null)
+                    {
+                        var date = TeachingService.Instance.Student.ConvertDateTimeToStudentTimezone(selectedResponse.ResponseTimeStampUtc.Value);
+                        activity.RunOnUiThread(() => SelectResponse(new Tuple<IList<FormResponseAnswers>, string>(answers, date.ToString()), selectedResponse.WasEnteredOnPortal));
+                    }
+                    else
+                    {
+                        activity.RunOnUiThread(() => ClearForm());
+                    }
                 }
-                else
+                catch (Exception)
                 {
-                    Activity.RunOnUiThread(() => ClearForm());
                 }
-
-                Activity.RunOnUiThread(() => loading.Dismiss());
+                finally
+                {
+                    activity.RunOnUiThread(() => loading.Dismiss());
+                }
             });
 
             thread.Start();
