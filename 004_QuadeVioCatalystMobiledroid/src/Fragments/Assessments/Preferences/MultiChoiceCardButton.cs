@@ -72,7 +72,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 				return;
 			}
 			callback(sender, e);
-			Selected = !Selected;
+			Selected = true;
 			var backgroundResource = Selected ? Resource.Drawable.BlueButtonSelected : Resource.Drawable.BlueButtonSelector;
 			view.SetBackgroundResource(backgroundResource);
 		}
