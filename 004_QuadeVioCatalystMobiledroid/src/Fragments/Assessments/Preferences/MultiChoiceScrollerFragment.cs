@@ -158,6 +158,12 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
                 Reset();
 
+                foreach (var b in buttonFrames)
+                {
+                    buttonContainer.RemoveView(b);
+                }
+                buttonFrames.Clear();
+
                 for (int i = 0; i < Items.Length; i++)
                 {
 
