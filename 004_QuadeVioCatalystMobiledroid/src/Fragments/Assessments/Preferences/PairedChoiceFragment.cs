@@ -228,7 +228,6 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
             leftButton = null;
             rightButton = null;
-            base.OnDestroy();
             Dispose();
         }
     }
