@@ -180,7 +180,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
         protected override void HandleStart(object sender, EventArgs args)
         {
-            if (ViewModel.Items.Count == 1 && ViewModel.Kind == PreferenceKind.PairedChoice)
+            if (ViewModel.Items.Count < 2 && ViewModel.Kind == PreferenceKind.PairedChoice)
             {
                 new AlertDialog.Builder(this.Activity).SetMessage("You cannot start a Paired Choice Preference Assessment with fewer than 2 Preference Items. " +
                     "Edit this Preference Assessment in the Portal to continue.")
