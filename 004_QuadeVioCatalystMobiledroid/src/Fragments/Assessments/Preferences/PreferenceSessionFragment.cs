@@ -124,7 +124,12 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
         {
             base.OnDestroy();
 
-            base.OnDestroy();
+            this.sessionLabel?.Dispose();
+            this.sessionLabel = null;
+            this.startSession?.Dispose();
+            this.startSession = null;
+            this.endSession?.Dispose();
+            this.endSession = null;
             this.Dispose();
         }
     }
