@@ -89,6 +89,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
             student = TeachingService.Instance.Student;
             user = TeachingService.Instance.User;
 
+            selectedDate = student.NowInStudentsTimezone;
+            selectedTime = selectedDate;
             dateChooser.Text = student.NowInStudentsTimezone.ToShortDateString();
             timeChooser.Text = student.NowInStudentsTimezone.ToShortTimeString();
 
@@ -335,6 +337,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
             {
                 selectedSeverity = e.Position;
             }
+            else
+            {
+                selectedSeverity = null;
+            }
         }
 
         private void GroupSizeSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -345,6 +351,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
             {
                 selectedGroupSize = e.Position;
             }
+            else
+            {
+                selectedGroupSize = null;
+            }
         }
 
         private void ResponseSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -354,6 +364,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
             if (e.Position != 0)
             {
                 selectedResponse = e.Position;
+            }
+            else
+            {
+                selectedResponse = null;
             }
         }
 
