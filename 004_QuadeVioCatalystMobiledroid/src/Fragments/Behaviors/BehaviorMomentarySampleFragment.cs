@@ -69,7 +69,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
             {
                 stopButton.Visibility = ViewStates.Gone;
                 startButton.Visibility = ViewStates.Visible;
-                durationChooser.Enabled = true;
+                durationChooser.Enabled = !server_student.LockIntervalSettings;
             }
 
             var duration = momentarySampleInterval.ToDuration();
