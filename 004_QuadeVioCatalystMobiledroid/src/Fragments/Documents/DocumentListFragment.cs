@@ -107,8 +107,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Documents
             if (ParentFolderAvailable)
             {
                 var doc = folderPath.Pop();
+                var parentFolderId = folderPath.Count > 0 ? (Guid?)folderPath.Peek().DocumentId : parentId;
                 documents = unitOfWork.DocumentRepository.GetDocuments(studentCaseId);
-                documents = documents.Where(x => x.ParentIdGuid == parentId).ToList();
+                documents = documents.Where(x => x.ParentIdGuid == parentFolderId).ToList();
                 documentAdapter.Clear();
                 documentAdapter.AddAll(new Collection<Document>(documents));
                 currentDocumentId = null;
