@@ -97,19 +97,20 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
             else
             {
                 titleLabel.SetBackgroundColor(Android.Graphics.Color.Red);
+                return;
             }
             var saveVideoService = DependencySingleton.Instance.Container.Resolve<ISaveVideoService>();
             UploadCaptureVideoInBackground(saveVideoService, portalUserId, student.StudentCaseId, Path, titleLabel.Text);
         }
 
-        public void UploadCaptureVideoInBackground(ISaveVideoService saveVideoService, Guid portalUserId, Guid studentCaseId, string tempFile, string titleText)
+        public async void UploadCaptureVideoInBackground(ISaveVideoService saveVideoService, Guid portalUserId, Guid studentCaseId, string tempFile, string titleText)
         {
             var cancellationToken = new CancellationTokenSource();
             var token = cancellationToken.Token;
 
             try
             {
-                Task.Run(() => saveVideoService.UploadCapturedVideo(portalUserId, studentCaseId, tempFile, titleText), token);
+                await Task.Run(() => saveVideoService.UploadCapturedVideo(portalUserId, studentCaseId, tempFile, titleText), token);
             }
             catch (Exception e)
             {
