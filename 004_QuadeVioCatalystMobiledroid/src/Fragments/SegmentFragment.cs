@@ -81,7 +81,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
         {
             button.Click += SegmentClick;
             button.Tag = index;
-            SegmentButtons.Add(index, button);
+            SegmentButtons[index] = button;
         }
 
         private int Height
@@ -150,6 +150,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
                 {
                     button.Alpha = 0.5F;
                 }
+                else
+                {
+                    button.Alpha = 1F;
+                }
             }
         }
 
@@ -171,6 +175,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
 
         public void Select(string label)
         {
+            if (!ButtonLabels.Any(x => x.Value == label)) return;
             var index = ButtonLabels.Where(x => x.Value == label).FirstOrDefault().Key;
             Select(index);            
         }
