@@ -248,7 +248,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Shared
 			// current target is kept.
 			if (TeachingService.Instance.TargetUpdateRow != Guid.Empty)
 			{
-				if (target.TargetId != TeachingService.Instance.TargetUpdateRow)
+				if (target == null || target.TargetId != TeachingService.Instance.TargetUpdateRow)
 				{
 					TeachingService.Instance.UndoTarget(TeachingService.Instance.TargetUpdateRow);
 					TeachingService.Instance.TargetUpdateRow = Guid.Empty;
