@@ -71,7 +71,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
                 // get all earlier duration for target
                 var timeRecords = AppSingleton.Repository.GetPastDurationData(target.TargetId);
 
-                var todayTimeRecords = timeRecords.Where(x => x.TimeStampUtc >= DateTime.Today);
+                var todayTimeRecords = timeRecords.Where(x => x.TimeStampUtc >= DateTime.Today.ToUniversalTime());
                 var sum = todayTimeRecords.Sum(x => x.DurationInSeconds);
                 var value = new TimeSpan(0, 0, sum);
                 totalDuration.Text = $"Total for Today: {value.ToString("hh\\:mm\\:ss")}";
