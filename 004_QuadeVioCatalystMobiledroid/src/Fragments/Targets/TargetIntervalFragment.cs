@@ -144,7 +144,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
                     var selected = PartialInterval.GetSession(intervalSchedule.IntervalScheduleId).Selected(target.TargetId);
 
-                    if (selected)
+                    if (selected != this.selected)
                     {
                         this.selected = selected;
                         ChangeButtonState();
@@ -180,6 +180,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
         public override void OnResume()
         {
             base.OnResume();
+            fragmentInView = true;
             TeachingService.Instance.TimerElapsed += TimerElapsed;
             checkButton.Click += CheckButtonClick;
         }
