@@ -59,7 +59,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
       // The text is wrapped in a paragraph and loaded as HTML, so markup inside the description is
       // rendered rather than shown literally.
-      description.LoadData("<p>" + Description + "</p>", "text/html", null);
+      description.LoadDataWithBaseURL(null, "<p>" + Description + "</p>", "text/html", "UTF-8", null);
       description.VerticalScrollBarEnabled = true;
       description.SetBackgroundColor(Color.Transparent);
       // Renders the text at 90 percent of its normal size, the same zoom used on the program

@@ -69,10 +69,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             base.OnViewCreated(view, savedInstanceState);
             nameLabel.Text = "Therapist: " + Title;
             this.title.Text = LocalTime;
-            // Wrapping the note in a paragraph makes the WebView render it as HTML. The null
-            // encoding leaves the choice of encoding to the WebView.
-            notesView.LoadData("<p>" + Note + "</p>",
-                                        "text/html", null);
+            // Wrapping the note in a paragraph makes the WebView render it as HTML. The
+            // HTML is passed as plain UTF-8 text.
+            notesView.LoadDataWithBaseURL(null, "<p>" + Note + "</p>",
+                                        "text/html", "UTF-8", null);
             notesView.VerticalScrollBarEnabled = true;
             // A transparent background lets the screen's own background show behind the note.
             notesView.SetBackgroundColor(Color.Transparent);

@@ -362,7 +362,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.FA
 
 		private void UpdateNotes(string notes)
 		{
-			note.LoadData("<p>" + notes + "</p>", "text/html", null);
+			note.LoadDataWithBaseURL(null, "<p>" + notes + "</p>", "text/html", "UTF-8", null);
 			note.VerticalScrollBarEnabled = true;
 			note.SetBackgroundColor(Color.Transparent);
 			note.Settings.TextZoom = 90;
