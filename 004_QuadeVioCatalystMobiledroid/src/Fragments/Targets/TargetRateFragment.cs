@@ -101,7 +101,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
         public void UpdateCountLabel(int i)
         {
-            currentCount.Text = i.ToString();
+            if (currentCount != null)
+            {
+                currentCount.Text = i.ToString();
+            }
         }
 
         /// <summary>
