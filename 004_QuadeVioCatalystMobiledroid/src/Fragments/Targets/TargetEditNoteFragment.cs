@@ -63,8 +63,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             saveButton.TransformationMethod = null;
             backButton.TransformationMethod = null;
 
-            animationWidth = (int)(animationWidth * DeviceSingleton.Instance.DeviceInfo.Density);
-            var slidefromLeft = new TranslateAnimation(0 - animationWidth, 0, 0, 0) { Duration = 900, FillAfter = true };
+            var scaledAnimationWidth = (int)(animationWidth * DeviceSingleton.Instance.DeviceInfo.Density);
+            var slidefromLeft = new TranslateAnimation(0 - scaledAnimationWidth, 0, 0, 0) { Duration = 900, FillAfter = true };
 
             editNoteText.StartAnimation(slidefromLeft);
 

@@ -66,8 +66,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             backButton = view.FindViewById<Button>(Resource.Id.fnl_back_button);
             noteList = view.FindViewById<ListView>(Resource.Id.fnl_list);
 
-            animationWidth = (int) (animationWidth * DeviceSingleton.Instance.DeviceInfo.Density);
-            TranslateAnimation anim = new TranslateAnimation(-(0 + animationWidth), 0, 0, 0);
+            var scaledAnimationWidth = (int) (animationWidth * DeviceSingleton.Instance.DeviceInfo.Density);
+            TranslateAnimation anim = new TranslateAnimation(-(0 + scaledAnimationWidth), 0, 0, 0);
             anim.Duration = 900;
             anim.FillAfter = true;
             noteList.StartAnimation(anim);
