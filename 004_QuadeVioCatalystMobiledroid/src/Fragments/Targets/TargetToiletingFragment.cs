@@ -204,6 +204,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             {
                 sitDuration.Click -= SitDurationClick;
             }
+
+            if (durationDialog != null)
+            {
+                durationDialog.IntervalSelected -= IntervalSelected;
+            }
         }
 
         public override void OnDestroy()
