@@ -54,6 +54,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
             this.offToiletBowelMovemtnBtn.Tag = 3;
             this.offToiletUrinateBtn.Tag = 4;
             this.noVoidBtn.Tag = 5;
+            this.voidButtons.Clear();
             this.voidButtons.Add(1, onToiletBowelMovemtnBtn);
             this.voidButtons.Add(2, onToiletUrinateBtn);
             this.voidButtons.Add(3, offToiletBowelMovemtnBtn);
