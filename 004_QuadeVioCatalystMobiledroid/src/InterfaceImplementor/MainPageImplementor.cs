@@ -189,7 +189,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.InterfaceImplementor
                     return true;
                 }
 
-                DateTime lastRunDate = DateTime.Parse(result, culture);
+                if (!DateTime.TryParse(result, culture, DateTimeStyles.None, out DateTime lastRunDate)
+                    && !DateTime.TryParse(result, CultureInfo.InvariantCulture, DateTimeStyles.None, out lastRunDate))
+                {
+                    lastRunDate = DateTime.MinValue;
+                }
                 int datediff = lastRunDate.Date.CompareTo(DateTime.Now.Date);
                 
                 if (datediff < 0 )
@@ -354,6 +358,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.InterfaceImplementor
         public void PlayShortSound()
         {
             var activity = MainActivity.Instance;
+            sound1?.Release();
             sound1 = MediaPlayer.Create(activity, Resource.Raw.blip);
             sound1.Start();
         }
