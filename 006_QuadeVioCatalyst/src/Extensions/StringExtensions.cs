@@ -29,6 +29,13 @@ namespace QuadeVio.Catalyst.Extensions
             {
                 // find the next (space) after the minimum number of characters
                 var indexFound = fullText.IndexOf(" ", minimumNumberOfCharacters);
+                // a space inside a tag moves the cut to just past that tag's closing bracket
+                var tagOpen = indexFound > -1 ? fullText.LastIndexOf('<', indexFound) : -1;
+                var tagClose = tagOpen > -1 ? fullText.IndexOf('>', indexFound) : -1;
+                if (tagClose > -1 && fullText.LastIndexOf('>', indexFound) < tagOpen)
+                {
+                    indexFound = tagClose + 1;
+                }
                 // With no space at or after the minimum, the text stays whole and gets no
                 // ellipsis; "Hello world" with 5 finds the space at 5 and gives "Hello...". A
                 // negative minimum makes IndexOf throw.
