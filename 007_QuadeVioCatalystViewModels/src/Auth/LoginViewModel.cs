@@ -381,14 +381,17 @@ namespace QuadeVio.Catalyst.ViewModels.Auth
 
                 if (string.IsNullOrEmpty(url))
                 {
-                    await Task.CompletedTask;
+                    IsLogin = false;
+                    LoginUrl = identityService.CreateAuthorizationRequest();
+                    IsBusy = false;
+                    return;
                 }
 
                 string encodedUrl = WebUtility.UrlEncode(url);
 
                 string callbackUri = "catalyst-auth://localhost/".Substring(0, 13);
 
-                string urlCatalystAuthLocalHost = encodedUrl.Substring(0, 13);
+                string urlCatalystAuthLocalHost = encodedUrl.Length < 13 ? encodedUrl : encodedUrl.Substring(0, 13);
 
                 if (encodedUrl.Equals(string.Empty))
                 {
