@@ -262,12 +262,6 @@ namespace QuadeVio.Catalyst.ViewModels.Auth.Users
             this.setSelectedUserPin = setPinAndUserId;
 
             LoadData(this.tokenService, this.unitOfWork);
-            
-            if (Users.Count == 1)
-            {
-                SelectedUser = Users.FirstOrDefault();
-                SelectUser();
-            }
         }
 
         
@@ -458,6 +452,12 @@ namespace QuadeVio.Catalyst.ViewModels.Auth.Users
                 analyticsService.TrackError(e, propz);
             }
 
+            if (users.Count == 1)
+            {
+                SelectedUser = users.FirstOrDefault();
+                SelectUser();
+            }
+
             this.Users = users;    
         }
 
@@ -560,6 +560,12 @@ namespace QuadeVio.Catalyst.ViewModels.Auth.Users
 	        }
 	        
 	        var previous = Users.SingleOrDefault(x => x.UserId == previousUserId.Value);
+
+	        if (previous == null)
+	        {
+		        await UpdateSelectedUser();
+		        return;
+	        }
 
 	        previous.IsSyncing = true;
 
@@ -671,7 +677,7 @@ namespace QuadeVio.Catalyst.ViewModels.Auth.Users
 	        var organizationId = tokenService.GetOrganizationId(token);
 	        var userId = tokenService.GetUserId(token);
 
-	        if (userId == null && organizationId == null)
+	        if (userId == null || organizationId == null)
 	        {
 		        Logout();
 		        return;
