@@ -614,8 +614,8 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                                 }
                                 else if (mode == FormMode.Create)
                                 {
-                                    control.SnDate = DateTime.UtcNow;
-                                    control.Answer = DateTime.UtcNow.ToString();
+                                    control.SnDate = DateTime.Now;
+                                    control.Answer = DateTime.Now.ToString();
                                 }
                                 else
                                 {
@@ -835,7 +835,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
             {
                 if (mode == FormMode.Edit)
                 {
-                    Log.Information("Saving SOAP Note draft. StudentId | OrganizationId| TherapistId", studentCaseId, organizationId, therapistId);
+                    Log.Information("Saving SOAP Note. StudentId {StudentId} | OrganizationId {OrganizationId} | TherapistId {TherapistId}", studentCaseId, organizationId, therapistId);
                 }
                 if (!Validate())
                 {
@@ -880,6 +880,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
             {
                 Log.Error(e, $"Error saving SOAP Note: {soapNoteResponseId}");
                 analyticsService.TrackErrorByMethodName(e, "Save");
+                errorDialog.Invoke("Error", "The SOAP note could not be saved.");
             }
         }
         
@@ -896,11 +897,11 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                         Date = control.Date;
                     }
 
-                    if (locale != "en_US" || locale != "English (United States)")
+                    if (locale != "en_US" && locale != "English (United States)")
                     {
-                        if (!String.IsNullOrEmpty(control.Answer))
+                        if (DateTime.TryParse(control.Answer, out var answerDate))
                         {
-                            control.Answer = $"{Date.Month}/{Date.Day}/{Date.Year}";
+                            control.Answer = $"{answerDate.Month}/{answerDate.Day}/{answerDate.Year}";
                         }
                     }
                 }
@@ -1091,7 +1092,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
         {
             try
             {
-                Log.Information("Clearing SOAP Note draft. StudentId | OrganizationId| TherapistId", studentCaseId, organizationId, therapistId);
+                Log.Information("Clearing SOAP Note draft. StudentId {StudentId} | OrganizationId {OrganizationId} | TherapistId {TherapistId}", studentCaseId, organizationId, therapistId);
                 var saveLookup = unitOfWork.SoapNoteDraftRepository.GetSoapNoteDraftLookup(therapistId, soapNoteResponseId, studentCaseId);
 
                 if (saveLookup != null)
