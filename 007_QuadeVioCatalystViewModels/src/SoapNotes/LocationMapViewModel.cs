@@ -16,6 +16,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
         private SoapNoteControlsViewModel soapControlsModel;
         private FormMode mode;
         private bool isDraft;
+        private bool locationCaptured;
 
         public LocationMapViewModel(SoapNoteControlsViewModel soapControlsModel, FormMode mode, bool isDraft)
         {
@@ -78,6 +79,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                     latitude = position.Latitude;
                     longitude = position.Longitude;
                     soapControlsModel.UpdateLocation(latitude, longitude);
+                    locationCaptured = true;
                 }
             }
             catch (Exception ex)
@@ -108,8 +110,9 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
                 if (vo.CanCaptureLocation)
                 {
+                    locationCaptured = false;
                     await CaptureLocation();
-                    return true;
+                    return locationCaptured;
                 }
 
                 latitude = soapControlsModel.Latitude;
