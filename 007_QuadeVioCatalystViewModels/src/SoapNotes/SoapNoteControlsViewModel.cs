@@ -413,7 +413,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
             }
             else
             {
-                answer = DateTime.Now.ToShortTimeString();
+                Answer = DateTime.Now.ToShortTimeString();
             }
 
             SnTime = Answer.ToTimePickerTime().Value;
@@ -429,13 +429,13 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
             }
             else
             {
-                answer = DateTime.Now.ToShortDateString();
+                Answer = DateTime.Now.ToShortDateString();
             }
         }
 
         private void DateFocused()
         {
-            SnDate = DateTime.UtcNow;
+            SnDate = DateTime.Now;
         }
 
         public void SetDateTimes()
@@ -554,7 +554,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
                     if (valid)
                     {
-                        if (original > endDouble || original < startDouble)
+                        if (original > Math.Max(startDouble, endDouble) || original < Math.Min(startDouble, endDouble))
                         {
                             SliderValue = startDouble;
                         }
