@@ -16,6 +16,7 @@ using QuadeVio.Catalyst.ViewModels.Auth;
 using QuadeVio.Catalyst.ViewModels.StudentSelection;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using static QuadeVio.Catalyst.Tests.AppFixture;
 using Realm = QuadeVio.Catalyst.RealmDomain;
@@ -124,6 +125,27 @@ namespace QuadeVio.Catalyst.Tests
 
             All(page).OfType<Entry>().Single(x => x.Placeholder == "Search...").Text = "par";
 
+            Assert.Equal(new[] { "Park, Leo" }, ((ManageStudentsViewModel)page.BindingContext).AvailableStudents.Select(x => x.Name));
+        }
+
+        /// <summary>The manage students page, hidden by another screen (its fragment pauses) and shown again (it resumes),
+        /// comes back with its search bound to the page's view model.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheManageStudentsPageComesBackWhenItsFragmentResumes(bool tablet)
+        {
+            Tablet(tablet);
+            store.AssignedStudentRepository.Save(new Realm.AssignedStudent(Guid.NewGuid(), user, "Leo", "Park", null, "batch"));
+            ContentPage page = tablet ? new ManageStudentsTablet(org, user) : new ManageStudentsPhone(org, user);
+            var fragment = (EmbeddedSupportFragment)page.CreateSupportFragment(null);
+            fragment.OnResume();
+            fragment.OnPause();
+            fragment.OnResume();
+
+            var search = All(page).OfType<Entry>().SingleOrDefault(x => x.Placeholder == "Search...");
+            Assert.NotNull(search);
+            search.Text = "par";
             Assert.Equal(new[] { "Park, Leo" }, ((ManageStudentsViewModel)page.BindingContext).AvailableStudents.Select(x => x.Name));
         }
 
