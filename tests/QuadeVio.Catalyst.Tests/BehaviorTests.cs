@@ -237,14 +237,16 @@ namespace QuadeVio.Catalyst.Tests
             Assert.False(TeachingService.Instance.IsMomentarRunning(Guid.Empty, out _));
         }
 
-        /// <summary>An ABC event with a behaviour, antecedent, consequence and location ticked, severity, response, group
-        /// size, notes, a duration, date and time is saved as one record, and the phone returns to the session.</summary>
+        /// <summary>An ABC event with a behaviour, antecedent, consequence and location ticked, response, group size, notes,
+        /// a duration, date and time is saved as one record (a severity chosen and set back to none is saved as none), and
+        /// the phone returns to the session.</summary>
         [Fact]
         public void EventRecordsEveryField()
         {
             StartSession();
             DroidApp.Open<BehaviorPhoneActivity>();
             foreach (var choice in new[] { "Aggression", "Demand placed", "Attention given", "Classroom", "Moderate", "Verbal" }) DroidApp.Tap(choice);
+            DroidApp.Rows("severity_spin_view")[0].PerformClick();
             DroidApp.Rows("group_size_spin_view")[3].PerformClick();
             DroidApp.Type("notes", "Hit a peer");
             DroidApp.Tap("event_choose_duration_button");
@@ -262,7 +264,7 @@ namespace QuadeVio.Catalyst.Tests
             var saved = Assert.Single(Data<BehaviorEventData>("BehaviorEventData", "StudentCaseId", student));
             Assert.Equal((aggression.Id.ToString(), demand.Id.ToString(), attention.Id.ToString(), classroom.Id.ToString()),
                 (saved.Behaviors, saved.Antecedents, saved.Consequences, saved.Locations));
-            Assert.Equal((90, 2, 2, 3, "Hit a peer"), (saved.DurationInSeconds, saved.Severity, saved.Response, saved.GroupSize, saved.Notes));
+            Assert.Equal((90, (int?)null, 2, 3, "Hit a peer"), (saved.DurationInSeconds, saved.Severity, saved.Response, saved.GroupSize, saved.Notes));
             Assert.Equal(new DateTime(2024, 3, 5, 10, 15, 0), saved.TimeStampUtc.AddMinutes(saved.TimeStampOffset));
             Assert.IsType<TargetPhoneActivity>(DroidApp.Top);
         }
