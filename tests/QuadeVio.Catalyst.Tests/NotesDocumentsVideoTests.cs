@@ -445,6 +445,25 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Equal("content://com.quadevio.catalyst.provider/downloads/Catalyst_January%20report.txt", intent.Data.ToString());
         }
 
+        /// <summary>A picture named with an upper-case extension, saved and downloaded as the document sync does, opens in the
+        /// document page like any picture.</summary>
+        [Fact]
+        public void APictureWithAnUpperCaseExtensionOpensAsAPicture()
+        {
+            StartSession(org, Teacher, student);
+            var photo = Guid.NewGuid();
+            store.DocumentRepository.Save(new Realm.Document(photo, null, student, "PHOTO.JPG", "Desk set-up", Teacher, DateTimeOffset.UtcNow, null, false,
+                DateTimeOffset.UtcNow, true, false, true));
+            var file = Path.Combine(Directory.CreateDirectory(Paths.Documents).FullName, photo + ".JPG");
+            File.WriteAllBytes(file, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+
+            DroidApp.Open<DocumentsPhoneActivity>();
+            DroidApp.Tap("PHOTO.JPG");
+
+            Assert.DoesNotContain("Not a supported file type", DroidApp.Texts);
+            Assert.Contains("file://" + file, DroidApp.Views.OfType<Android.Webkit.WebView>().Select(v => v.Text));
+        }
+
         [Fact]
         public void ARecordedVideoIsSavedWithItsTitleAndUploadedToTheBlobStoreOnSync()
         {
