@@ -18,6 +18,7 @@ using QuadeVio.Catalyst.IoC;
 using QuadeVio.Catalyst.Mobile.Droid;
 using QuadeVio.Catalyst.Mobile.Droid.Activities;
 using QuadeVio.Catalyst.Shared;
+using QuadeVio.Catalyst.ViewModels.SessionSettings;
 using Xamarin.Essentials;
 using Xunit;
 using static QuadeVio.Catalyst.Tests.AppFixture;
@@ -261,7 +262,8 @@ namespace QuadeVio.Catalyst.Tests
         }
 
         /// <summary>+ and − score each step and keep the trial in progress (it comes back when the target is shown
-        /// again); Save records the steps and drops the in-progress trial.</summary>
+        /// again, and a step scored again keeps its score when the list draws its rows anew); Save records the steps and
+        /// drops the in-progress trial.</summary>
         [Fact]
         public void TaskAnalysisScoresStepsKeepsTheTrialInProgressAndSavesIt()
         {
@@ -272,13 +274,18 @@ namespace QuadeVio.Catalyst.Tests
 
             var rows = DroidApp.Rows("data_list");
             DroidApp.Tap(rows[0], "btnPlus");
-            DroidApp.Tap(rows[1], "btnMinus");
+            DroidApp.Tap(rows[1], "btnPlus");
             Assert.NotNull(AppSingleton.Repository.GetTemporaryStorage(task.TargetId));
 
             TeachingService.Instance.ManuallyDisplayTarget(new[] { other });
             TeachingService.Instance.ManuallyDisplayTarget(new[] { task });
             rows = DroidApp.Rows("data_list");
             Assert.Equal(Resource.Drawable.bt_step_toggle_on_plus_material, DroidApp.Find<Button>("btnPlus").Background.ResourceId);
+            DroidApp.Tap(rows[1], "btnMinus");
+            // The list asks for every row's view again with none to reuse, as after a data refresh.
+            ((BaseAdapter)DroidApp.Find<ListView>("data_list").Adapter).NotifyDataSetChanged();
+            rows = DroidApp.Rows("data_list");
+            Assert.Equal(Resource.Drawable.bt_step_toggle_on_minus_material, rows[1].FindViewById<Button>(Resource.Id.btnMinus).Background.ResourceId);
             DroidApp.Tap(rows[2], "btnPlus");
             DroidApp.Tap("btnSaveTA");
 
@@ -651,6 +658,30 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Fling("prev_resp_label", twoFingers: true);
             Assert.Equal("B1", Shown);
             Assert.Empty(AppSingleton.Repository.GetPastAccuracyData(AppSingleton.Repository.GetTargetsByStudent(student).First().TargetId));
+        }
+
+        /// <summary>Programs are chosen for one session group; a program new to the student, synced into another group, is
+        /// among that group's programs when its session opens.</summary>
+        [Fact]
+        public void ANewProgramInAnotherSessionGroupIsAmongItsProgramsWhenItsSessionOpens()
+        {
+            var (morning, afternoon) = (Guid.NewGuid(), Guid.NewGuid());
+            SessionGroupAssignment Assign(Guid group, Target target) =>
+                new SessionGroupAssignment { SessionGroupAssignmentId = Guid.NewGuid(), SessionGroupId = group, TargetId = target.TargetId, OrderNumber = 1 };
+            var colours = NewTarget(TargetKind.DTT, "Red", "Colours");
+            var shapes = NewTarget(TargetKind.DTT, "Circle", "Shapes");
+            StartSession(TargetSelectionMode.Ordered, colours, shapes);
+            Save(new SessionGroup { SessionGroupId = morning, StudentCaseId = student, Name = "Morning", RunMonday = true },
+                new SessionGroup { SessionGroupId = afternoon, StudentCaseId = student, Name = "Afternoon", RunMonday = true },
+                Assign(morning, colours), Assign(morning, shapes));
+            new SelectProgramViewModel(new NavigationRecorder(), store, Org, Teacher, morning.ToString(), SessionKind.Teaching,
+                DependencySingleton.Instance.Container.Resolve<IProgramService>()).ExitSelectProgramCommand.Execute(null);
+
+            var numbers = NewTarget(TargetKind.DTT, "Three", "Numbers");
+            numbers.StudentCaseId = student;
+            Save(numbers, Assign(afternoon, numbers));
+            TeachingService.Instance.CurrentSessionGroupId = afternoon.ToString();
+            Assert.Equal(new[] { "Numbers" }, TeachingService.Instance.GetPrograms(SessionKind.Teaching));
         }
 
         /// <summary>Undo lists the student's last records; choosing one asks, then takes it back.</summary>
