@@ -90,6 +90,19 @@ namespace QuadeVio.Catalyst.Tests
             Assert.Equal(0, behavior.FrequencyCount);
         }
 
+        /// <summary>A student's local time uses the offset of that date, in winter and in summer alike, and converts back.</summary>
+        [Fact]
+        public void AStudentsLocalTimeUsesTheOffsetOfThatDate()
+        {
+            var student = new Student { TimeZone = "America/New_York" };
+            foreach (var utc in new[] { new DateTime(2025, 1, 15, 17, 0, 0, DateTimeKind.Utc), new DateTime(2025, 7, 15, 16, 0, 0, DateTimeKind.Utc) })
+            {
+                var local = student.ConvertDateTimeToStudentTimezone(utc);
+                Assert.Equal(new DateTime(2025, utc.Month, 15, 12, 0, 0), local);
+                Assert.Equal(utc, student.ConvertDateTimeToUTC(local));
+            }
+        }
+
         static Domain.RawData.TargetData Record(Target target, bool independent, SessionKind kind, Student student) =>
             target.RecordAccuracy(independent, kind, independent ? "+" : "-", Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), null, DateTime.UtcNow, 0, student);
     }
