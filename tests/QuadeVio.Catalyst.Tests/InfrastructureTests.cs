@@ -74,11 +74,37 @@ namespace QuadeVio.Catalyst.Tests
             var entry = Guid.NewGuid();
             var command = new RecordSoapNoteResponse(noteId, Guid.NewGuid(), Org, Guid.NewGuid(), studentId, userId, DateTime.UtcNow, "Tess Ward", false);
             command.FormResponseAnswers.Add(new AddFormResponseAnswer(Guid.NewGuid(), noteId, entry, "calm"));
+            // An answer built before the note had its id carries none; it belongs to the note all the same.
+            var unnamed = Guid.NewGuid();
+            command.FormResponseAnswers.Add(new AddFormResponseAnswer(Guid.NewGuid(), Guid.Empty, unnamed, "rested"));
             Send(command);
 
             var note = AppSingleton.Repository.GetSoapNoteResponsesForStudent(studentId).Single();
             Assert.Equal(noteId, note.FormResponseId);
             Assert.Equal("calm", AppSingleton.Repository.GetFormResponseAnswers(noteId).Single(x => x.FormEntryId == entry).Answer);
+            Assert.Equal("rested", AppSingleton.Repository.GetFormResponseAnswers(noteId).Single(x => x.FormEntryId == unnamed).Answer);
+        }
+
+        /// <summary>A target on the January 1st maintenance interval that was run this year stays closed; one last run
+        /// last year opens again.</summary>
+        [Fact]
+        public void TheJanuaryFirstMaintenanceIntervalOpensOnlyInANewYear()
+        {
+            var now = DateTime.Today;
+            Target Maintained(DateTime last)
+            {
+                var target = AddTarget(TargetKind.DTT);
+                (target.Status, target.MaintenanceInterval, target.LastMaintenanceRecordedDate) = ((int)TargetStatus.InMaintenance, 7, last);
+                Save(target);
+                return target;
+            }
+            var thisYear = Maintained(new DateTime(now.Year, 1, 1));
+            var lastYear = Maintained(new DateTime(now.Year - 1, 12, 31));
+
+            new UnitOfWork().TargetRepository.ResetMaintenance(now);
+
+            Assert.False(AppSingleton.Repository.Get<Target>(thisYear.TargetId).CanCollectMaintenance);
+            Assert.True(AppSingleton.Repository.Get<Target>(lastYear.TargetId).CanCollectMaintenance);
         }
 
         [Fact]
