@@ -67,7 +67,6 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             InsertFormEntries(newFormEntries);
 
             #region SaveOrUpdate Form Entries
-            Task.Run(() =>
             {
                 var formEntryIdsToUpdate = sqlFormEntryIds.Intersect(apiFormEntryIds).ToList();
                 var originalFormEntries = eligibleFormEntries.Where(formEntry => formEntryIdsToUpdate.Contains(formEntry.FormEntryId)).ToList();
@@ -79,7 +78,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 var deletedFormEntries = apiFormEntries.Where(formEntry => formEntryIdsDeletedToUpdate.Contains(formEntry.FormEntryId)).ToList();
                 UpdateFormEntries(deletedFormEntries);
                 #endregion
-            }).GetAwaiter().GetResult();
+            }
             #endregion
         }
 

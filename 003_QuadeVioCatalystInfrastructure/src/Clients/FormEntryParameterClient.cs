@@ -67,7 +67,6 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             InsertFormEntryParameter(formEntryParameters);
 
             #region SaveOrUpdate Form Entry Parameters
-            Action updateAndDelete = () =>
             {
                 var formEntryParameterIdsToUpdate = sqlFormEntryParameterIds.Intersect(apiFormEntryParameterIds).ToList();
                 var originalFormEntryParameters = eligibleFormEntryParameters.Where(formEntryParameter => formEntryParameterIdsToUpdate.Contains(formEntryParameter.Id)).ToList();
@@ -85,8 +84,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                     }
                 }
                 #endregion
-            };
-            updateAndDelete();
+            }
             #endregion
         }
 

@@ -72,7 +72,6 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 
 	        InsertPromptCodes(missingPromptCodes);
 
-	        Task.Run(() =>
 	        {
 		        var promptCodeIdsToUpdate = sqlPromptCodeIds.Intersect(apiPromptCodeIds).ToList();
                 var promptCodesToUpdate = eligiblePromptCodes.Where(promptCode => promptCodeIdsToUpdate.Contains(promptCode.PromptCodeId)).ToList();
@@ -86,7 +85,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 		        {
 			        unitOfWork.PromptCodeRepository.Delete(promptCodeId);
 		        }
-	        }).GetAwaiter().GetResult();
+	        }
         }
 
         public void UpdatePromptCodes(List<PromptCodeModel> promptCodes)

@@ -27,14 +27,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                using (var realm = Realm.GetInstance(config))
-                {
-                    var note = new QuadeVio.Catalyst.RealmDomain.Note(noteId, studentCaseId, timestamp, offset, title, body, therapistId, therapistName, false);
-                    realm.Write(() =>
-                    {
-                        realm.Add(note, true);
-                    });
-                }
+                WriteNote(noteId, studentCaseId, title, body, therapistId, therapistName, timestamp, offset);
 
                 var command = new AddNote(
                         noteId,
@@ -58,19 +51,28 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         {
             try
             {
-                QuadeVio.Catalyst.RealmDomain.Note note;
-                using (var realm = Realm.GetInstance(config))
-                {
-                    note = new QuadeVio.Catalyst.RealmDomain.Note(noteId, studentCaseId, timestamp, offset, title, body, therapistId, therapistName, false);
-                    realm.Write(() =>
-                    {
-                        realm.Add(note, true);
-                    });
-                }
+                WriteNote(noteId, studentCaseId, title, body, therapistId, therapistName, timestamp, offset);
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error saving note");
+            }
+        }
+
+        /// <summary>
+        /// Writes the note to Realm; a failed write reaches the caller, so Publish queues no
+        /// AddNote command for a note that was not stored.
+        /// </summary>
+        private void WriteNote(Guid noteId, Guid studentCaseId, String title, String body, Guid therapistId, String therapistName, DateTime timestamp, Double offset)
+        {
+            QuadeVio.Catalyst.RealmDomain.Note note;
+            using (var realm = Realm.GetInstance(config))
+            {
+                note = new QuadeVio.Catalyst.RealmDomain.Note(noteId, studentCaseId, timestamp, offset, title, body, therapistId, therapistName, false);
+                realm.Write(() =>
+                {
+                    realm.Add(note, true);
+                });
             }
         }
 

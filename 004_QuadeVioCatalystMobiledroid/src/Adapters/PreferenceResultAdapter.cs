@@ -22,7 +22,6 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
         private bool isDuration;
         private bool isWeighted;
         private bool showTotals;
-        private string category;
         private Dictionary<Tuple<int, int>, LinearLayout> views;
 
         public PreferenceResultAdapter() { }
@@ -56,25 +55,30 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
         public override int GetChildrenCount(int groupPosition)
         {
+            var category = CategoryOf(groupPosition);
+            return this.durationResults.Where(x => x.Category == category).Count();
+        }
+
+        /// <summary>The category whose results the group at this position shows.</summary>
+        private string CategoryOf(int groupPosition)
+        {
             if (groupPosition == 0 && this.showTotals)
             {
-                category = "Total";
+                return "Total";
             }
             else if (groupPosition == 0 && this.showTotals == false)
             {
-                category = "Session 1";
+                return "Session 1";
             }
             else
             {
-                category = this.resultSections[groupPosition].Name;
+                return this.resultSections[groupPosition].Name;
             }
-
-            return this.durationResults.Where(x => x.Category == category).Count();
         }
 
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
         {
-            this.GetChildrenCount(groupPosition);
+            var category = CategoryOf(groupPosition);
             var result = this.durationResults.Where(x => x.Category == category).ToList()[childPosition];
             this.isOdd = !this.isOdd;
 

@@ -461,7 +461,6 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
                             Platform.FileSystem.WriteStreamToFile(stream, imagePath);
                         }
                     }
-                    client.Dispose();
                 }
 
             }

@@ -1,8 +1,8 @@
 /*
  * Builds a LoginViewModel from services that mostly come from the Autofac container and makes it
  * the page's binding source. The view model's handlers are added each time the page appears and
- * removed when it disappears. After disappearing, the page drops both the view model and its
- * binding context. A later OnAppearing restores both from the view model kept at construction.
+ * removed when it disappears. After disappearing, the page drops its binding context; a later
+ * OnAppearing binds the view model again.
  */
 using Autofac;
 using QuadeVio.Catalyst.ViewModels.Auth;
@@ -18,7 +18,6 @@ namespace QuadeVio.Catalyst.Auth
     public partial class LoginPage : ContentPage
     {
         private LoginViewModel vm;
-        private readonly LoginViewModel pageViewModel;
 
         public LoginPage(IContainer container, bool isAddingUser = false, bool fromLogOut = false, bool skipToStudentList = false)
         {
@@ -48,18 +47,13 @@ namespace QuadeVio.Catalyst.Auth
                                     skipToStudentList);
 
             BindingContext = vm;
-            pageViewModel = vm;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
 
-            if (vm == null)
-            {
-                vm = pageViewModel;
-                BindingContext = vm;
-            }
+            BindingContext = vm;
 
             // Handlers are attached before the user-selection check runs.
             vm?.AddHandlers();
@@ -73,7 +67,6 @@ namespace QuadeVio.Catalyst.Auth
             // This pairs with AddHandlers in OnAppearing so the view model stops receiving events.
             vm?.RemoveHandlers();
 
-            vm = null;
             // Clearing the context detaches every XAML binding on this page.
             BindingContext = null;
         }

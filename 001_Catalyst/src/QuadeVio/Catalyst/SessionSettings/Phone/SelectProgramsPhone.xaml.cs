@@ -37,10 +37,8 @@ namespace QuadeVio.Catalyst.SessionSettings.Phone
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            if (Content == null)
-                Content = pageContent;
-            if (BindingContext == null)
-                BindingContext = viewModel;
+            Content = pageContent;
+            BindingContext = viewModel;
         }
 
         protected override void OnDisappearing()

@@ -22,6 +22,7 @@ namespace QuadeVio.Catalyst.SessionSettings.Tablet
         public SelectProgramsTablet(Guid orgId, Guid userId, string sessionGroupID, SessionKind kind)
         {
             InitializeComponent();
+            pageContent = Content;
             container = DependencySingleton.Instance.Container;
             var mainPage = DependencyService.Get<IMainPage>();
             var unitOfWork = container.Resolve<IUnitOfWork>();
@@ -35,24 +36,22 @@ namespace QuadeVio.Catalyst.SessionSettings.Tablet
         }
         public SelectProgramViewModel viewModel;
         public IContainer container; 
+        View pageContent;
         /// <summary>
         /// On disappearing.
         /// </summary>
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // Content is only built by InitializeComponent, so OnAppearing rebuilds it if this
-            // instance is displayed again.
+            // Content is only built by InitializeComponent in the constructor, so OnAppearing puts
+            // that content back if this instance is displayed again.
             BindingContext = null;
             Content = null;
         }
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            if (Content == null)
-            {
-                InitializeComponent();
-            }
+            Content = pageContent;
             BindingContext = viewModel;
         }
     }

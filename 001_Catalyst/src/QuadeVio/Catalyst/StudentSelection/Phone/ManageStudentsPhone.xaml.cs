@@ -25,6 +25,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone {
 
         public ManageStudentsPhone(System.Guid orgid, System.Guid userid) {
             InitializeComponent();
+            this.pageContent = this.Content;
 
             this.container = DependencySingleton.Instance.Container;
             this.unitOfWork = this.container.Resolve<IUnitOfWork>();
@@ -39,18 +40,13 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone {
             base.OnDisappearing();
             this.vm?.Cleanup();
             this.BindingContext = null;
-            if (this.Content != null) {
-                this.pageContent = this.Content;
-            }
             this.Content = null;
         }
 
         protected override void OnAppearing() {
             base.OnAppearing();
 
-            if (this.Content == null && this.pageContent != null) {
-                this.Content = this.pageContent;
-            }
+            this.Content = this.pageContent;
 
             this.vm = new ManageStudentsViewModel(this.mainPage, this.unitOfWork, this.analyticsService, this.orgId, this.userId);
             this.BindingContext = this.vm;
