@@ -110,7 +110,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                         // don't show if date is in the future or beyond one month
                         var invalidDates = answersList.Count(x => x.IsValidDateRange == false);
                         DateTime dt = new DateTime();
-                        if (loadAnswers && soapNoteListViewModel != null && soapNoteListViewModel.StartTimeUtc > dt)
+                        if (soapNoteListViewModel != null && soapNoteListViewModel.StartTimeUtc > dt)
                         {
                             if (IsSoapNoteDateTimeValid(soapNoteListViewModel.StartTimeUtc.Value))
                             {
@@ -118,7 +118,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                             }
                         }
                         else
-                            if (loadAnswers && invalidDates == 0)
+                            if (invalidDates == 0)
                         {
                             sNotes.Add(soapNoteListViewModel);
                         }
