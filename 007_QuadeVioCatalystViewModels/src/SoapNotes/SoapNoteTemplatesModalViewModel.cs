@@ -22,7 +22,8 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
             this.createSoapNote = createSoapNote;
             this.cancelModal = cancelModal;
             this.soapModel = soapModel;
-            cancelModalCommand = new Command(cancelModal);
+            if (cancelModal != null)
+                cancelModalCommand = new Command(cancelModal);
             if (cancelModal == null)
                 cancelModalCommand = new Command(() => HideTemplateModal());
             if (templates.Count > 0)
@@ -44,6 +45,8 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
         public void HideTemplateModal()
         {
             ShowModal = false;
+            if (soapModel == null)
+                return;
             soapModel.CreateButtonVisible = true;
             soapModel.NavigationVisible = true;
             soapModel.NoteListVisible = true;
@@ -77,6 +80,11 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                     return;
 
                 selectedTemplate = value;
+                if (selectedTemplate == null)
+                {
+                    OnPropertyChanged("SelectedTemplate");
+                    return;
+                }
                 SoapNoteTemplateViewModel.SelectedFormId = selectedTemplate.FormId;
                 SoapNoteTemplateViewModel.SelectedTemplateId = selectedTemplate.SoapNoteTemplateId;
                 createSoapNote?.Invoke();
