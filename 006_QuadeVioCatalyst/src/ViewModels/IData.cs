@@ -1,6 +1,7 @@
 /*
  * The common shape of what a choice strategy presents: Items returns the stimuli for one prompt,
  * whether that is one item, a pair or a whole set.
+ * Returns the preference items as an array.
  */
 namespace QuadeVio.Catalyst.ViewModels
 {

@@ -1,5 +1,5 @@
 /*
- * What PinTabletPage's code-built layout (.2) and its user-cell template (.3, class ak) use but do not
+ * What PinTabletPage's code-built layout (PinTabletPage.Layout.cs) and its user-cell template (PinTabletPage.UserCellTemplate.cs, class ak) use but do not
  * declare: the named elements, the user template loader (which builds ak's cell) and the loader of
  * the PIN dots, one image per PinImages item.
  */

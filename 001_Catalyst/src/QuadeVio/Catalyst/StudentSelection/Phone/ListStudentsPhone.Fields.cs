@@ -1,5 +1,5 @@
 /*
- * What the code-built layout of ListStudentsPhone (.2, .4, .5) uses but does not declare: the page as
+ * What the code-built layout of ListStudentsPhone (its Layout, FavoriteStudentTemplate and StudentCellTemplate files) uses but does not declare: the page as
  * "root" and the template loaders it names.
  */
 using Xamarin.Forms;

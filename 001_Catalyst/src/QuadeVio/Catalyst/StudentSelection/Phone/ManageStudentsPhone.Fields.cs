@@ -1,7 +1,7 @@
 /*
- * What the code-built layout of ManageStudentsPhone (.2, .4, .5) uses but does not declare: the page
+ * What the code-built layout of ManageStudentsPhone (its Layout, StudentTemplate and StudentCell files) uses but does not declare: the page
  * as "root", the available-students list, and the two template loaders it names, which build the
- * on-device cell (.4) and the available-student cell (.5).
+ * on-device cell (StudentTemplate) and the available-student cell (StudentCell).
  */
 using Xamarin.Forms;
 

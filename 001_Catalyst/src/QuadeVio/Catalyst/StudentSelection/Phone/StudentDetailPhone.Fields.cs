@@ -1,5 +1,5 @@
 /*
- * What the code-built layout of StudentDetailPhone (StudentDetailPhone.cs, .3) uses but does not
+ * What the code-built layout of StudentDetailPhone (StudentDetailPhone.cs, StudentDetailPhone.PlaylistTemplate.cs) uses but does not
  * declare: the page as "root", the "trial data fetched" label, and the playlist template loader.
  */
 using Xamarin.Forms;

@@ -1,6 +1,6 @@
 /*
  * What ListStudentsTablet's code-built cells use but do not declare, and their wiring: the student cell
- * (.3, class c) looks "root" up in its parent chain; it and the playlist cell (.5) become the item
+ * (ListStudentsTablet.StudentCell.cs, class c) looks "root" up in its parent chain; it and the playlist cell (ListStudentsTablet.PlaylistCell.cs) become the item
  * templates of the XAML's lists once the page has its view model.
  */
 using Xamarin.Forms;
