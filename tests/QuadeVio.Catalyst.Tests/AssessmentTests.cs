@@ -24,7 +24,7 @@ using static QuadeVio.Catalyst.Tests.AppFixture;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// Assessments and trial sheets: AssessmentsActivity and TrialSheetActivity of 004 opened
+    /// Assessments and trial sheets: AssessmentsActivity and TrialSheetActivity of the Android app opened
     /// from a session's menu, driven by tapping their views, over the seed's students (stubs/Server/seed.json) downloaded
     /// by the real sync, with the real TeachingService, command bus and stores.
     /// </summary>

@@ -22,7 +22,7 @@ namespace QuadeVio.Catalyst.Tests
     /// <summary>
     /// The behaviour tools of a teaching session: the tally bar, and the tools of
     /// BehaviorNavFragment in BehaviorPhoneActivity (phone) or BehaviorDialog (tablet), reminders and the inactivity
-    /// time-out; each driven by tapping 004's views, with the real TeachingService, command bus and stores, and read back
+    /// time-out; each driven by tapping the Android app's views, with the real TeachingService, command bus and stores, and read back
     /// from the store.
     /// </summary>
     [Collection("app")]

@@ -10,7 +10,7 @@ using QuadeVio.Catalyst.Mobile.Droid.Bootstrap;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// 004 as the host example runs it: its application class started once (after <see cref="AppFixture"/>'s stores),
+    /// The Android app as the host example runs it: its application class started once (after <see cref="AppFixture"/>'s stores),
     /// activities started as Android starts them, and the views on screen (the top activity and the dialogs showing)
     /// found by id name, text or tag and tapped or typed into.
     /// </summary>

@@ -9,7 +9,7 @@ using QuadeVio.Catalyst.Infrastructure.Services.Interfaces;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// Stands where 004's MainPageImplementor, CookieService and ToastMessage stand: it notes each
+    /// Stands where the Android app's MainPageImplementor, CookieService and ToastMessage stand: it notes each
     /// navigation, alert and toast asked of it, one line each ("NavigateToPinScreen Tess Ward ..."),
     /// instead of showing a screen.
     /// </summary>

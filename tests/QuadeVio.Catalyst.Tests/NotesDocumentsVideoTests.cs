@@ -36,7 +36,7 @@ using XF = Xamarin.Forms;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// SOAP notes, daily notes, documents and videos as 004's activities run them: each job opens its
+    /// SOAP notes, daily notes, documents and videos as the Android app's activities run them: each job opens its
     /// activity as the session menu does, drives the Forms page the activity shows through the view model it binds
     /// (or taps the Android views), and reads the result back from the store or the server stand-in. The view models
     /// alone are tested in PagesAndViewModelsTests.

@@ -40,7 +40,7 @@ using Navigation = QuadeVio.Catalyst.ViewModels.DailyNotes.Navigation;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// The view models of the Forms pages 004 opens, and their jobs (all but sign-in and sync): each
+    /// The view models of the Forms pages the Android app opens, and their jobs (all but sign-in and sync): each
     /// drives the command its page binds and checks the store or the navigation asked of IMainPage.
     /// IMainPage, the toast and the cookie service are a <see cref="NavigationRecorder"/>.
     /// </summary>

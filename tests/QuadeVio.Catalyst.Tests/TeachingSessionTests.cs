@@ -26,7 +26,7 @@ using static QuadeVio.Catalyst.Tests.AppFixture;
 namespace QuadeVio.Catalyst.Tests
 {
     /// <summary>
-    /// A teaching session: the target screens of 004 in TargetPhoneActivity or
+    /// A teaching session: the target screens of the Android app in TargetPhoneActivity or
     /// TargetTabletActivity, driven by tapping their views, with the real TeachingService, command bus and stores;
     /// each job reads its record back from the store.
     /// </summary>

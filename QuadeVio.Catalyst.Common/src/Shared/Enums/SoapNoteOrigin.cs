@@ -26,7 +26,7 @@ namespace QuadeVio.Catalyst.Shared.Enums
 
         Summary = 4,
 
-        // The student list (007) asks for a note before leaving a student, or on lock; the activities
+        // The student list's view model asks for a note before leaving a student, or on lock; the activities
         // return to the student list (StudentInfo) or log out (Logout) afterwards.
         StudentList = StudentInfo,
 
