@@ -23,7 +23,7 @@ namespace QuadeVio.Catalyst.ViewModels.Auth
         /// <summary>
         /// Sign in command
         /// </summary>
-        public ICommand SignInCommand => new Command(() => { SignInAsync(); });
+        public ICommand SignInCommand => new Command(() => { SignIn(); });
 
         /// <summary>
         /// Navigate command
@@ -238,7 +238,7 @@ namespace QuadeVio.Catalyst.ViewModels.Auth
             }
         }
 
-        private void SignInAsync()
+        private void SignIn()
         {
             try
             {
@@ -328,7 +328,7 @@ namespace QuadeVio.Catalyst.ViewModels.Auth
                             IsValid = true;
                             IsLogin = false;
                             IsBusy = false;
-                            SignInAsync();
+                            SignIn();
                         }
 
                         return;
@@ -361,7 +361,7 @@ namespace QuadeVio.Catalyst.ViewModels.Auth
                 cookieService?.ClearCookies();
                 SecureStorage.Remove("Token");
                 IsAddingUser = true;
-                SignInAsync();
+                SignIn();
             }
             catch (Exception ex)
             {
@@ -475,7 +475,7 @@ namespace QuadeVio.Catalyst.ViewModels.Auth
                 IsValid = true;
                 IsLogin = false;
                 IsBusy = false;
-                SignInAsync();
+                SignIn();
             }
             IsBusy = false;
         }

@@ -675,25 +675,25 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
                 CommandLogService.Instance.AddToCommandLog(saveLookupCommand, therapist.PortalUserId, organizationId);
 
-                var answerType = new List<ResponseAnswersDraft>();
+                var draftAnswers = new List<ResponseAnswersDraft>();
 
                 for (int i = 0; i < controls.Count; i++)
                 {
                     var entryId = controlKeys[i];
                     var control = controls[entryId];
 
-                    string location = GetLocationValues(control);
+                    string answerValue = GetAnswerValue(control);
 
                     var responseAnswer = new ResponseAnswersDraft()
                     {
                         FormEntryId = entryId,
-                        Answer = location
+                        Answer = answerValue
                     };
 
-                    answerType.Add(responseAnswer);
+                    draftAnswers.Add(responseAnswer);
                 }
 
-                var saveDraftResponseAnswerCommand = new SaveResponseAnswersDraft(lookupId, answerType);
+                var saveDraftResponseAnswerCommand = new SaveResponseAnswersDraft(lookupId, draftAnswers);
 
                 CommandLogService.Instance.AddToCommandLog(saveDraftResponseAnswerCommand, therapist.PortalUserId,
                     organizationId);
@@ -754,9 +754,9 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                         {
                             var entryId = controlKeys[i];
                             var control = controls[entryId];
-                            string location = GetLocationValues(control);
+                            string answerValue = GetAnswerValue(control);
                             var answer = answers.SingleOrDefault(x => x.FormEntryId == entryId);
-                            answer.Answer = location;
+                            answer.Answer = answerValue;
                             updatedAnswers.Add(answer);
                         }
 
@@ -813,15 +813,15 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
             }
         }
 
-        private string GetLocationValues(SoapNoteControlsViewModel control)
+        private string GetAnswerValue(SoapNoteControlsViewModel control)
         {
-            var location = control.Answer;
+            var answer = control.Answer;
             if (control.ControlType == CustomControl.Location)
             {
-                location = $"{control.Latitude},{control.Longitude}";
+                answer = $"{control.Latitude},{control.Longitude}";
             }
 
-            return location;
+            return answer;
         }
 
         private void Cancel()
@@ -866,8 +866,8 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                 {
                     var entryId = controlKeys[i];
                     var control = controls[entryId];
-                    string location = GetLocationValues(control);
-                    recordSoapNoteResponseCommand.AddResponseAnswer(new AddFormResponseAnswer(Guid.NewGuid(), soapNoteResponseId, entryId, location));
+                    string answerValue = GetAnswerValue(control);
+                    recordSoapNoteResponseCommand.AddResponseAnswer(new AddFormResponseAnswer(Guid.NewGuid(), soapNoteResponseId, entryId, answerValue));
                 }
 
                 CommandLogService.Instance.AddToCommandLog(recordSoapNoteResponseCommand, therapist.PortalUserId, therapist.OrganizationId);
@@ -1112,8 +1112,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
         private TeachingSessions GetOpenTeachingSession()
         {
-            var teachingSessions = unitOfWork.TeachingSessionsRepository.GetOpenTeachingSessionsForStudent(therapistId,studentCaseId).FirstOrDefault();
-            return teachingSessions;
+            return unitOfWork.TeachingSessionsRepository.GetOpenTeachingSessionsForStudent(therapistId,studentCaseId).FirstOrDefault();
         }
 
         private void CancelSignature()

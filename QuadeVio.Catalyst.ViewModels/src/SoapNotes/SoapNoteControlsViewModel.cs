@@ -533,11 +533,11 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
                     double original;
 
-                    bool max = double.TryParse(startValue, out startDouble);
-                    bool min = double.TryParse(endValue, out endDouble);
+                    bool isStartValid = double.TryParse(startValue, out startDouble);
+                    bool isEndValid = double.TryParse(endValue, out endDouble);
                     bool valid = double.TryParse(Answer, out original);
 
-                    if (min && max)
+                    if (isEndValid && isStartValid)
                     {
                         if (startDouble > endDouble)
                         {

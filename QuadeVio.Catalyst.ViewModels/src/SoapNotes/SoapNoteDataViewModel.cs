@@ -20,9 +20,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
     {
         public static List<SoapNoteTemplates> BuildSoapNoteTemplates(IUnitOfWork unitOfWork, IAnalyticsService analyticsService, Guid organizationId)
         {
-            var template = unitOfWork.SoapNoteTemplateRepository.GetByOrganizationId(TeachingService.Instance.OrganizationId).Where(x => x.IsArchived == false).ToList();
-
-            return template;
+            return unitOfWork.SoapNoteTemplateRepository.GetByOrganizationId(TeachingService.Instance.OrganizationId).Where(x => x.IsArchived == false).ToList();
         }
 
         public static List<SoapNoteListViewModel> BuildNotes(User user, Guid studentCaseId, IUnitOfWork unitOfWork, IAnalyticsService analyticsService, Guid organizationId, bool loadAnswers = true)
@@ -75,12 +73,12 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                         if (loadAnswers)
                         {
                             var list = unitOfWork.FormResponseAnswerRepository.GetFormResponseAnswers(soapNote.FormResponseId).ToList();
-                            var previousAnswers = list.Where(x => x.ResponseTimeStampUtc >= soapNote.DateLastUpdated).ToList();
-                            var previousAnswers2 = list.Where(x => x.ResponseTimeStampUtc < soapNote.DateLastUpdated).ToList();
+                            var currentAnswers = list.Where(x => x.ResponseTimeStampUtc >= soapNote.DateLastUpdated).ToList();
+                            var outdatedAnswers = list.Where(x => x.ResponseTimeStampUtc < soapNote.DateLastUpdated).ToList();
 
-                            if (previousAnswers.Count != 0)
+                            if (currentAnswers.Count != 0)
                             {
-                                answersList = previousAnswers.Select(x => new SoapNoteAnswerViewModel
+                                answersList = currentAnswers.Select(x => new SoapNoteAnswerViewModel
                                 {
                                     FormResponseAnswerId = x.FormResponseAnswerId,
                                     FormEntryId = x.FormEntryId,
@@ -89,7 +87,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
                                     IsValidDateRange = CanShow(x.Answer, formEntries, x.FormEntryId, analyticsService)
                                 }).ToList();
 
-                                RemovePreviousAnswers(previousAnswers2, unitOfWork.FormResponseAnswerRepository);
+                                RemovePreviousAnswers(outdatedAnswers, unitOfWork.FormResponseAnswerRepository);
 
                             }
                             else
@@ -109,8 +107,7 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
                         // don't show if date is in the future or beyond one month
                         var invalidDates = answersList.Count(x => x.IsValidDateRange == false);
-                        DateTime dt = new DateTime();
-                        if (soapNoteListViewModel != null && soapNoteListViewModel.StartTimeUtc > dt)
+                        if (soapNoteListViewModel != null && soapNoteListViewModel.StartTimeUtc > default(DateTime))
                         {
                             if (IsSoapNoteDateTimeValid(soapNoteListViewModel.StartTimeUtc.Value))
                             {

@@ -198,9 +198,7 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
                         .ToList() ??
                     new List<string>();
 
-                var result = favoriteStudentsArray.Contains(studentCaseId);
-
-                IsStudentFavorite = result;
+                IsStudentFavorite = favoriteStudentsArray.Contains(studentCaseId);
 
                 TeachingService.Instance.UpdateStudent(userId, Guid.Parse(student.StudentCaseId));
                 TeachingService.Instance.Student = unitOfWork.StudentRepository.Get(student.StudentCaseId.ToGuid().Value);
@@ -244,13 +242,13 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
             //Get a list of AssignedStudents for this user.
             var assignedStudents = unitOfWork.AssignedStudentRepository.GetUserAssignedStudents(userId);
 
-            var students1 = unitOfWork.UserStudentRepository.GetStudentsByUserId(userId);
+            var studentIds = unitOfWork.UserStudentRepository.GetStudentsByUserId(userId);
 
-            if (students1.Distinct().Count() != students1.Count)
+            if (studentIds.Distinct().Count() != studentIds.Count)
             {
                 analyticsService.TrackAction(PageNameAnalytics, "Duplicates Exist");
 
-                students1 = students1.Distinct().ToList();
+                studentIds = studentIds.Distinct().ToList();
             }
 
             var user = unitOfWork.UserRepository.GetById(userId.ToString());
@@ -261,9 +259,9 @@ namespace QuadeVio.Catalyst.ViewModels.StudentSelection
                     .ToList() ??
                 new List<string>();
 
-            foreach (var student1 in students1)
+            foreach (var studentId in studentIds)
             {
-                var student = unitOfWork.StudentRepository.GetById(student1.ToString());
+                var student = unitOfWork.StudentRepository.GetById(studentId.ToString());
 
                 if (student == null)
                 {

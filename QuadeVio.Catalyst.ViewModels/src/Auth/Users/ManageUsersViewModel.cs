@@ -398,9 +398,9 @@ namespace QuadeVio.Catalyst.ViewModels.Auth.Users
         {
 	        if (!OfflineConnected)
 	        {
-		        bool offlineGetTokenResponse = await IsDeviceHealthConnected(requestProvider);
+		        bool serverReachable = await IsDeviceHealthConnected(requestProvider);
 
-		        OfflineConnected = OfflineConnected || !offlineGetTokenResponse;
+		        OfflineConnected = OfflineConnected || !serverReachable;
 	        }
 	        
             

@@ -36,8 +36,8 @@ namespace QuadeVio.Catalyst.Auth.Phone
                 authTokenService,
                 analyticsService,
                 requestProvider,
-                (Action<string, string>)null,
-                (Action<double>)null,
+                null,
+                null,
                 skipToStudentList
                 );
         }

@@ -1,6 +1,7 @@
 /*
- * What PinTabletPage's code-built layout (PinTabletPage.Layout.cs) and its user-cell template (PinTabletPage.UserCellTemplate.cs, class ak) use but do not
- * declare: the named elements, the user template loader (which builds ak's cell) and the loader of
+ * What PinTabletPage's code-built layout (PinTabletPage.Layout.cs) and its user-cell template
+ * (PinTabletPage.UserCellTemplate.cs) use but do not declare: the named elements, the user template
+ * loader (which builds the user cell) and the loader of
  * the PIN dots, one image per PinImages item.
  */
 using Xamarin.Forms;
@@ -12,7 +13,7 @@ namespace QuadeVio.Catalyst.Auth.Tablet
         private StackLayout userSelectionArea;
         private Button btn0, btn1, btn2, btn3, btn4, btn5, btn6, btn7, btn8, btn9, clear, unlock;
 
-        private sealed partial class ak
+        private sealed partial class UserCellTemplate
         {
             internal object[] parentValues;
         }
@@ -21,7 +22,7 @@ namespace QuadeVio.Catalyst.Auth.Tablet
         {
             internal object[] parentValues;
             internal PinTabletPage root;
-            internal object LoadDataTemplate() => new ak { parentValues = parentValues }.LoadDataTemplate();
+            internal object LoadDataTemplate() => new UserCellTemplate { parentValues = parentValues }.LoadDataTemplate();
         }
 
         private sealed class PinImageTemplateLoader

@@ -7,7 +7,7 @@ namespace QuadeVio.Catalyst.Auth.Tablet
 
     public partial class PinTabletPage : ContentPage
     {
-        private sealed partial class ak
+        private sealed partial class UserCellTemplate
         {
             internal object LoadDataTemplate()
             {

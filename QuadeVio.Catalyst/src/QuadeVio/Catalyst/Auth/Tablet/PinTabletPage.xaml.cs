@@ -37,7 +37,7 @@ namespace QuadeVio.Catalyst.Auth.Tablet
         {
 
             var container = DependencySingleton.Instance.Container;
-            var devOptions = DependencyService.Get<IMainPage>();
+            var mainPage = DependencyService.Get<IMainPage>();
             var unitOfWork = container.Resolve<IUnitOfWork>();
             var authService = container.Resolve<IAuthService>();
             var authTokenService = container.Resolve<IAuthTokenService>();
@@ -49,8 +49,8 @@ namespace QuadeVio.Catalyst.Auth.Tablet
 
             try
             {
-                vm = new PinScreenViewModel(organizationClient, authService, unitOfWork, devOptions, authTokenService, analyticsService, requestProvider, userService, supportedMobileVersionsClient, "", "", "", "", "", skipToStudentList);
-                listVm = new ManageUsersViewModel(devOptions, unitOfWork, authService, authTokenService, analyticsService, requestProvider, vm.SetCorrectPinForSelectedUser, vm.SetOpacityForRightSide, skipToStudentList);
+                vm = new PinScreenViewModel(organizationClient, authService, unitOfWork, mainPage, authTokenService, analyticsService, requestProvider, userService, supportedMobileVersionsClient, "", "", "", "", "", skipToStudentList);
+                listVm = new ManageUsersViewModel(mainPage, unitOfWork, authService, authTokenService, analyticsService, requestProvider, vm.SetCorrectPinForSelectedUser, vm.SetOpacityForRightSide, skipToStudentList);
 
                 userSelectionArea.BindingContext = listVm;
 

@@ -4,7 +4,7 @@ namespace QuadeVio.Catalyst.SessionSettings.Phone
 {
     public partial class SessionSettingsPhone : ContentPage
     {
-        private sealed partial class ab
+        private sealed partial class SelectionTypeTemplate
         {
             internal object LoadDataTemplate()
             {

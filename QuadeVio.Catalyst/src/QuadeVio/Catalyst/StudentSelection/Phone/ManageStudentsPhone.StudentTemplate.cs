@@ -43,18 +43,18 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Padding = new Thickness(5, 5, 0, 5)
                 };
-                var stacklayout = new Frame
+                var iconFrame = new Frame
                 {
                     BackgroundColor = new Color(1, 1, 1, 1),
                     Padding = new Thickness(0),
                 };
-                stacklayout.SetDynamicResource(Frame.BorderColorProperty, "Green");
-                stacklayout.HasShadow = false;
-                stacklayout.HeightRequest = 40;
-                stacklayout.WidthRequest = 40;
-                stacklayout.HorizontalOptions = LayoutOptions.Center;
-                stacklayout.VerticalOptions = LayoutOptions.Center;
-                stacklayout.CornerRadius = new OnPlatform<float> { Android = 80, iOS = 20 };
+                iconFrame.SetDynamicResource(Frame.BorderColorProperty, "Green");
+                iconFrame.HasShadow = false;
+                iconFrame.HeightRequest = 40;
+                iconFrame.WidthRequest = 40;
+                iconFrame.HorizontalOptions = LayoutOptions.Center;
+                iconFrame.VerticalOptions = LayoutOptions.Center;
+                iconFrame.CornerRadius = new OnPlatform<float> { Android = 80, iOS = 20 };
 
                 var img = new Image
                 {
@@ -62,8 +62,8 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
                 };
                 img.SetBinding(Image.SourceProperty, new Binding("ImageUrl"));
                 img.VerticalOptions = LayoutOptions.Center;
-                stacklayout.Content = img;
-                rootLayout.Children.Add(stacklayout);
+                iconFrame.Content = img;
+                rootLayout.Children.Add(iconFrame);
                 var studentLayout = new StackLayout
                 {
                     Padding = new Thickness(5, 5, 0, 5),
@@ -71,7 +71,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
                     Orientation = StackOrientation.Horizontal,
                     Spacing = 0,
                 };
-                var stlayout = new StackLayout
+                var nameLayout = new StackLayout
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Orientation = StackOrientation.Vertical,
@@ -87,9 +87,9 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
                 label.SetDynamicResource(Label.StyleProperty, "NormalLabel");
                 label.SetBinding(Label.TextProperty, new Binding("Name"));
                 label.SetDynamicResource(Label.TextColorProperty, "Gray20");
-                stlayout.Children.Add(label);
-                studentLayout.Children.Add(stlayout);
-                var _stacklayout = new Label
+                nameLayout.Children.Add(label);
+                studentLayout.Children.Add(nameLayout);
+                var removeLabel = new Label
                 {
                     Padding = new Thickness(0, 0, 14, 0),
                     FontSize = 13,
@@ -109,8 +109,8 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
                 tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.RemoveStudentCommand", source: this.FindByName<object>("root")));
                 tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("StudentCaseId"));
                 tap.NumberOfTapsRequired = 1;
-                _stacklayout.GestureRecognizers.Add(tap);
-                studentLayout.Children.Add(_stacklayout);
+                removeLabel.GestureRecognizers.Add(tap);
+                studentLayout.Children.Add(removeLabel);
                 rootLayout.Children.Add(studentLayout);
                 root.Children.Add(rootLayout);
                 cell.Content = root;

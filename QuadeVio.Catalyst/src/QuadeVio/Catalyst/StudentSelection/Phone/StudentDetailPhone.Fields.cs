@@ -1,5 +1,5 @@
 /*
- * What the code-built layout of StudentDetailPhone (StudentDetailPhone.cs, StudentDetailPhone.PlaylistTemplate.cs) uses but does not
+ * What the code-built layout of StudentDetailPhone (StudentDetailPhone.cs, StudentDetailPhone.PlaylistCellTemplate.cs) uses but does not
  * declare: the page as "root", the "trial data fetched" label, and the playlist template loader.
  */
 using Xamarin.Forms;
@@ -11,7 +11,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
         private ContentPage root;
         private Label TrialDataFetchedText;
 
-        private sealed partial class m
+        private sealed partial class PlaylistCellTemplate
         {
             internal object[] parentValues;
         }
@@ -19,7 +19,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone
         private sealed class PlaylistTemplateLoader
         {
             internal StudentDetailPhone root;
-            internal object LoadDataTemplate() => new m { parentValues = HandWrittenLayout.RegisterRoot(root) }.LoadDataTemplate();
+            internal object LoadDataTemplate() => new PlaylistCellTemplate { parentValues = HandWrittenLayout.RegisterRoot(root) }.LoadDataTemplate();
         }
     }
 }

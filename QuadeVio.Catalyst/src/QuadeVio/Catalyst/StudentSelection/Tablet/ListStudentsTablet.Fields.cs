@@ -1,6 +1,7 @@
 /*
  * What ListStudentsTablet's code-built cells use but do not declare, and their wiring: the student cell
- * (ListStudentsTablet.StudentCell.cs, class c) looks "root" up in its parent chain; it and the playlist cell (ListStudentsTablet.PlaylistCell.cs) become the item
+ * (ListStudentsTablet.StudentCell.cs) looks "root" up in its parent chain; it and the playlist cell
+ * (ListStudentsTablet.PlaylistCell.cs) become the item
  * templates of the XAML's lists once the page has its view model.
  */
 using Xamarin.Forms;
@@ -9,7 +10,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
 {
     public partial class ListStudentsTablet
     {
-        private sealed partial class c
+        private sealed partial class StudentCellTemplate
         {
             internal object[] parentValues;
         }
@@ -19,8 +20,8 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
             base.OnBindingContextChanged();
             if (BindableLayout.GetItemTemplate(AllStudentsList) != null)
                 return;
-            BindableLayout.SetItemTemplate(AllStudentsList, new DataTemplate(() => new c { parentValues = new object[] { this } }.LoadDataTemplate()));
-            BindableLayout.SetItemTemplate(PlaylistsList, new DataTemplate(LoadStudentCellTemplate));
+            BindableLayout.SetItemTemplate(AllStudentsList, new DataTemplate(() => new StudentCellTemplate { parentValues = new object[] { this } }.LoadDataTemplate()));
+            BindableLayout.SetItemTemplate(PlaylistsList, new DataTemplate(LoadPlaylistCellTemplate));
         }
     }
 }

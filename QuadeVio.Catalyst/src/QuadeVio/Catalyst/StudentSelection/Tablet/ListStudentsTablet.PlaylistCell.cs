@@ -12,7 +12,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
             InitializeComponent();
         }
 
-        private View LoadStudentCellTemplate()
+        private View LoadPlaylistCellTemplate()
         {
             var cell = new StackLayout
             {

@@ -7,7 +7,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Tablet
 {
     public partial class ListStudentsTablet : ContentPage
     {
-        private sealed partial class c {
+        private sealed partial class StudentCellTemplate {
             internal object LoadDataTemplate() {
                 var cell = new StackLayout
                 {

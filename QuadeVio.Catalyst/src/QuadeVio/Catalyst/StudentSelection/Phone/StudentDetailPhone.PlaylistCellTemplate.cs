@@ -10,7 +10,7 @@ namespace QuadeVio.Catalyst.StudentSelection.Phone {
 	
 	
 	public partial class StudentDetailPhone : global::Xamarin.Forms.ContentPage {
-		private sealed partial class m {
+		private sealed partial class PlaylistCellTemplate {
 			internal object LoadDataTemplate() {
 				var root = parentValues.OfType<Element>()
 					.Select(parent => parent.FindByName<object>("root"))
