@@ -35,22 +35,22 @@ namespace QuadeVio.Catalyst.Enums
 
 		ConditionalDiscrimination = 15,
 
-        // Repository.GetDataSummaryForTarget: "case 1://TargetKind.Discrete:".
+        // Repository.GetDataSummaryForTarget sums it with CondDis as discrete trials.
         Discrete = DTT,
 
         // Shown with TargetAccuracyStrategy, which records the same TargetData as Discrete.
         Accuracy = DTT,
 
-        // Repository.GetDataSummaryForTarget: "case 2://TargetKind.CondDis:".
+        // Repository.GetDataSummaryForTarget sums it with Discrete as discrete trials.
         CondDis = 2,
 
-        // Past data lists it as "Today's TA Data"; "case 3: //TA".
+        // Past data lists it as "Today's TA Data".
         Task = TaskAnalysis,
 
         // Shown with TargetRateStrategy, which records fluency data.
         Rate = Fluency,
 
-        // Past data lists it as "Recent Quantity Data"; "case 8: //Quantity".
+        // Past data lists it as "Recent Quantity Data".
         Percentage = Quantity,
 
         // TeachingService pulls momentum targets of this kind: the discrete-trial targets, scored on the accuracy screen.

@@ -491,7 +491,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
             string dateRangeEndpoint = "&chartRange={0}";
             string intervalEndpoint = "&interval={0}";
 
-            string url = baseUrl +
+            return baseUrl +
                          String.Format(endpointUrl, targetId, studentCaseId, stepId == Guid.Empty ? String.Empty : stepId.ToString()) +
                          String.Format(resolutionEndpoint, resolutionMultiplier) +
                          String.Format(graphTypeEndpoint, graphType) +
@@ -516,8 +516,6 @@ namespace QuadeVio.Catalyst.Infrastructure.V1
                                        settings.ContainsKey(S_BLACK_WHITE) ? settings[S_BLACK_WHITE].ToString() : String.Empty) +
                          String.Format(dateRangeEndpoint, dateRange) +
                          String.Format(intervalEndpoint, interval);
-                         
-            return url;
         }
 
 

@@ -3,6 +3,6 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
     public interface IConsole
     {
         void WriteLine(string str);
-        void Write(string toString);
+        void Write(string text);
     }
 }

@@ -118,8 +118,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<AssignedStudent> GetAllAccessibleStudents(Guid userId)
         {
-            var availableStudents = session.Query<AssignedStudent>("select * from AssignedStudent where PortalUserId = ? order by LastName, FirstName", false, userId);
-            return availableStudents;
+            return session.Query<AssignedStudent>("select * from AssignedStudent where PortalUserId = ? order by LastName, FirstName", false, userId);
         }
 
         public SoapNoteTemplates GetSoapNoteTemplate(Guid organizationId)
@@ -130,14 +129,12 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
 
         public IList<SoapNoteTemplates> GetSoapNoteTemplates(Guid organizationId)
         {
-            var availableSoapNoteTemplate = session.Query<SoapNoteTemplates>("select * from SoapNoteTemplates WHERE OrganizationId=? and IsDeleted = 0", false, organizationId);
-            return availableSoapNoteTemplate;
+            return session.Query<SoapNoteTemplates>("select * from SoapNoteTemplates WHERE OrganizationId=? and IsDeleted = 0", false, organizationId);
         }
 
         public IList<Student> GetAccessibleStudents(Guid userId)
         {
-            var availableStudents = session.Query<Student>("select * from student where Active = 1 and StudentCaseId in (select studentcaseid from AssignedStudent where PortalUserId = ?) ORDER BY LastName, FirstName", false, userId);
-            return availableStudents;
+            return session.Query<Student>("select * from student where Active = 1 and StudentCaseId in (select studentcaseid from AssignedStudent where PortalUserId = ?) ORDER BY LastName, FirstName", false, userId);
         }
 
         public User GetUserByPin(string pin)
@@ -596,11 +593,11 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                 .FirstOrDefault();
         }
 
-        public SupportedMobileVersion GetSupportedMobileVersion(string OsVersion)
+        public SupportedMobileVersion GetSupportedMobileVersion(string osType)
         {
-            var osVersion = session.Query<SupportedMobileVersion>(@"select * from SupportedMobileVersion where OsType = ?",
-                false, OsVersion);
-            return osVersion.FirstOrDefault();
+            var versions = session.Query<SupportedMobileVersion>(@"select * from SupportedMobileVersion where OsType = ?",
+                false, osType);
+            return versions.FirstOrDefault();
         }
 
         public void UpdateSupportedMobileVersion(SupportedMobileVersion supportedMobileVersion)
@@ -746,8 +743,8 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
             var targetDataSummary = new TargetDataSummary();
             switch (target.TargetKind)
             {
-                case 1://TargetKind.Discrete:
-                case 2://TargetKind.CondDis:
+                case (int)TargetKind.Discrete:
+                case (int)TargetKind.CondDis:
                     var data =
                        session.GetAllByFK<TargetData>("TargetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime);
                     var correctAnswers = data.Select(x => x.IndependentResponse);
@@ -757,7 +754,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                     double percentage = correctAnswers.Count() == 0 ? 0 : ((correctAnswers.Where(x => x == true).Count() * 1.0) / (correctAnswers.Count() * 1.0)) * 100;
                     targetDataSummary.Percentage = string.Format("{0:0.##}%", percentage);
                     break;
-                case 6: //Toilet
+                case (int)TargetKind.Toileting:
                     var toiletData = session.GetAllByFK<ToiletData>("TargetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime).Select(x => x.LocalTime.TimeOfDay);
                     var str = "";
                     foreach (var time in toiletData)
@@ -770,14 +767,14 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                     targetDataSummary.TrialCount = toiletData.Count();
                     targetDataSummary.Percentage = toiletData.Count().ToString() + " trials";
                     break;
-                case 8: //Quantity
+                case (int)TargetKind.Quantity:
                     var quantityData = session.GetAllByFK<TargetQuantityData>("TargetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime);
                     var quantities = quantityData.Select(x => x.Quantity);
                     targetDataSummary.Percentage = quantityData.Count().ToString() + " trials";
                     targetDataSummary.Trials = string.Join(", ", quantities);
                     targetDataSummary.TrialCount = quantityData.Count();
                     break;
-                case 10:
+                case (int)TargetKind.Echoic:
                     var echoicData = session.GetAllByFK<TargetEchoicData>("TargetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime);
                     var echoicX = "";
                     for (int i = 0; i < echoicData.Count(); i++)
@@ -788,7 +785,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                     targetDataSummary.Percentage = echoicData.Count().ToString() + " trials";
                     targetDataSummary.TrialCount = echoicData.Count();
                     break;
-                case 9: //Anecdote
+                case (int)TargetKind.Anecdotal:
                     var anecdoteData = session.GetAllByFK<TargetAnecdoteData>("TargetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime);
                     var anecdoteX = "";
                     for (int i = 0; i < anecdoteData.Count(); i++)
@@ -799,21 +796,21 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                     targetDataSummary.Percentage = anecdoteData.Count().ToString() + " trials";
                     targetDataSummary.TrialCount = anecdoteData.Count();
                     break;
-                case 4: //Duration
+                case (int)TargetKind.Duration:
                     var durationData = session.GetAllByFK<TargetDurationData>("TargetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime)
                         .Select(x => x.DurationInSeconds.ToFormattedTime());
                     targetDataSummary.Trials = string.Join(", ", durationData);
                     targetDataSummary.Percentage = durationData.Count().ToString() + " trials";
                     targetDataSummary.TrialCount = durationData.Count();
                     break;
-                case 7: //Fluency
+                case (int)TargetKind.Fluency:
                     var fluencyData = session.GetAllByFK<TargetFluencyData>("TargetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime)
                         .Select(x => Math.Round(((x.Count * 1.0) / ((x.DurationInSeconds * 1.0) / 60.0)), 2));
                     targetDataSummary.Trials = string.Join(", ", fluencyData);
                     targetDataSummary.Percentage = fluencyData.Count().ToString() + " trials";
                     targetDataSummary.TrialCount = fluencyData.Count();
                     break;
-                case 3: //TA
+                case (int)TargetKind.TaskAnalysis:
                     var tasteps = session.GetAllByFK<TAStepData>("targetId", target.TargetId).Where(x => x.LocalTime.Date == day.Date).OrderBy(x => x.LocalTime).Select(x => x.TrialId).Distinct();
                     var taX = "";
                     for (int i = 0; i < tasteps.Count(); i++)
@@ -824,7 +821,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                     targetDataSummary.Percentage = tasteps.Count().ToString() + " trials";
                     targetDataSummary.TrialCount = tasteps.Count();
                     break;
-                case 5: //Frequency
+                case (int)TargetKind.Frequency:
                     targetDataSummary.Trials = ""; //No Trails for Frequency Count
                     targetDataSummary.Percentage = "Count: " + target.FrequencyCount.ToString();
                     targetDataSummary.TrialCount = target.FrequencyCount;

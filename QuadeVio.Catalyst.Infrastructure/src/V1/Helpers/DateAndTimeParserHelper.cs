@@ -12,10 +12,10 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Helpers
         //Matches the format "MM/dd/yyyy" while taking into account when the user uses daily view & manually inputs values
         public static String EnsureStringFormatForDate(String dateString)
         {
-            bool b1 = DateTime.TryParseExact(dateString, "M/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateHolder);
-            bool b2 = DateTime.TryParseExact(dateString, "M/d/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateHolder);
+            bool parsedTwoDigitDay = DateTime.TryParseExact(dateString, "M/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateHolder);
+            bool parsedOneOrTwoDigitDay = DateTime.TryParseExact(dateString, "M/d/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateHolder);
 
-            if (b1 || b2)
+            if (parsedTwoDigitDay || parsedOneOrTwoDigitDay)
             {
                 return dateHolder.ToString("MM/dd/yyyy");
             }
@@ -29,9 +29,9 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Helpers
         //Matches the format "hh:mm tt" while taking into account when the user uses daily view & manually inputs values
         public static String EnsureStringFormatForTime(String timeString)
         {
-            var b1 = DateTime.TryParseExact(timeString, "h:mm tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateHolder);
+            var parsed = DateTime.TryParseExact(timeString, "h:mm tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateHolder);
 
-            return b1 ? dateHolder.ToString("hh:mm tt") : timeString;
+            return parsed ? dateHolder.ToString("hh:mm tt") : timeString;
         }
 
        

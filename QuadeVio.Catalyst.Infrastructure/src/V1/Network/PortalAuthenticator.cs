@@ -14,8 +14,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
             using (var httpClientHandler = new HttpClientHandler { CookieContainer = cookieJar })
             using (var client = new HttpClient(httpClientHandler))
             {
-                var response = client.SendAsync(req).Result;
-                return response;
+                return client.SendAsync(req).Result;
             }
         }
 

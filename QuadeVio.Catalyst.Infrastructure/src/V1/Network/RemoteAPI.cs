@@ -536,8 +536,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Network
             var response = restClient.Execute<bool>(request);
             if (response.StatusCode == HttpStatusCode.Accepted)
             {
-                var result = new APIResult<bool>(response.StatusCode, response.Data);
-                return result.Data;
+                return response.Data;
             }
                 
             return null;

@@ -11,7 +11,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
             set;
         }
 
-        void AddHeader(string version, string toString);
+        void AddHeader(string name, string value);
         RestResponse<T> Execute<T>(RestRequest request);
 
         Exception LastException { get; }

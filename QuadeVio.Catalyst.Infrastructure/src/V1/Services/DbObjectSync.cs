@@ -117,7 +117,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Services
                     var sql = string.Format("select * from {0} where {1} = ?", typeof(T).Name, primaryKeyColumn);
                     var localEntry = AppSingleton.Instance.Session.Query<T>(sql, true, primaryKeyValue).FirstOrDefault();
 
-                    var enityName = ((object)entity).GetType().Name;
+                    var enityName = entity.GetType().Name;
 
                     var isFormEntry = enityName == "FormEntries";
 

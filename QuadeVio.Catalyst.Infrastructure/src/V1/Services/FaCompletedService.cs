@@ -21,9 +21,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Services
         {
             get
             {
-                var repository = AppSingleton.Repository;
-
-                return repository.GetConditions();
+                return AppSingleton.Repository.GetConditions();
             }
         }
     }

@@ -23,7 +23,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Services
 		{
 			get
 			{
-				return _interval / 1000;
+				return _interval / MULTIPLIER;
 			}
 			set
 			{
