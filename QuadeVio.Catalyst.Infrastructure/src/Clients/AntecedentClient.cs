@@ -8,8 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using BehaviorModel = QuadeVio.Catalyst.Models.Read.AntecedentModel;
-using RealmBehavior = QuadeVio.Catalyst.RealmDomain.Antecedent;
+using AntecedentModel = QuadeVio.Catalyst.Models.Read.AntecedentModel;
+using RealmAntecedent = QuadeVio.Catalyst.RealmDomain.Antecedent;
 
 namespace QuadeVio.Catalyst.Infrastructure.Clients
 {
@@ -38,7 +38,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 string token = await authTokenService.GetToken();
 
                 string uri = $"{GlobalSetting.Instance.ApiEndPointUrl}{baseUrl}/{organizationId}/student/{studentCaseId}/behaviorantecedents?updated={ticks}";
-                var data = requestProvider.GetAsync<List<BehaviorModel>>(uri, token).GetAwaiter().GetResult();
+                var data = requestProvider.GetAsync<List<AntecedentModel>>(uri, token).GetAwaiter().GetResult();
 
                 watch.Stop();
 
@@ -58,7 +58,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             }
         }
 
-        private void SaveRealm(List<BehaviorModel> antecedents)
+        private void SaveRealm(List<AntecedentModel> antecedents)
         {
             if (antecedents == null)
                 return;
@@ -70,19 +70,19 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 {
                     //If it is locally available then delete it other wise do nothing.
 
-                    var localBehavior = unitOfWork.AntecedentRepository.GetById(realmId);
-                    if (localBehavior != null)
-                        unitOfWork.AntecedentRepository.Delete(localBehavior);
+                    var localAntecedent = unitOfWork.AntecedentRepository.GetById(realmId);
+                    if (localAntecedent != null)
+                        unitOfWork.AntecedentRepository.Delete(localAntecedent);
                 }
                 else
                 {
-                    RealmBehavior realmBehavior = new RealmBehavior(item.Id, item.StudentCaseId, item.Name, item.Definition, item.IsDeleted, item.Archived);
-                    unitOfWork.AntecedentRepository.Save(realmBehavior);
+                    RealmAntecedent realmAntecedent = new RealmAntecedent(item.Id, item.StudentCaseId, item.Name, item.Definition, item.IsDeleted, item.Archived);
+                    unitOfWork.AntecedentRepository.Save(realmAntecedent);
                 }
             }
         }
 
-        private void SaveSQL(List<BehaviorModel> antecedents)
+        private void SaveSQL(List<AntecedentModel> antecedents)
         {
             if (antecedents == null)
                 return;

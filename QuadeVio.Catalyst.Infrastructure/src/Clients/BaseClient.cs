@@ -8,16 +8,16 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 {
     public abstract class BaseClient
     {
-        protected IUnitOfWork bfv;
+        protected IUnitOfWork unitOfWork;
 
         public BaseClient(IUnitOfWork unitOfWork)
         {
-            bfv = unitOfWork;
+            this.unitOfWork = unitOfWork;
         }
 
         protected string GetStudentLastSyncDate(Guid studentCaseId)
         {
-            var student = bfv.QueueRepository.GetById(studentCaseId);
+            var student = unitOfWork.QueueRepository.GetById(studentCaseId);
             if (student == null)
             {
                 return "";

@@ -73,8 +73,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 UpdateFormEntries(originalFormEntries);
 
                 #region Save Deleted Form Entries
-                var deletedAlerts = apiFormEntries.Where(x => x.IsDeleted == true).Select(x => x.FormEntryId).ToList();
-                var formEntryIdsDeletedToUpdate = sqlFormEntryIds.Intersect(deletedAlerts).ToList();
+                var deletedFormEntryIds = apiFormEntries.Where(x => x.IsDeleted == true).Select(x => x.FormEntryId).ToList();
+                var formEntryIdsDeletedToUpdate = sqlFormEntryIds.Intersect(deletedFormEntryIds).ToList();
                 var deletedFormEntries = apiFormEntries.Where(formEntry => formEntryIdsDeletedToUpdate.Contains(formEntry.FormEntryId)).ToList();
                 UpdateFormEntries(deletedFormEntries);
                 #endregion

@@ -68,7 +68,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 	        var promptCodeScheduleIdsToUpdate = sqlPromptScheduleCodeIds.Intersect(apiPromptScheduleCodeIds).ToList();
             var promptCodesSchedulesToUpdate = eligiblePromptScheduleCodes.Where(promptCodeSchedule => promptCodeScheduleIdsToUpdate.Contains(promptCodeSchedule.Id)).ToList();
 	        
-	        UpdatePromptCodes(promptCodesSchedulesToUpdate);
+	        UpdatePromptScheduleCodes(promptCodesSchedulesToUpdate);
         }
 
         private void InsertPromptScheduleCodes(List<PromptScheduleCodeModel> promptScheduleCodes)
@@ -79,7 +79,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
 	        unitOfWork.PromptScheduleCodeRepository.InsertBatch(promptScheduleCodes);
         }
 
-        public void UpdatePromptCodes(List<PromptScheduleCodeModel> promptScheduleCodes)
+        public void UpdatePromptScheduleCodes(List<PromptScheduleCodeModel> promptScheduleCodes)
         {
 	        if(promptScheduleCodes.Count == 0)
 		        return;

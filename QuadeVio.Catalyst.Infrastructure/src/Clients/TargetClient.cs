@@ -42,7 +42,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                 HttpCallLog("GetTargetsAsync", watch.Elapsed, organizationId, studentCaseId);
 
                 Save(targets);
-                bfv.TargetRepository.ResetMaintenance(DateTime.Now);
+                unitOfWork.TargetRepository.ResetMaintenance(DateTime.Now);
                 return true;
             }
             catch (Exception ex)
@@ -62,7 +62,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
             {
                 if (target.IsDeleted)
                 {
-                    bfv.TargetRepository.Delete(target.TargetId);
+                    unitOfWork.TargetRepository.Delete(target.TargetId);
                     continue;
                 }
 
@@ -107,7 +107,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                         OnHold = target.OnHold,
                         ClosedDate = target.CloseDate.GetValueOrDefault()
                     };
-                    bfv.TargetRepository.Create(t);
+                    unitOfWork.TargetRepository.Create(t);
                 }
                 else
                 {
@@ -142,7 +142,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Clients
                     current.ErrorlessPrompts = target.ErrorlessPrompts;
                     current.OnHold = target.OnHold;
                     current.ClosedDate = target.CloseDate.GetValueOrDefault();
-                    bfv.TargetRepository.Update(current);
+                    unitOfWork.TargetRepository.Update(current);
                 }
             }
         }

@@ -123,7 +123,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
 
         public void Delete(FormResponseAnswers answer)
         {
-            AppSingleton.Repository.Session.Delete((IEntity)answer);
+            AppSingleton.Repository.Session.Delete(answer);
         }
     }
 }

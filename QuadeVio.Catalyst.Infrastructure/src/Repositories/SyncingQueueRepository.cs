@@ -28,13 +28,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                 var id = studentCaseId.ToString();
                 using var realm = Realm.GetInstance(config);
 
-                var migrant = realm.Find<QuadeVio.Catalyst.RealmDomain.SyncingQueue>(id);
+                var queue = realm.Find<QuadeVio.Catalyst.RealmDomain.SyncingQueue>(id);
 
-                if (migrant != null)
+                if (queue != null)
                 {
                     realm.Write(() =>
                     {
-                        migrant.StartSyncing();
+                        queue.StartSyncing();
                     });
                 }
             }
@@ -51,13 +51,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                 var id = studentCaseId.ToString();
                 using var realm = Realm.GetInstance(config);
 
-                var migrant = realm.Find<QuadeVio.Catalyst.RealmDomain.SyncingQueue>(id);
+                var queue = realm.Find<QuadeVio.Catalyst.RealmDomain.SyncingQueue>(id);
 
-                if (migrant != null)
+                if (queue != null)
                 {
                     realm.Write(() =>
                     {
-                        migrant.ToggleSelection();
+                        queue.ToggleSelection();
                     });
                 }
             }
@@ -74,15 +74,15 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                 var id = studentCaseId.ToString();
                 using var realm = Realm.GetInstance(config);
 
-                var migrant = realm.Find<QuadeVio.Catalyst.RealmDomain.SyncingQueue>(id);
+                var queue = realm.Find<QuadeVio.Catalyst.RealmDomain.SyncingQueue>(id);
 
-                if (migrant != null)
+                if (queue != null)
                 {
                     realm.Write(() =>
                     {
                         try
                         {
-                            migrant.CompleteSyncing();
+                            queue.CompleteSyncing();
                         }
                         catch (Exception e)
                         {
@@ -273,13 +273,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                 var id = studentCaseId.ToString();
                 using var realm = Realm.GetInstance(config);
 
-                var migrant = realm.Find<SyncingQueue>(id);
+                var queue = realm.Find<SyncingQueue>(id);
 
-                if (migrant != null)
+                if (queue != null)
                 {
                     realm.Write(() =>
                     {
-                        migrant.QueueSyncing();
+                        queue.QueueSyncing();
                     });
                 }
             }
@@ -313,13 +313,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                 var id = studentCaseId.ToString();
                 using var realm = Realm.GetInstance(config);
 
-                var migrant = realm.Find<SyncingQueue>(id);
+                var queue = realm.Find<SyncingQueue>(id);
 
-                if (migrant != null)
+                if (queue != null)
                 {
                     realm.Write(() =>
                     {
-                        migrant.RemoveStudent();
+                        queue.RemoveStudent();
                     });
                 }
             }
@@ -336,13 +336,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                 var id = studentCaseId.ToString();
                 using var realm = Realm.GetInstance(config);
 
-                var migrant = realm.Find<SyncingQueue>(id);
+                var queue = realm.Find<SyncingQueue>(id);
 
-                if (migrant != null)
+                if (queue != null)
                 {
                     realm.Write(() =>
                     {
-                        migrant.AddStudent();
+                        queue.AddStudent();
                     });
                 }
             }
@@ -374,13 +374,13 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
                 var id = studentCaseId.ToString();
                 using var realm = Realm.GetInstance(config);
 
-                var migrant = realm.Find<SyncingQueue>(id);
+                var queue = realm.Find<SyncingQueue>(id);
 
-                if (migrant != null)
+                if (queue != null)
                 {
                     realm.Write(() =>
                     {
-                        migrant.UpdateSyncDate();
+                        queue.UpdateSyncDate();
                     });
                 }
             }

@@ -144,7 +144,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             var LastFirstOfTheYear = new DateTime(now.Year - 1, 1, 1);
             var LastFirstOfCurrentYear = new DateTime(now.Year, 1, 1);
             var LastTwoWeeks = now.GetLastXWeeks(2);
-            var yesterday = now.AddDays(-2);
+            var twoDaysAgo = now.AddDays(-2);
 
             AppSingleton.Repository.BatchQuery("UPDATE Target set CanCollectMaintenance = 0 WHERE STATUS = 6 ");
             Task.Delay(1000);
@@ -174,7 +174,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             Task.Delay(1000);
             // Weekdays - Morning & Afternoon: Rule = As of 2 days ago
             // This works because our teachers only work weekdays so we can go off of 2 days.
-            AppSingleton.Repository.BatchQuery("UPDATE Target set CanCollectMaintenance = 1 WHERE STATUS = 6 AND MaintenanceInterval =9 AND (LastMaintenanceRecordedDate is null OR LastMaintenanceRecordedDate < ?)", yesterday);
+            AppSingleton.Repository.BatchQuery("UPDATE Target set CanCollectMaintenance = 1 WHERE STATUS = 6 AND MaintenanceInterval =9 AND (LastMaintenanceRecordedDate is null OR LastMaintenanceRecordedDate < ?)", twoDaysAgo);
         }
     }
 }

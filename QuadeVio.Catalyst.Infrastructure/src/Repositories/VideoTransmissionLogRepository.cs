@@ -128,8 +128,8 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
             {
                 using (Realms.Realm realm = Realms.Realm.GetInstance(config))
                 {
-                    var legs = realm.All<VideoTransmissionLog>().ToList();
-                    foreach (var log in legs)
+                    var logs = realm.All<VideoTransmissionLog>().ToList();
+                    foreach (var log in logs)
                     {
                         realm.Write(() =>
                         {

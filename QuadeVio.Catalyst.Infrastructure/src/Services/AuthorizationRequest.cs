@@ -22,8 +22,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
                 values.Select(kvp => string.Format("{0}={1}",
                     WebUtility.UrlEncode(kvp.Key), WebUtility.UrlEncode(kvp.Value))).ToArray());
 
-            string url = string.Format("{0}?{1}", this.authorizationEndPoint.AbsoluteUri, query);
-            return url;
+            return string.Format("{0}?{1}", this.authorizationEndPoint.AbsoluteUri, query);
         }
     }
 }

@@ -516,8 +516,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
             
             analyticsService.TrackEvent(PageNameAnalytics, dict);
 
-            bool dataToSync = commands.Count > 0 || videosToSync.Count > 0;
-            return dataToSync;
+            return commands.Count > 0 || videosToSync.Count > 0;
         }
 
         /// <summary>

@@ -318,9 +318,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
             // Only the program keys are used, deduplicated, in the order ProgramService returns
             // them.
-            var allPrograms = ProgramService.GetPrograms(studentCaseId, group, sessionKind).Select(x => x.Key).Distinct().ToList();
-
-            return allPrograms;
+            return ProgramService.GetPrograms(studentCaseId, group, sessionKind).Select(x => x.Key).Distinct().ToList();
         }
         /// <summary>
         /// Created in Bootstrap, so every program lookup and Initialize require Bootstrap to have
@@ -1163,7 +1161,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
 
                 if (key == Guid.Empty)
                 {
-                    MomentaryBehaviors = AppSingleton.Repository.GetBehaviors(studentCaseId).Where(x => x.DataType == 2).ToList();
+                    MomentaryBehaviors = AppSingleton.Repository.GetBehaviors(studentCaseId).Where(x => x.DataType == (int)BehaviorDataType.Momentary).ToList();
 
                     if (!MomentaryBehaviors.Any())
                     {
@@ -1328,7 +1326,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services
         public bool HasMomentaryBehaviors(Guid studentCaseId)
         {
             var behaviors = unitOfWork.BehaviorRepository.GetBehaviors(studentCaseId);
-            return behaviors.Any(x => x.DataType == 2);
+            return behaviors.Any(x => x.DataType == (int)BehaviorDataType.Momentary);
         }
 
         /// <summary>

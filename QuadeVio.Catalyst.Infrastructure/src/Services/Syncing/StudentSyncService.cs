@@ -694,8 +694,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             Guid firstStudentId = studentIds.FirstOrDefault();
             // One document-container token is fetched or reused through GetLocalToken, and its
             // signature is shared by every learner below.
-            var azureAccessToken = await GetLocalToken(firstStudentId, token, ContainerDocument);
-            var sasDocumentToken = azureAccessToken;
+            var sasDocumentToken = await GetLocalToken(firstStudentId, token, ContainerDocument);
 
             var studentSasDic = new Dictionary<Guid, string>();
             // Each learner is saved a dictionary holding only its own entry. A failure for one
@@ -882,9 +881,7 @@ namespace QuadeVio.Catalyst.Infrastructure.Services.Syncing
             var commandLogCount = V1.Bootstrap.AppSingleton.Repository.GetDirtyCount() + CommandLogService.Instance.GetAllCommandLogs().Count;
             var videosToSync = unitOfWork.VideoLogRepository.GetVideosToSync();
 
-            bool isDirty = commandLogCount > 0 || videosToSync.Count > 0;
-
-            return isDirty;
+            return commandLogCount > 0 || videosToSync.Count > 0;
         }
 
         #endregion
