@@ -19,7 +19,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         FrameLayout phoneMenu;
         Button leftToggleButton;
         float density;
-        bool videoPermission;
+        bool videoPermissionDenied;
 
         public TargetPhoneActivity()
         {
@@ -36,7 +36,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         {
             base.OnCreate(savedInstanceState);
 
-            videoPermission = Intent.GetBooleanExtra("VideoPermissionDenied", false);
+            videoPermissionDenied = Intent.GetBooleanExtra("VideoPermissionDenied", false);
             density = DeviceSingleton.Instance.DeviceInfo.Density;
             view = this.LayoutInflater.Inflate(Resource.Layout.TargetPhoneActivity, null);
             view.SetOnTouchListener(this);
@@ -185,10 +185,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
 
             leftToggleButton.Click += ToggleClick;
 
-            if (videoPermission)
+            if (videoPermissionDenied)
             {
                 ShowAlert("Permissions Not Given", "Please go to Settings and allow Permissions for Camera and Audio");
-                videoPermission = false;
+                videoPermissionDenied = false;
             }
 
         }

@@ -17,7 +17,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
     {
         private View view;
         
-        private bool videoPermission = false;
+        private bool videoPermissionDenied = false;
         
         public TargetTabletActivity()
         {
@@ -29,7 +29,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
 
         protected override void OnCreate ( Bundle savedInstanceState ) {
             base.OnCreate (savedInstanceState);
-            videoPermission = Intent.GetBooleanExtra("VideoPermissionDenied", false);
+            videoPermissionDenied = Intent.GetBooleanExtra("VideoPermissionDenied", false);
             view = LayoutInflater.Inflate (Resource.Layout.activity_target_tablet, null);
             view.SetOnTouchListener (this);
             SetContentView (view);
@@ -45,10 +45,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         {
             base.OnResume();
 
-            if (videoPermission)
+            if (videoPermissionDenied)
             {
                 ShowAlert("Permission Not Given", "Please go to Settings and allow Permissions for Camera and Audio");
-                videoPermission = false;
+                videoPermissionDenied = false;
             }
         }
 

@@ -34,8 +34,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         public IAnalyticsService analyticsService;
         const string PageNameAnalytics = "TeachingActivity";
 
-        AD.MediaPlayer sound1;
-        AD.MediaPlayer sound2;
+        AD.MediaPlayer shortBeep;
+        AD.MediaPlayer longBeep;
         Fragment leftFragment, rightFragment;
         BehaviorScrollFragment behaviorScrollFragment;
         bool appInBackground;
@@ -60,8 +60,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
             analyticsService = container.Resolve<IAnalyticsService>();
             SetupTimeOut();
 
-            sound1 = AD.MediaPlayer.Create(this, Resource.Raw.BeepShort);
-            sound2 = AD.MediaPlayer.Create(this, Resource.Raw.BeepLong);
+            shortBeep = AD.MediaPlayer.Create(this, Resource.Raw.BeepShort);
+            longBeep = AD.MediaPlayer.Create(this, Resource.Raw.BeepLong);
 
             ConfigureSettings();
         }
@@ -192,9 +192,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         {
             RunOnUiThread(() =>
             {
-                if (sound1 != null)
+                if (shortBeep != null)
                 {
-                    sound1.Start();
+                    shortBeep.Start();
                 }
 
                 Vibrate();
@@ -205,9 +205,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
         {
             RunOnUiThread(() =>
             {
-                if (sound2 != null)
+                if (longBeep != null)
                 {
-                    sound2.Start();
+                    longBeep.Start();
                 }
 
                 Vibrate();
@@ -381,18 +381,18 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities
                 AppSingleton.Instance.TimeoutClock.TimedOut -= TimeoutClock_TimedOut;
             }
 
-            if (sound1 != null)
+            if (shortBeep != null)
             {
-                sound1.Release();
-                sound1.Dispose();
-                sound1 = null;
+                shortBeep.Release();
+                shortBeep.Dispose();
+                shortBeep = null;
             }
 
-            if (sound2 != null)
+            if (longBeep != null)
             {
-                sound2.Release();
-                sound2.Dispose();
-                sound2 = null;
+                longBeep.Release();
+                longBeep.Dispose();
+                longBeep = null;
             }
 
             base.OnDestroy();

@@ -76,18 +76,18 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
                 buttons.Add(position, promptButton);
                 views.Add(position, view);
 
-                var behaviorLabel = view.FindViewById<TextView>(Resource.Id.behaviorDefinitionLabel);
+                var definitionLabel = view.FindViewById<TextView>(Resource.Id.behaviorDefinitionLabel);
 
                 var textLength = (Targets[position].SD ?? "").Trim().Length;
                 if (textLength > 120)
                 {
-                    var fontSize = behaviorLabel.TextSize;
+                    var fontSize = definitionLabel.TextSize;
                     TranslateAnimation animation = new TranslateAnimation(0, 0 - (textLength * 7), 0, 0)
                     {
                         Duration = 7000,
                         RepeatCount = 50
                     };
-                    behaviorLabel.StartAnimation(animation);
+                    definitionLabel.StartAnimation(animation);
                 }
             }
             else

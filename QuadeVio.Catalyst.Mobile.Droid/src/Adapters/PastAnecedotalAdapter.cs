@@ -59,8 +59,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             var view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.anecdotal_list_item, parent, false);
             var anecData = PastTargetData[position];
 
-            var userName = anecData.LocalTime.ToString("g");
-            view.FindViewById<TextView>(Resource.Id.anecdotal_item_titleTextView).Text = userName;
+            var localTime = anecData.LocalTime.ToString("g");
+            view.FindViewById<TextView>(Resource.Id.anecdotal_item_titleTextView).Text = localTime;
 
             return view;
         }

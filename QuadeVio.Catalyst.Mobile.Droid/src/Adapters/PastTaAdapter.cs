@@ -65,12 +65,12 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
             var trial = Trials[position];
             var data = PastTargetData.First(x => x.TrialId == trial);
-            var userName = data.LocalTime.ToString("g");
+            var localTime = data.LocalTime.ToString("g");
             
             var titleTextView = view.FindViewById<TextView>(Resource.Id.item_titleTextView);
             var messageTextView = view.FindViewById<TextView>(Resource.Id.item_messageTextView);
 
-            titleTextView.Text = userName;
+            titleTextView.Text = localTime;
 
             return view;
         }

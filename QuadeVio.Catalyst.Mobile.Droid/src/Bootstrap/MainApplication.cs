@@ -244,15 +244,15 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Bootstrap
 
             if (setting != null)
             {
-                var url = setting.Edit ();
-                url.PutString ("serviceAddress", serverAddress);
-                url.Apply ();
+                var editor = setting.Edit ();
+                editor.PutString ("serviceAddress", serverAddress);
+                editor.Apply ();
 
                 int value;
                 if (int.TryParse (setting.GetString ("serviceUpdateFrequency", "5"), out value))
                 {
-                    url.PutString ("serviceUpdateFrequency", value.ToString ());
-                    url.Apply ();
+                    editor.PutString ("serviceUpdateFrequency", value.ToString ());
+                    editor.Apply ();
                 }
             }
 

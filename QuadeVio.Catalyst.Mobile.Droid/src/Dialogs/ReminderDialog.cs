@@ -86,8 +86,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
 
             positionLabel.Visibility = ViewStates.Visible;
 
-            ClipBoard ();
-            Note ();
+            SetClipboardBackground ();
+            SetNoteBackground ();
 
             if (!IsValid())
             {
@@ -122,7 +122,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
             return view;
         }
 
-        void ClipBoard ()
+        void SetClipboardBackground ()
         {
 #pragma warning disable XA0001 // Find issues with Android PackageManager API
             var drawable = MainApplication.Instance.GetDrawable (Resource.Drawable.main_clipboard, 768, 748);
@@ -131,7 +131,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
             View.Background = drawable;
         }
 
-        void Note()
+        void SetNoteBackground()
         {
 #pragma warning disable XA0001 // Find issues with Android PackageManager API
             var drawable = MainApplication.Instance.GetDrawable(Resource.Drawable.ic_note_attachment, 500, 500);

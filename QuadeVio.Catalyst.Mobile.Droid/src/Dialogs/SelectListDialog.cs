@@ -136,8 +136,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
         private void CloseClick(object sender, EventArgs e)
         {
             var selected = adapter.ListSelections.Where(x => x.Selected).Select(x => x.Display).ToList();
-            var eventHandler = new SelectListArgs(selected);
-            Selected?.Invoke(this, eventHandler);
+            var args = new SelectListArgs(selected);
+            Selected?.Invoke(this, args);
             Dismiss();
         }
 

@@ -115,8 +115,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
         {
             if (selectList.Any())
             {
-                var eventHandler = new SelectionListArgs(selected);
-                Selected(this, eventHandler);
+                var args = new SelectionListArgs(selected);
+                Selected(this, args);
             }
             Dismiss();
         }

@@ -39,8 +39,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
 
         public static SessionDurationDialog NewInstance()
         {
-            var locationPickerDialog = new SessionDurationDialog();
-            return locationPickerDialog;
+            var dialog = new SessionDurationDialog();
+            return dialog;
         }
 
         #region Method Override
@@ -89,8 +89,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
         private void UpdateLabels()
         {
 
-            var eventHandler = new PickerArgs(numberSelected);
-            Selected?.Invoke(this, eventHandler);
+            var args = new PickerArgs(numberSelected);
+            Selected?.Invoke(this, args);
         }
 
         public override void OnPause()

@@ -104,8 +104,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Dialogs
 
         private void UpdateLabels()
         {
-            var eventHandler = new SpinnerArgs(selected, index);
-            SpinnerSelected?.Invoke(this, eventHandler);
+            var args = new SpinnerArgs(selected, index);
+            SpinnerSelected?.Invoke(this, args);
         }
 
         public override void OnPause()

@@ -56,7 +56,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments
                 LinearLayout.LayoutParams seperatorWidget = new LinearLayout.LayoutParams(2, LinearLayout.LayoutParams.MatchParent);
                 Button button = (Button)Activity.LayoutInflater.Inflate(Resource.Layout.segment_button, null);
                 button.TextSize = 12;
-                View seperator = (View)Activity.LayoutInflater.Inflate(Resource.Layout.seperator, null);
+                View seperator = Activity.LayoutInflater.Inflate(Resource.Layout.seperator, null);
 
                 Add(i, button);
                 button.Text = ButtonLabels[i];

@@ -42,7 +42,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.InterfaceImplementor
 {
     public class MainPageImplementor : IMainPage
     {
-        private MediaPlayer sound1, sound2;
+        private MediaPlayer blipSound, sound2;
         public static string Location { get; private set; }
         private IUnitOfWork unitOfWork = DependencySingleton.Instance.Container.Resolve<IUnitOfWork>();
 
@@ -358,9 +358,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.InterfaceImplementor
         public void PlayShortSound()
         {
             var activity = MainActivity.Instance;
-            sound1?.Release();
-            sound1 = MediaPlayer.Create(activity, Resource.Raw.blip);
-            sound1.Start();
+            blipSound?.Release();
+            blipSound = MediaPlayer.Create(activity, Resource.Raw.blip);
+            blipSound.Start();
         }
 
         public void NavigateToTargetScreen()

@@ -43,8 +43,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Model
 
         public static int CalculateDpi(float pixelValue, float density)
         {
-            var dpi = (int) (pixelValue/density);
-            return dpi;
+            return (int) (pixelValue/density);
         }
     }
 }

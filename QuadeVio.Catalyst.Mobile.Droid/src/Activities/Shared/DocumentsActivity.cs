@@ -233,7 +233,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Activities.Shared
                 Java.IO.File _file = new Java.IO.File(path);
                 _file.SetReadable(true);
                 Intent intent = new Intent(Intent.ActionView);
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     var uri = AndroidX.Core.Content.FileProvider.GetUriForFile(ApplicationContext, this.ApplicationContext.PackageName + ".provider", _file);
                     intent.SetDataAndType(uri, mimeType);

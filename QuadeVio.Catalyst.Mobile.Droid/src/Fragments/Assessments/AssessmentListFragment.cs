@@ -34,8 +34,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments
 
 		public static AssessmentListFragment NewInstance()
 		{
-			var detailFragment = new AssessmentListFragment();
-			return detailFragment;
+			var fragment = new AssessmentListFragment();
+			return fragment;
 		}
 
 		public override void OnViewCreated(View view, Bundle savedInstanceState)

@@ -16,8 +16,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments
 
 		public static BlankFragment NewInstance()
 		{
-			var detailFragment = new BlankFragment();
-			return detailFragment;
+			var fragment = new BlankFragment();
+			return fragment;
 		}
 	}
 }

@@ -203,7 +203,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
 
                 behaviorAdapter.UpdateState(groupPosition, childPosition);
 
-                behaviorExpandableListView.ExpandableListAdapter.GetChildView((int) groupPosition, (int) childPosition,
+                behaviorExpandableListView.ExpandableListAdapter.GetChildView(groupPosition, childPosition,
                                                                               switchOn, view, behaviorExpandableListView);
             }
         }

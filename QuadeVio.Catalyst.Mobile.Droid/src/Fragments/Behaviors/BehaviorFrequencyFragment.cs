@@ -54,7 +54,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
             var student = TeachingService.Instance.Student;
 
             behaviors =
-                AppSingleton.Repository.GetBehaviors(student.StudentCaseId).Where(x => x.DataType == 0).ToList();
+                AppSingleton.Repository.GetBehaviors(student.StudentCaseId).Where(x => x.DataType == (int)DatumType.Frequency).ToList();
             LoadList(true);
 
             toggleAdapter =

@@ -77,7 +77,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
 
             this.student = TeachingService.Instance.Student;
             this.behaviors = AppSingleton.Repository.GetBehaviors(this.student.StudentCaseId)
-                .Where(x => x.DataType == 3)
+                .Where(x => x.DataType == (int)SlotSample.PartialInterval)
                 .ToList();
             this.user = TeachingService.Instance.User;
 

@@ -53,8 +53,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Behaviors
 
 		public static BehaviorRateFragment NewInstance()
 		{
-			var detailFragment = new BehaviorRateFragment();
-			return detailFragment;
+			var fragment = new BehaviorRateFragment();
+			return fragment;
 		}
 
 		public int AnimationHeight => (int)(700 * DeviceSingleton.Instance.DeviceInfo.Density);

@@ -107,7 +107,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Documents
             if (ParentFolderAvailable)
             {
                 var doc = folderPath.Pop();
-                var parentFolderId = folderPath.Count > 0 ? (Guid?)folderPath.Peek().DocumentId : parentId;
+                var parentFolderId = folderPath.Count > 0 ? folderPath.Peek().DocumentId : parentId;
                 documents = unitOfWork.DocumentRepository.GetDocuments(studentCaseId);
                 documents = documents.Where(x => x.ParentIdGuid == parentFolderId).ToList();
                 documentAdapter.Clear();

@@ -68,8 +68,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Shared
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			var view = inflater.Inflate(Resource.Layout.FragmentTarget, container, false);
-			return view;
+			return inflater.Inflate(Resource.Layout.FragmentTarget, container, false);
 		}
 
 		private void LoadTarget()

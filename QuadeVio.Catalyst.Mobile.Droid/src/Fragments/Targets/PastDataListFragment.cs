@@ -127,12 +127,12 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
       {
         case (int)TargetKind.Task:
           // The tapped row's position indexes the adapter's Trials, and the value found there is
-          // passed on as text in programId.
-          var programId = ((PastTaAdapter)activeAdapter).Trials[e.Position];
+          // passed on as text in trialId.
+          var trialId = ((PastTaAdapter)activeAdapter).Trials[e.Position];
           // The title uses the local time of the first entry in PastTargetData, not the tapped
           // row's entry, and First() throws if that sequence is empty.
           var description = ((PastTaAdapter)activeAdapter).PastTargetData.First().LocalTime.ToShortTimeString() + " Data";
-          ChangeFragment(MenuOption.PastDataSteps, trialId: programId.ToString(), title: description);
+          ChangeFragment(MenuOption.PastDataSteps, trialId: trialId.ToString(), title: description);
           break;
         case (int)TargetKind.Anecdotal:
           var item = ((PastAnecedotalAdapter)activeAdapter)[e.Position];

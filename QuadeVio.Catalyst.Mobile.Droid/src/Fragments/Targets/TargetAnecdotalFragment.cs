@@ -91,9 +91,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
         private Drawable GetAnecdotalBackground()
         {
-            Drawable drawable = MainApplication.Instance.GetDrawable(Resource.Drawable.anecdote, 605, 300);
-
-            return drawable;
+            return MainApplication.Instance.GetDrawable(Resource.Drawable.anecdote, 605, 300);
         }
 
         public override void OnResume()

@@ -71,13 +71,13 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
             message = target.Name.Trim();
 
-            if (target.Status == 1)
+            if (target.Status == (int)Enums.TargetStatus.Acquisition)
             {
                 targetValue.Text = LabelValue(message, 20);
                 targetLabel.Text = "Target:";
                 title = "Target";
             }
-            else if (target.Status == 3)
+            else if (target.Status == (int)Enums.TargetStatus.Baseline)
             {
                 targetValue.Text = LabelValue(message, 20);
                 targetLabel.Text = "Baseline:";

@@ -137,7 +137,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             return fragment;
         }
 
-        Nullable<float> CastToNull(float progress)
+        Nullable<float> ToEchoicScore(float progress)
         {
             switch (progress)
             {
@@ -174,11 +174,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
                 target.TargetId,
                 user.PortalUserId, 
                 Guid.Empty,
-                CastToNull(volumeSeekBar.Progress),
-                CastToNull(anecedotalSeekBar.Progress),
-                CastToNull(toneSeekBar.Progress),
-                CastToNull(speedSeekBar.Progress),
-                CastToNull(rythmSeekBar.Progress), 
+                ToEchoicScore(volumeSeekBar.Progress),
+                ToEchoicScore(anecedotalSeekBar.Progress),
+                ToEchoicScore(toneSeekBar.Progress),
+                ToEchoicScore(speedSeekBar.Progress),
+                ToEchoicScore(rythmSeekBar.Progress), 
                 sesKind,
                 student.TimeZoneOffset);
 
@@ -264,14 +264,14 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
             if (e.FromUser)
             {
-                var timerInterval = CastToNull(e.Progress);
-                if (!timerInterval.HasValue)
+                var score = ToEchoicScore(e.Progress);
+                if (!score.HasValue)
                 {
                     progressValue = "N/A";
                 }
                 else
                 {
-                    progressValue = timerInterval.ToString();
+                    progressValue = score.ToString();
                 }
 
                 switch (activeSeekBarId)

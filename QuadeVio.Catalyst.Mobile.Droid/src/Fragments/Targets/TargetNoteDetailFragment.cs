@@ -36,13 +36,13 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
         }
 
         /// <summary>
-        /// The title argument ends up after "Therapist: " in the name label. The localTime argument
+        /// The therapistName argument ends up after "Therapist: " in the name label. The localTime argument
         /// is what fills the title label.
         /// </summary>
-        public static TargetNoteDetailFragment NewInstance(string title, string note, string localTime)
+        public static TargetNoteDetailFragment NewInstance(string therapistName, string note, string localTime)
         {
             var fragment = new TargetNoteDetailFragment { Arguments = new Bundle() };
-            fragment.Arguments.PutString("title", title);
+            fragment.Arguments.PutString("title", therapistName);
             fragment.Arguments.PutString("note", note);
             fragment.Arguments.PutString("localTime", localTime);
             return fragment;
@@ -55,7 +55,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
         {
             get { return Arguments.GetString("localTime"); }
         }
-        string Title
+        string TherapistName
         {
             get { return Arguments.GetString("title"); }
         }
@@ -67,7 +67,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            nameLabel.Text = "Therapist: " + Title;
+            nameLabel.Text = "Therapist: " + TherapistName;
             this.title.Text = LocalTime;
             // Wrapping the note in a paragraph makes the WebView render it as HTML. The
             // HTML is passed as plain UTF-8 text.

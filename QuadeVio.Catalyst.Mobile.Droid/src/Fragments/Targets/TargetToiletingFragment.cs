@@ -40,8 +40,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
         public static TargetToiletingFragment NewInstance()
         {
-            var dataFragment = new TargetToiletingFragment();
-            return dataFragment;
+            var fragment = new TargetToiletingFragment();
+            return fragment;
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)

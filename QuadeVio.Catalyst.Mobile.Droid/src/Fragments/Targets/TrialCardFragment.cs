@@ -26,8 +26,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.layout_trial_card, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.layout_trial_card, container, false);
         }
 
         public override void OnDestroy()

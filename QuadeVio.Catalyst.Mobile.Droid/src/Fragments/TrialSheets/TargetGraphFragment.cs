@@ -96,9 +96,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.TrialSheets
             WindowWidth = DeviceSingleton.Instance.DeviceInfo.WidthPixels - WIDTH_OFFSET;
             WindowHeight = DeviceSingleton.Instance.DeviceInfo.HeightPixels - HEIGHT_OFFSET;
 
-            var height = WindowWidth - (BUTTON_WIDTH + SPACER_SIZE);
+            var segmentWidth = WindowWidth - (BUTTON_WIDTH + SPACER_SIZE);
 
-            segmentFragment = SegmentFragment.NewInstance((int)height);
+            segmentFragment = SegmentFragment.NewInstance((int)segmentWidth);
 
             int i = 0;
             foreach (string tabString in TargetGraph.DateRanges.Keys)
@@ -141,9 +141,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.TrialSheets
 
             //An activity indicator to render over top while the graph is loading
             var container = DependencySingleton.Instance.Container;
-            var repo = container.Resolve<IAuthTokenService>();
+            var authTokenService = container.Resolve<IAuthTokenService>();
 
-            var jwtToken = repo.GetToken().Result;
+            var jwtToken = authTokenService.GetToken().Result;
 
             if (string.IsNullOrEmpty(jwtToken))
             {
@@ -151,7 +151,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.TrialSheets
                 return;
             }
 
-            var organizationId = repo.GetOrganizationId(jwtToken);
+            var organizationId = authTokenService.GetOrganizationId(jwtToken);
 
             var builder = new AlertDialog.Builder(Activity);
             builder.SetCancelable(false);

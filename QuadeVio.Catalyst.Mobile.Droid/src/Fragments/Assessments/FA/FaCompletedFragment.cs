@@ -39,8 +39,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.FA
         /// </summary>
         public static FaCompletedFragment NewInstance()
         {
-            var frag1 = new FaCompletedFragment();
-            return frag1;
+            var fragment = new FaCompletedFragment();
+            return fragment;
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)

@@ -205,11 +205,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.FA
 			behaviorList.SetGroupIndicator(null);
 			behaviorList.ItemsCanFocus = true;
 			behaviorList.DescendantFocusability = DescendantFocusability.BlockDescendants;
-			behaviorList.SetAdapter((IExpandableListAdapter)behaviorAdapter);
+			behaviorList.SetAdapter(behaviorAdapter);
 
 			sessionProgressAdapter = new SessionProgressAdapter(parent, Sessions, Conditions);
 			sessionProgressList.SetGroupIndicator(null);
-			sessionProgressList.SetAdapter((IExpandableListAdapter)sessionProgressAdapter);
+			sessionProgressList.SetAdapter(sessionProgressAdapter);
 			infoMessage.Text = IN_SESSION_MSG;
 
 			scrollNotes.Background = MainApplication.Instance.GetDrawable(Resource.Drawable.stroke, 605, 176);
@@ -370,7 +370,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.FA
 
 		public void RecordBehavior(object sender, EventArgs args)
 		{
-			var button = (Object)sender as Button;
+			var button = sender as Button;
 			var index = (int)button.Tag;
 			var user = TeachingService.Instance.User;
 			var behaviorId = CurrentSession.Behaviors[index].Id;

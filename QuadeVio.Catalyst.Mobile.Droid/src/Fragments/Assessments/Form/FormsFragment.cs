@@ -54,13 +54,13 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
             cancelButton.Visibility = ViewStates.Gone;
             LoadFormEntries();
 
-            var appSingleton = AppSingleton.Repository;
-            var preDraftForm = appSingleton.GetFormsDraftLookup(user.PortalUserId, FormId, student.StudentCaseId);
+            var repository = AppSingleton.Repository;
+            var preDraftForm = repository.GetFormsDraftLookup(user.PortalUserId, FormId, student.StudentCaseId);
 
             // If a draft has been created, the selected response form changes and populates the view with said draft.
             if (preDraftForm != null)
             {
-                var draft = appSingleton.GetDraftForm(preDraftForm.DraftId);
+                var draft = repository.GetDraftForm(preDraftForm.DraftId);
                 if (draft != null)
                 {
                     isDraft = true;
@@ -119,18 +119,18 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
 
         private void SaveDraft_Click(object sender, EventArgs e)
         {
-            var assessmentId = Guid.NewGuid();
+            var draftId = Guid.NewGuid();
 
             // Add temporary lookup
             var preDraftForm = AppSingleton.Repository.GetFormsDraftLookup(user.PortalUserId, FormId, student.StudentCaseId);
             if (preDraftForm == null)
             {
-                var lookupDraftCommand = new SaveFormDraftLookup(Guid.NewGuid(), user.PortalUserId, FormId, assessmentId, student.StudentCaseId);
+                var lookupDraftCommand = new SaveFormDraftLookup(Guid.NewGuid(), user.PortalUserId, FormId, draftId, student.StudentCaseId);
                 CommandLogService.Instance.AddToCommandLog(lookupDraftCommand, user.PortalUserId, user.OrganizationId);
             }
             else
             {
-                assessmentId = preDraftForm.DraftId;
+                draftId = preDraftForm.DraftId;
             }
 
             var responseAnswers = new List<ResponseAnswersDraft>();
@@ -140,15 +140,15 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                 var id = formEntryGuids[i];
                 var responseAnswer = new ResponseAnswersDraft { FormEntryId = id };
 
-                var viewTest = formEntriesViews.FirstOrDefault(viewItem => (int)viewItem.Tag == i + 1)?
+                var answer = formEntriesViews.FirstOrDefault(viewItem => (int)viewItem.Tag == i + 1)?
                     .GetValue(requiredFields, draftSignatures);
 
-                responseAnswer.Answer = viewTest ?? string.Empty;
+                responseAnswer.Answer = answer ?? string.Empty;
                 responseAnswers.Add(responseAnswer);
             }
 
             // Add the components for the draft
-            var saveDraftCommand = new SaveResponseAnswersDraft(assessmentId, responseAnswers);
+            var saveDraftCommand = new SaveResponseAnswersDraft(draftId, responseAnswers);
             CommandLogService.Instance.AddToCommandLog(saveDraftCommand, user.PortalUserId, user.OrganizationId);
 
             (Activity as AssessmentsActivity).ChangeFragment();
@@ -365,10 +365,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
 
                 var id = formEntryGuids[i];
 
-                var viewTest = formEntriesViews.FirstOrDefault(viewItem => (int) viewItem.Tag == i + 1)?
+                var answer = formEntriesViews.FirstOrDefault(viewItem => (int) viewItem.Tag == i + 1)?
                     .GetValue(requiredFields, draftSignatures);
 
-                var responseAnswer = new AddFormResponseAnswer(Guid.NewGuid(), command.FormResponseId, id, viewTest ?? string.Empty);
+                var responseAnswer = new AddFormResponseAnswer(Guid.NewGuid(), command.FormResponseId, id, answer ?? string.Empty);
                 command.AddResponseAnswer(responseAnswer);
             }
 

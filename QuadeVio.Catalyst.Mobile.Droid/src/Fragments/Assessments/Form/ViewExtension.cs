@@ -26,15 +26,15 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
 
             if (view is SignaturePadView)
             {
-                var contactTypeId = (int)view.Tag;
+                var fieldId = (int)view.Tag;
 
 
                 var isRequiredField = requiredFields
-                    .Contains(contactTypeId);
+                    .Contains(fieldId);
 
-                if (draftSignatures.ContainsKey(contactTypeId))
+                if (draftSignatures.ContainsKey(fieldId))
                 {
-                    var draftSignature = draftSignatures[contactTypeId];
+                    var draftSignature = draftSignatures[fieldId];
 
                     if (((SignaturePadView)view).IsBlank)
                     {
@@ -53,7 +53,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                 }
 
                 //add signature as and image
-                Bitmap signatureImage = ((SignaturePadView)(object)view).GetImage(true, true);
+                Bitmap signatureImage = ((SignaturePadView)view).GetImage(true, true);
                 byte[] signatureByteArray = { };
 
                 using (var memoryStream = new MemoryStream())

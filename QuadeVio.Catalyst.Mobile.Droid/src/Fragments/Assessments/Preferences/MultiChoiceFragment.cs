@@ -23,8 +23,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
 		public static MultiChoiceFragment NewInstance()
 		{
-			var detailFragment = new MultiChoiceFragment();
-			return detailFragment;
+			var fragment = new MultiChoiceFragment();
+			return fragment;
 		}
 
 		public override void OnViewCreated(View view, Bundle savedInstanceState)

@@ -52,8 +52,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
         public static MultiChoiceScrollerFragment NewInstance()
         {
-            var buttonFrag = new MultiChoiceScrollerFragment { };
-            return buttonFrag;
+            var fragment = new MultiChoiceScrollerFragment { };
+            return fragment;
         }
 
 

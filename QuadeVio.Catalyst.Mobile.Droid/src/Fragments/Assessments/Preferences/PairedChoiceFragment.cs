@@ -37,8 +37,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
         public static PairedChoiceFragment NewInstance()
         {
-            var choicefrag = new PairedChoiceFragment { };
-            return choicefrag;
+            var fragment = new PairedChoiceFragment { };
+            return fragment;
         }
 
         //Set up fragment, assign all variables

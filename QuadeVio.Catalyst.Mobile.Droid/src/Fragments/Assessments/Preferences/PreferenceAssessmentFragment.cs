@@ -113,8 +113,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
             this.clockEndTime = eventTime.AddSeconds((double)(this.ViewModel.MaxIntervalSeconds ?? 0));
             this.durationTimer.Reset();
             this.taskRunning = false;
-            var jan = this.tasks.Next(this.actionFragment.SelectedItem);
-            this.actionFragment.Update(jan);
+            var nextItem = this.tasks.Next(this.actionFragment.SelectedItem);
+            this.actionFragment.Update(nextItem);
             parent.RunOnUiThread(() =>
             {
                 this.taskTimeRemaining.Text = this.TaskTimeRemaining(eventTime);

@@ -46,9 +46,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
             this.sessionId = data.SessionId;
             this.measurement = data.Measurement;
 
-            var data2 = AppSingleton.Repository.GetPreferenceResultsBySessionId(this.sessionId);
+            var itemData = AppSingleton.Repository.GetPreferenceResultsBySessionId(this.sessionId);
 
-            showTotals = data2.GroupBy(g => g.SessionIndex).Count() > 1;
+            showTotals = itemData.GroupBy(g => g.SessionIndex).Count() > 1;
 
             var isDuration = this.measurement.HasFlag(MeasurementType.Duration);
 
@@ -56,9 +56,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
 
             var sections = new List<DurationResultSection>();
 
-            var total = PairedChoice.TotalSections(data2);
+            var total = PairedChoice.TotalSections(itemData);
 
-            if (data2.GroupBy(g => g.SessionIndex).Count() > 1)
+            if (itemData.GroupBy(g => g.SessionIndex).Count() > 1)
             {
                 total++;
 
@@ -66,25 +66,25 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
                 {
                     if (i == 0)
                     {
-                        var section1 = new DurationResultSection()
+                        var totalSection = new DurationResultSection()
                         {
                             Index = i,
                             Name = "Total",
                             IsTotalSection= true
                         };
 
-                        sections.Add(section1);
+                        sections.Add(totalSection);
                     }
                     else
                     {
-                        var section2 = new DurationResultSection()
+                        var sessionSection = new DurationResultSection()
                         {
                             Index = i,
                             Name = $"Session {i.ToString()}",
                             IsTotalSection = false
                         };
 
-                        sections.Add(section2);
+                        sections.Add(sessionSection);
                     }
                 }
             }
@@ -103,7 +103,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
                 }
             }
 
-            var results = PairedChoice.CalculateResults(data2).Select(x => new DurationResultViewModel()
+            var results = PairedChoice.CalculateResults(itemData).Select(x => new DurationResultViewModel()
             {
                 Category = x.Category,
                 DurationInSeconds = x.DurationInSeconds,

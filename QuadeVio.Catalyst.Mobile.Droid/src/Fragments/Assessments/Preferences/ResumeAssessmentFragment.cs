@@ -39,8 +39,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
         /// </summary>
         public static ResumeAssessmentFragment NewInstance()
         {
-            var frag1 = new ResumeAssessmentFragment();
-            return frag1;
+            var fragment = new ResumeAssessmentFragment();
+            return fragment;
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)

@@ -18,8 +18,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Preferences
         /// <returns>Fragment object</returns>
         public static SingleItemFragment NewInstance()
         {
-            var frag1 = new SingleItemFragment();
-            return frag1;
+            var fragment = new SingleItemFragment();
+            return fragment;
         }
         #endregion
 

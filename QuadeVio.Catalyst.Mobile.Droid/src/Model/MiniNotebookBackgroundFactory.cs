@@ -4,7 +4,7 @@ using Resource = QuadeVio.Catalyst.Mobile.Droid.Resource;
 
 namespace QuadeVio.Catalyst.Mobile.Droid.Model
 {
-    public static class NotebookBackgroundFactory
+    public static class MiniNotebookBackgroundFactory
     {
         public static Drawable Get()
         {
