@@ -23,12 +23,10 @@ namespace AndroidX.Fragment.App
         public Bundle Arguments { get => arguments ??= new Bundle(); set => arguments = value; }
         public FragmentActivity Activity => Manager?.Activity;
         public Context Context => Activity;
-        public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Instance;
         public View View { get; private set; }
         public string Tag { get; internal set; }
         public int Id => ContainerId;
         public Fragment ParentFragment => Manager?.Parent;
-        public FragmentManager FragmentManager => Manager;
         public FragmentManager ChildFragmentManager => children ??= new FragmentManager(() => Activity, this);
         public bool IsResumed => Resumed;
         public bool IsAdded => Manager != null;
@@ -67,7 +65,6 @@ namespace AndroidX.Fragment.App
         public Dialog Dialog { get; private set; }
         public bool Cancelable { get; set; } = true;
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
-        public virtual void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
         public virtual int Show(FragmentTransaction transaction, string tag) { transaction.Add(this, tag); return transaction.Commit(); }
         public virtual void Dismiss() { if (Manager != null) Manager.BeginTransaction().Remove(this).CommitAllowingStateLoss(); }
         internal override void Create(ViewGroup container)

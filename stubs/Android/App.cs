@@ -147,15 +147,11 @@ namespace Android.App
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public bool IsFinishing { get; internal set; }
         public bool IsDestroyed { get; internal set; }
-        public Application Application => Application.Context as Application;
         public ScreenOrientation RequestedOrientation { get; set; }
         public override Context ApplicationContext => Application.Context ?? this;
-        public string Title { get; set; }
         public void SetContentView(int layoutResId) => Window.SetContentView(LayoutInflater.Inflate(layoutResId, null));
         public void SetContentView(View view) => Window.SetContentView(view);
-        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
-        public bool RequestWindowFeature(WindowFeatures feature) => true;
         /// <summary>There is one UI thread here, the caller's.</summary>
         public void RunOnUiThread(Action action) => action();
         public void Finish() { IsFinishing = true; ActivityStack.Finish(this); }
@@ -167,7 +163,6 @@ namespace Android.App
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Runtime.GeneratedEnum] Permission[] grantResults) { }
         public virtual void OnBackPressed() => Finish();
         protected virtual void OnCreate(Bundle savedInstanceState) { }
-        public virtual void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState) => OnCreate(savedInstanceState);
         protected virtual void OnStart() { }
         protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
@@ -194,7 +189,7 @@ namespace Android.App
     }
 
     /// <summary>A dialog window: its content is a view tree (title, message, custom view, buttons) that shows until dismissed.</summary>
-    public class Dialog : Java.Lang.Object, IDialogInterface
+    public class Dialog : Java.Lang.Object
     {
         internal static readonly List<Dialog> Showing = new();
         public Dialog(Context context) { Context = context; Window = new Window(context); }
@@ -204,7 +199,6 @@ namespace Android.App
         public event EventHandler DismissEvent;
         public void SetContentView(View view) => Window.SetContentView(view);
         public View FindViewById(int id) => Window.DecorView.FindViewById(id);
-        public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
         public void SetCancelable(bool cancelable) { }
         public virtual void Show() { if (IsShowing) return; IsShowing = true; Showing.Add(this); }
         public virtual void Dismiss()
@@ -214,7 +208,6 @@ namespace Android.App
             DismissEvent?.Invoke(this, EventArgs.Empty);
         }
         public void Cancel() => Dismiss();
-        public void Hide() => Dismiss();
     }
 
     /// <summary>An alert: title, message, a custom view and up to three buttons that run their handler and close it.</summary>
@@ -241,7 +234,7 @@ namespace Android.App
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
         {
             var button = new Button(Context) { Text = text };
-            button.Click += (s, e) => { handler?.Invoke(this, new DialogClickEventArgs(whichButton)); Dismiss(); };
+            button.Click += (s, e) => { handler?.Invoke(this, new DialogClickEventArgs()); Dismiss(); };
             buttons[whichButton] = button;
         }
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(-1, text, handler);
@@ -263,7 +256,6 @@ namespace Android.App
         TBuilder Step(Action<AlertDialog> step) { steps.Add(step); return (TBuilder)this; }
         public TBuilder SetTitle(string title) => Step(d => d.SetTitle(title));
         public TBuilder SetMessage(string message) => Step(d => d.SetMessage(message));
-        public TBuilder SetView(View view) => Step(d => d.SetView(view));
         public TBuilder SetView(int layoutResId) => Step(d => d.SetView(LayoutInflater.From(Context).Inflate(layoutResId, null)));
         public TBuilder SetCancelable(bool value) { cancelable = value; return (TBuilder)this; }
         public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-1, text, handler));

@@ -33,7 +33,6 @@ namespace Android.Content
         public string GetString(int resId) => R.Name("String", resId);
         /// <summary>Creates the activity the intent names and runs its lifecycle, as the system does.</summary>
         public virtual void StartActivity(Intent intent) => ActivityStack.Start(intent, null);
-        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
     }
 
     public class ContentResolver : Java.Lang.Object { }
@@ -70,12 +69,7 @@ namespace Android.Content
         public bool GetBooleanExtra(string name, bool fallback) => extras.GetBoolean(name, fallback);
     }
 
-    public interface IDialogInterface { void Dismiss(); }
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 
     public interface ISharedPreferencesEditor
     {

@@ -128,8 +128,7 @@ namespace Xamarin.Forms.Platform.Android
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : XF.Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement) { OldElement = oldElement; NewElement = newElement; }
-        public TElement OldElement { get; }
+        public ElementChangedEventArgs(TElement newElement) { NewElement = newElement; }
         public TElement NewElement { get; }
     }
 

@@ -14,13 +14,10 @@ namespace Java.Lang
         public void Dispose() { Dispose(true); handle = IntPtr.Zero; GC.SuppressFinalize(this); }
         protected virtual void Dispose(bool disposing) { }
         public static implicit operator Object(int value) => new Object { Value = value };
-        public static implicit operator Object(long value) => new Object { Value = value };
         public static implicit operator Object(bool value) => new Object { Value = value };
         public static implicit operator Object(string value) => value == null ? null : new Object { Value = value };
         public static explicit operator int(Object o) => Convert.ToInt32(o?.Value); // a view without a tag reads as 0
-        public static explicit operator long(Object o) => Convert.ToInt64(o.Value);
         public static explicit operator bool(Object o) => (bool)o.Value;
-        public static explicit operator string(Object o) => o?.ToString();
         public override bool Equals(object obj) => Value != null && obj is Object o ? Equals(Value, o.Value) : ReferenceEquals(this, obj);
         public override int GetHashCode() => Value?.GetHashCode() ?? base.GetHashCode();
         public override string ToString() => Value?.ToString() ?? base.ToString();
@@ -37,7 +34,6 @@ namespace Java.IO
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
         public bool SetReadable(bool readable, bool ownerOnly = true) => System.IO.File.Exists(Path);
     }
-    public class FileNotFoundException : System.IO.IOException { }
 }
 
 namespace Java.Util

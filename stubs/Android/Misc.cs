@@ -136,7 +136,6 @@ namespace Android.Media
     {
         public static MediaPlayer Create(Context context, int resid) => new MediaPlayer();
         public void Start() { }
-        public void Stop() { }
         public void Release() { }
     }
     public enum AudioSource { Mic = 1 }
@@ -154,7 +153,6 @@ namespace Android.Media
         public void SetOutputFile(string path) => this.path = path;
         public void Prepare() { }
         public void Start() => File.WriteAllBytes(path, Array.Empty<byte>());
-        public void Stop() { }
         public void Reset() { }
         public void Release() { }
     }
@@ -181,7 +179,6 @@ namespace Android.Webkit
         public void LoadUrl(string url) => Text = url;
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => LoadData(data, mimeType, encoding);
         public void LoadData(string data, string mimeType, string encoding) => Text = System.Text.RegularExpressions.Regex.Replace(data ?? "", "<[^>]*>", "");
-        public void SetBackgroundColor(int color) { }
     }
     public class CookieManager : Java.Lang.Object
     {

@@ -22,7 +22,6 @@ namespace Android.OS
         public string GetString(string key, string fallback = null) => Get(key, fallback);
         public bool GetBoolean(string key, bool fallback = false) => Get(key, fallback);
         public string[] GetStringArray(string key) => Get<string[]>(key, null);
-        public bool ContainsKey(string key) => Values.ContainsKey(key);
     }
     public class Bundle : BaseBundle { }
     public class PersistableBundle : BaseBundle { }
@@ -58,17 +57,8 @@ namespace Android.OS
         }
     }
 
-    public enum ParcelFileMode { ReadOnly = 0x10000000 }
-    public class ParcelFileDescriptor : Java.Lang.Object
-    {
-        public string Path { get; private set; }
-        public static ParcelFileDescriptor Open(Java.IO.File file, ParcelFileMode mode) =>
-            System.IO.File.Exists(file.Path) ? new ParcelFileDescriptor { Path = file.Path } : throw new Java.IO.FileNotFoundException();
-    }
-
     public class Vibrator : Java.Lang.Object
     {
         public bool HasVibrator => false;
-        public void Vibrate(long milliseconds) { }
     }
 }

@@ -32,7 +32,6 @@ namespace Android.Views
     public class GestureDetector : Java.Lang.Object
     {
         readonly IOnGestureListener listener;
-        public GestureDetector(IOnGestureListener listener) { this.listener = listener; }
         public GestureDetector(Context context, IOnGestureListener listener) { this.listener = listener; }
         MotionEvent down;
         /// <summary>A finger lifted well away from where it went down is a fling; the touch is taken to have lasted a tenth of a second.</summary>
@@ -56,7 +55,7 @@ namespace Android.Views
     }
 
     public interface IMenuItem { int ItemId { get; } string TitleFormatted { get; } }
-    public interface IMenu { IMenuItem Add(int groupId, int itemId, int order, string title); IMenuItem Add(string title); int Size(); IMenuItem GetItem(int index); }
+    public interface IMenu { IMenuItem Add(int groupId, int itemId, int order, string title); }
 
     public interface IViewParent { }
 
@@ -79,8 +78,6 @@ namespace Android.Views
         public float TranslationY { get; set; }
         public float X { get; set; }
         public float Y { get; set; }
-        public int Width => LayoutParameters?.Width > 0 ? LayoutParameters.Width : 0;
-        public int Height => LayoutParameters?.Height > 0 ? LayoutParameters.Height : 0;
         public Drawable Background { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public StatusBarVisibility SystemUiVisibility { get; set; }
@@ -96,7 +93,6 @@ namespace Android.Views
         internal AdapterViewRow Row;
         public void SetBackgroundColor(Graphics.Color color) => Background = new ColorDrawable(color);
         public void SetBackgroundResource(int resId) => Background = new Drawable { ResourceId = resId };
-        public void SetBackgroundDrawable(Drawable d) => Background = d;
         public void SetPadding(int left, int top, int right, int bottom) { }
         public void SetX(float x) => X = x;
         public void SetY(float y) => Y = y;
@@ -108,7 +104,7 @@ namespace Android.Views
         {
             if (touchListener != null && touchListener.OnTouch(this, e)) return true;
             if (Touch == null) return false;
-            var args = new TouchEventArgs(true, e);
+            var args = new TouchEventArgs(true);
             Touch(this, args);
             return args.Handled;
         }
@@ -128,9 +124,8 @@ namespace Android.Views
         public interface IOnTouchListener { bool OnTouch(View v, MotionEvent e); }
         public class TouchEventArgs : EventArgs
         {
-            public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
+            public TouchEventArgs(bool handled) { Handled = handled; }
             public bool Handled { get; set; }
-            public MotionEvent Event { get; }
         }
     }
 
@@ -182,7 +177,6 @@ namespace Android.Views
         public View DecorView { get; }
         public WindowManagerFlags Flags { get; private set; }
         public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
         public bool RequestFeature(WindowFeatures feature) => true;
         public void SetBackgroundDrawable(Drawable d) => DecorView.Background = d;
         internal void SetContentView(View view) { var d = (ViewGroup)DecorView; d.RemoveAllViews(); if (view != null) d.AddView(view); }

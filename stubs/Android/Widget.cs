@@ -24,15 +24,13 @@ namespace Android.Widget
             {
                 value ??= "";
                 if (value == text) return;
-                var before = text.Length;
                 text = value;
-                TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, before, value.Length));
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
             }
         }
         public string Hint { get; set; }
         public float TextSize { get; set; } = 14;
         public Color CurrentTextColor { get; private set; } = Color.Black;
-        public GravityFlags Gravity { get; set; }
         public InputTypes InputType { get; set; }
         public Text.Method.ITransformationMethod TransformationMethod { get; set; }
         IInputFilter[] filters = System.Array.Empty<IInputFilter>();
@@ -89,11 +87,10 @@ namespace Android.Widget
         public SeekBar(Context context) : base(context) { Click += (s, e) => Progress = Progress >= Max ? 0 : Progress + 1; }
         public SeekBar(Context context, IAttributeSet attrs) : this(context) { }
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-        internal override void OnProgress() => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, true));
+        internal override void OnProgress() => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(Progress, true));
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
-            public SeekBar SeekBar { get; }
+            public ProgressChangedEventArgs(int progress, bool fromUser) { Progress = progress; FromUser = fromUser; }
             public int Progress { get; }
             public bool FromUser { get; }
         }
@@ -194,15 +191,11 @@ namespace Android.Widget
             text.Text = Items[position]?.ToString();
             return view;
         }
-        public void Clear() { Items.Clear(); NotifyDataSetChanged(); }
-        public void AddAll(System.Collections.ICollection items) { Items.AddRange(items.Cast<object>()); NotifyDataSetChanged(); }
-        public void Add(Java.Lang.Object item) { Items.Add(item); NotifyDataSetChanged(); }
     }
 
     public class ArrayAdapter<T> : ArrayAdapter
     {
         public ArrayAdapter(Context context, int resource, IList<T> items) : base(context, resource, items.Cast<object>()) { }
-        public ArrayAdapter(Context context, int resource, T[] items) : base(context, resource, items.Cast<object>()) { }
     }
 
     public interface IExpandableListAdapter
@@ -270,22 +263,21 @@ namespace Android.Widget
         public virtual bool PerformItemClick(View view, int position, long id)
         {
             if (ItemClick == null) return false;
-            ItemClick(this, new ItemClickEventArgs(this, view, position, id));
+            ItemClick(this, new ItemClickEventArgs(this, view, position));
             return true;
         }
         protected void OnItemSelected(int position) =>
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, adapter?.GetItemId(position) ?? position));
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position));
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
+            public ItemClickEventArgs(AdapterView parent, View view, int position) { Parent = parent; View = view; Position = position; }
             public AdapterView Parent { get; }
             public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
         public class ItemSelectedEventArgs : ItemClickEventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position) : base(parent, view, position) { }
         }
     }
 
@@ -301,7 +293,6 @@ namespace Android.Widget
         public Color CacheColorHint { get; set; }
         public void SetSelection(int position) => SelectedItemPosition = position;
         public void SetSelector(int resId) { }
-        public void SetSelector(Graphics.Drawables.Drawable selector) { }
     }
 
     public class GridView : ListView
@@ -355,7 +346,7 @@ namespace Android.Widget
                     var childView = groups.GetChildView(g, c, c == n - 1, null, this);
                     AddRow(childView, c, () =>
                     {
-                        var args = new ChildClickEventArgs(this, childView, group, child, groups.GetChildId(group, child));
+                        var args = new ChildClickEventArgs(childView, group, child);
                         ChildClick?.Invoke(this, args);
                         return args.Handled;
                     });
@@ -364,13 +355,11 @@ namespace Android.Widget
         }
         public class ChildClickEventArgs : EventArgs
         {
-            public ChildClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
-            { Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; ChildPosition = childPosition; Id = id; Handled = true; }
-            public ExpandableListView Parent { get; }
+            public ChildClickEventArgs(View clickedView, int groupPosition, int childPosition)
+            { ClickedView = clickedView; GroupPosition = groupPosition; ChildPosition = childPosition; Handled = true; }
             public View ClickedView { get; }
             public int GroupPosition { get; }
             public int ChildPosition { get; }
-            public long Id { get; }
             public bool Handled { get; set; }
         }
     }
@@ -424,9 +413,6 @@ namespace Android.Widget
         {
             internal readonly List<IMenuItem> Items = new();
             public IMenuItem Add(int groupId, int itemId, int order, string title) { var i = new Item(itemId, title); Items.Add(i); return i; }
-            public IMenuItem Add(string title) => Add(0, 0, 0, title);
-            public int Size() => Items.Count;
-            public IMenuItem GetItem(int index) => Items[index];
             sealed record Item(int ItemId, string TitleFormatted) : IMenuItem { public override string ToString() => TitleFormatted; }
         }
     }
@@ -470,14 +456,7 @@ namespace Android.Text
     [Flags] public enum InputTypes { ClassText = 1, ClassNumber = 2, NumberFlagDecimal = 0x2000 }
     public interface IInputFilter { }
     public class InputFilterLengthFilter : Java.Lang.Object, IInputFilter { public InputFilterLengthFilter(int max) { Max = max; } public int Max { get; } }
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
+    public class TextChangedEventArgs : EventArgs { }
 }
 
 namespace Android.Text.Method
@@ -497,7 +476,6 @@ namespace Xamarin.Controls
         public Android.Graphics.Color StrokeColor { get; set; }
         public float StrokeWidth { get; set; }
         public bool IsBlank => strokes == 0;
-        public void Clear() => strokes = 0;
         public Android.Graphics.Bitmap GetImage(bool shouldCrop = true, bool keepAspectRatio = true) => IsBlank ? null : Android.Graphics.Bitmap.CreateBitmap(100, 40, Android.Graphics.Bitmap.Config.Argb8888);
     }
 }

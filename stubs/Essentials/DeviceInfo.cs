@@ -9,7 +9,6 @@ namespace Xamarin.Essentials
         DeviceIdiom(string name) { this.name = name; }
         public static DeviceIdiom Phone { get; } = new DeviceIdiom("Phone");
         public static DeviceIdiom Tablet { get; } = new DeviceIdiom("Tablet");
-        public static DeviceIdiom Unknown { get; } = new DeviceIdiom("Unknown");
         public bool Equals(DeviceIdiom other) => name == other.name;
         public override bool Equals(object obj) => obj is DeviceIdiom other && Equals(other);
         public override int GetHashCode() => name?.GetHashCode() ?? 0;
@@ -38,7 +37,6 @@ namespace Xamarin.Essentials
         public static DeviceIdiom Idiom { get; set; } = DeviceIdiom.Phone;
         public static DevicePlatform Platform => DevicePlatform.Android;
         public static string Manufacturer => "Linux";
-        public static string Model => Environment.MachineName;
     }
 
     public readonly struct DisplayInfo

@@ -13,8 +13,6 @@ namespace Xamarin.Essentials
 
         public abstract class BasePermission { }
         public class LocationWhenInUse : BasePermission { }
-        public class Camera : BasePermission { }
-        public class Microphone : BasePermission { }
 
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new()
         {

@@ -47,8 +47,8 @@ static async Task<JsonArray> ReadArray(HttpContext c)
 {
     try
     {
-        var n = JsonNode.Parse(await new StreamReader(c.Request.Body).ReadToEndAsync(), NO);
-        return n as JsonArray ?? (n is JsonObject o ? new JsonArray(NO, o) : null);
+        var n = JsonNode.Parse(await new StreamReader(c.Request.Body).ReadToEndAsync(), CaseInsensitive);
+        return n as JsonArray ?? (n is JsonObject o ? new JsonArray(CaseInsensitive, o) : null);
     }
     catch (Exception) { return null; }
 }

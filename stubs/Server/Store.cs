@@ -11,7 +11,7 @@ public record Blob(byte[] Data, string ContentType, DateTime Modified, string ET
 
 public class Store
 {
-    public static readonly JsonNodeOptions NO = new() { PropertyNameCaseInsensitive = true };
+    public static readonly JsonNodeOptions CaseInsensitive = new() { PropertyNameCaseInsensitive = true };
     public static readonly string[] OrgLists = { "promptschedulecodes", "promptcodes", "formentryparameters", "formentries", "conditions", "soapnotetemplates", "forms" };
     public static readonly string[] StudentLists = { "targets", "targetnotes", "steps", "behaviorantecedents", "sessiongroups", "sessiongroupassignments",
         "intervalschedules", "reminders", "notes", "behaviors", "behaviorlocations", "behaviorconsequences", "promptcodes", "functionalanalysis",
@@ -30,7 +30,7 @@ public class Store
 
     public Store(string path)
     {
-        Seed = JsonNode.Parse(File.ReadAllText(path), NO, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).AsObject();
+        Seed = JsonNode.Parse(File.ReadAllText(path), CaseInsensitive, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).AsObject();
         key = Encoding.UTF8.GetBytes(S(Seed["SigningKey"]) ?? "local-stand-in-signing-key");
         // Rows left out of the seed get the defaults: not deleted, last changed long ago, changed (for ?updated=) at start.
         long t = DateTime.UtcNow.Ticks;
@@ -62,7 +62,7 @@ public class Store
     public static bool Eq(string a, string b) =>
         Guid.TryParse(a, out var x) && Guid.TryParse(b, out var y) ? x == y : string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
     public static IEnumerable<JsonObject> Rows(JsonObject o, string n) => (o?[n] as JsonArray)?.OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>();
-    public static JsonArray Arr(JsonObject o, string n) => o[n] as JsonArray ?? (JsonArray)(o[n] = new JsonArray(NO));
+    public static JsonArray Arr(JsonObject o, string n) => o[n] as JsonArray ?? (JsonArray)(o[n] = new JsonArray(CaseInsensitive));
     public static JsonObject Find(IEnumerable<JsonObject> rows, string k, string id) => rows.FirstOrDefault(r => Eq(S(r[k]), id));
     public static bool Active(JsonObject u) => (bool?)u["Active"] != false && (bool?)u["IsDeleted"] != true;
     public static string Hash(params string[] parts) => new Guid(MD5.HashData(Encoding.UTF8.GetBytes(string.Join("|", parts)))).ToString();
@@ -77,7 +77,7 @@ public class Store
     // Copy of an entity for a response: no lists, no server-side fields (leading '_'), no password.
     public static JsonObject Out(JsonObject o)
     {
-        var r = new JsonObject(NO);
+        var r = new JsonObject(CaseInsensitive);
         foreach (var kv in o)
             if (!kv.Key.StartsWith('_') && kv.Key != "Password" && kv.Value is not JsonArray && kv.Value is not JsonObject) r[kv.Key] = kv.Value?.DeepClone();
         return r;
@@ -105,7 +105,7 @@ public class Store
     public static JsonObject Device(JsonObject org, string id)
     {
         var d = Find(Rows(org, "_devices"), "DeviceId", id);
-        if (d == null) Arr(org, "_devices").Add(d = new JsonObject(NO) { ["DeviceId"] = id });
+        if (d == null) Arr(org, "_devices").Add(d = new JsonObject(CaseInsensitive) { ["DeviceId"] = id });
         return d;
     }
 
@@ -137,7 +137,7 @@ public class Store
         {
             var p = t.Split('.');
             if (p.Length != 3 || !CryptographicOperations.FixedTimeEquals(HMACSHA256.HashData(key, Encoding.UTF8.GetBytes(p[0] + "." + p[1])), UnB64(p[2]))) return null;
-            var c = JsonNode.Parse(UnB64(p[1]), NO).AsObject();
+            var c = JsonNode.Parse(UnB64(p[1]), CaseInsensitive).AsObject();
             return S(c["token_use"]) == use && (long)c["exp"] > Now ? c : null;
         }
         catch { return null; }
@@ -226,7 +226,7 @@ public class Store
             string type = S(item["CommandType"]), text = S(item["CommandText"]);
             if (!seen.Add(Hash(S(item["DeviceId"]), type, text))) continue;
             JsonObject cmd = null;
-            try { cmd = JsonNode.Parse(text ?? "", NO) as JsonObject; } catch (JsonException) { }
+            try { cmd = JsonNode.Parse(text ?? "", CaseInsensitive) as JsonObject; } catch (JsonException) { }
             bool applied = cmd != null && Apply(org, type, cmd);
             Arr(org, "_commands").Add(new JsonObject
             {
@@ -238,7 +238,7 @@ public class Store
         return n;
     }
 
-    static JsonObject Pick(JsonObject src, params string[] f) => Pick(src, new JsonObject(NO), f);
+    static JsonObject Pick(JsonObject src, params string[] f) => Pick(src, new JsonObject(CaseInsensitive), f);
     static JsonObject Pick(JsonObject src, JsonObject dst, params string[] f)
     {
         foreach (var spec in f)
@@ -257,7 +257,7 @@ public class Store
         if (old == null)
         {
             if (!create) return false;
-            Arr(s, list).Add(old = new JsonObject(NO) { ["StudentCaseId"] = S(s["StudentCaseId"]), ["IsDeleted"] = false });
+            Arr(s, list).Add(old = new JsonObject(CaseInsensitive) { ["StudentCaseId"] = S(s["StudentCaseId"]), ["IsDeleted"] = false });
         }
         foreach (var kv in row.ToList()) old[kv.Key] = kv.Value?.DeepClone();
         old["DateLastUpdated"] = DateTime.UtcNow;
@@ -271,7 +271,7 @@ public class Store
         string id = S(c["FormResponseId"]);
         Arr(s, list).RemoveAll(r => Eq(S(r?["FormResponseId"]), id));
         foreach (var a in answers.OfType<JsonObject>())
-            Put(s, list, "FormResponseAnswerId", Pick(a, new JsonObject(NO) { ["ResponseTimeStampUtc"] = stamp?.DeepClone() }, "FormResponseAnswerId", "FormResponseId", "FormEntryId", "Answer"));
+            Put(s, list, "FormResponseAnswerId", Pick(a, new JsonObject(CaseInsensitive) { ["ResponseTimeStampUtc"] = stamp?.DeepClone() }, "FormResponseAnswerId", "FormResponseId", "FormEntryId", "Answer"));
         return true;
     }
 
@@ -326,13 +326,13 @@ public class Store
             case "recordformresponse":
             case "insertformresponse":
                 s = Student(org, S(c["StudentCaseId"]));
-                return Put(s, "formresponses", "FormResponseId", Pick(c, new JsonObject(NO) { ["WasEnteredOnPortal"] = false }, "FormResponseId", "FormId", "StudentCaseId",
+                return Put(s, "formresponses", "FormResponseId", Pick(c, new JsonObject(CaseInsensitive) { ["WasEnteredOnPortal"] = false }, "FormResponseId", "FormId", "StudentCaseId",
                     "TherapistId", "ResponseTimeStampUtc", "ResponseTimeStampOffset")) && Answers(s, "formresponseanswers", c, c["ResponseTimeStampUtc"]);
             case "insertformresponseanswers":
                 s = StudentWith(org, "formresponses", "FormResponseId", S(c["FormResponseId"]));
                 var stamp = Find(Rows(s, "formresponses"), "FormResponseId", S(c["FormResponseId"]))?["ResponseTimeStampUtc"];
                 return Put(s, "formresponseanswers", "FormResponseAnswerId",
-                    Pick(c, new JsonObject(NO) { ["ResponseTimeStampUtc"] = stamp?.DeepClone() }, "FormResponseAnswerId", "FormResponseId", "FormEntryId", "Answer"));
+                    Pick(c, new JsonObject(CaseInsensitive) { ["ResponseTimeStampUtc"] = stamp?.DeepClone() }, "FormResponseAnswerId", "FormResponseId", "FormEntryId", "Answer"));
             case "completefasession":
                 return Put(StudentWith(org, "functionalanalysissessions", "OrderedSessionId", S(c["OrderedSessionId"])), "functionalanalysissessions", "OrderedSessionId",
                     Pick(c, "OrderedSessionId", "Identifier", "DateCompleted"), false);
