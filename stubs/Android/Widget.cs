@@ -72,19 +72,20 @@ namespace Android.Widget
 
     public class ProgressBar : View
     {
-        int progress;
+        int progress, min;
         public ProgressBar(Context context) : base(context) { }
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public int Max { get; set; } = 100;
+        public int Min { get => min; set { min = value; Progress = progress; } }
         public bool Indeterminate { get; set; }
-        public int Progress { get => progress; set { value = Math.Clamp(value, 0, Max); if (value == progress) return; progress = value; OnProgress(); } }
+        public int Progress { get => progress; set { value = Math.Clamp(value, Min, Max); if (value == progress) return; progress = value; OnProgress(); } }
         internal virtual void OnProgress() { }
     }
 
     /// <summary>A tap moves the thumb one step along, and from the end back to the start.</summary>
     public class SeekBar : ProgressBar
     {
-        public SeekBar(Context context) : base(context) { Click += (s, e) => Progress = Progress >= Max ? 0 : Progress + 1; }
+        public SeekBar(Context context) : base(context) { Click += (s, e) => Progress = Progress >= Max ? Min : Progress + 1; }
         public SeekBar(Context context, IAttributeSet attrs) : this(context) { }
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
         internal override void OnProgress() => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(Progress, true));

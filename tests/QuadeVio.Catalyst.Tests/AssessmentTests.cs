@@ -310,9 +310,19 @@ namespace QuadeVio.Catalyst.Tests
             Until(() => DroidApp.Find("Yes") != null, 5000);
             DroidApp.Tap("Yes");
             Assert.Equal("Using a visual schedule", DroidApp.Find<EditText>("1").Text);
+            Assert.Single(DroidApp.Texts, "Parent training record");
             Assert.Equal(7, DroidApp.Views.OfType<SeekBar>().Single().Progress);
             var signature = DroidApp.Views.OfType<ImageView>().Single(v => v.Tag?.ToString() == "signature8");
             Assert.Equal(8, ((BitmapDrawable)signature.Drawable).Bitmap.Width);
+            Assert.Null(DroidApp.Find("btn_save"));
+            // A submitted response that left its last questions unanswered, the slider (without a minimum) among them.
+            DroidApp.Tap("btn_past_data");
+            Until(() => DroidApp.Find("formResponseList") != null, 5000);
+            DroidApp.Tap("01/15/2024");
+            Until(() => DroidApp.Find("Yes") != null, 5000);
+            DroidApp.Tap("Yes");
+            Assert.Equal(("Role play", 0), (DroidApp.Find<EditText>("1").Text, DroidApp.Views.OfType<SeekBar>().Single().Progress));
+            Assert.DoesNotContain("*signed via electronic signature", DroidApp.Texts);
             Assert.Null(DroidApp.Find("btn_save"));
         }
 

@@ -350,6 +350,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
             {
                 var signatureImage = (signature as ImageView);
                 signatureImage.Visibility = ViewStates.Gone;
+                if (signatureLabel != null)
+                    signatureLabel.Visibility = ViewStates.Gone;
                 (signatureControl as FormsSignaturePad).Visibility = ViewStates.Visible;
                 if (signatureImage.Drawable != null)
                     (signatureImage.Drawable as BitmapDrawable).Bitmap.Recycle();
@@ -408,6 +410,11 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
             var slider = formsContent.FindViewWithTag(currentTag);
             var minString = parameters?.SingleOrDefault(x => x.Name == "Min")?.Value ?? "0";
             var maxString = parameters?.SingleOrDefault(x => x.Name == "Max")?.Value ?? "0";
+            if (minString == string.Empty)
+                minString = "0";
+            if (maxString == string.Empty)
+                maxString = "0";
+
             if (slider != null && selectedAnswer != null)
             {
                 (slider as SeekBar).Progress = Convert.ToInt32(selectedAnswer.Answer);
@@ -421,17 +428,14 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                 return;
             }
 
-            if (minString == string.Empty)
-                minString = "0";
-            if (maxString == string.Empty)
-                maxString = "0";
-
             var min = Convert.ToInt32(minString);
             var max = Convert.ToInt32(maxString);
             var sliderLabel = (TextView)Activity.LayoutInflater.Inflate(Resource.Layout.view_textview, null);
             formsContent.AddView(sliderLabel, Params);
             var sliderView = (SeekBar)Activity.LayoutInflater.Inflate(Resource.Layout.view_slider, null);
             sliderView.Max = max;
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+                sliderView.Min = min;
             sliderView.Tag = currentTag;
             sliderView.ProgressChanged += (sender, e) =>
             {
@@ -504,6 +508,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
             var entries = AppSingleton.Repository.GetFormEntries(FormId);
             int fieldId = 0;
             FormResponseAnswers selectedAnswer = null;
+            // Loaded again (a past response, a draft): headers and disclaimers stand already.
+            var formBuilt = formEntriesViews.Count > 0;
 
             ResetValidation();
             foreach (var entry in entries)
@@ -548,14 +554,14 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                     else if (entry.FormAnswerName == "Location")
                         CreateMapFrame(fieldId);
                 }
-                else if (entry.Type == 1)
+                else if (entry.Type == 1 && !formBuilt)
                 {
                     var header = (TextView)Activity.LayoutInflater.Inflate(Resource.Layout.view_textview, null);
                     header.Text = entry.Text;
                     formsContent.AddView(header, Params);
                     formEntriesViews.Add(header);
                 }
-                else if (entry.Type == 2)
+                else if (entry.Type == 2 && !formBuilt)
                 {
                     var disclaimerParams = Params;
                     disclaimerParams.Gravity = GravityFlags.Center;
@@ -566,7 +572,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Assessments.Form
                 }
             }
 
-            if (selectedAnswer != null && !isDraft)
+            if (selectedResponseAnswers != null && !isDraft)
                 saveButton.Visibility = ViewStates.Gone;
             else
                 saveButton.Visibility = ViewStates.Visible;
