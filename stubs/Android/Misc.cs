@@ -153,6 +153,7 @@ namespace Android.Media
         public void SetOutputFile(string path) => this.path = path;
         public void Prepare() { }
         public void Start() => File.WriteAllBytes(path, Array.Empty<byte>());
+        public void Stop() { }
         public void Reset() { }
         public void Release() { }
     }

@@ -299,7 +299,7 @@ namespace QuadeVio.Catalyst.Tests
         [Fact]
         public void TaskAnalysisStepsTakeAPromptWhenTheStudentScoresPrompts()
         {
-            var task = TaskWithSteps("Tap on", "Soap");
+            var task = TaskWithSteps("Tap on", "Soap", "Rinse", "Dry");
             StartSession(TargetSelectionMode.Ordered, task);
             var student = AppSingleton.Repository.Get<Student>(this.student);
             student.ScoreTaskAnalysisAsPrompt = true;
@@ -312,10 +312,15 @@ namespace QuadeVio.Catalyst.Tests
             DroidApp.Tap(rows[1], "btnMinus");
             Assert.Equal(new[] { "Gestural", "Model", "Physical", "Verbal" }, DroidApp.Texts.Take(4).OrderBy(x => x));
             DroidApp.Tap("Verbal");
+            // A menu closed without a choice keeps the step as shown, without a prompt; a step tapped off again is not kept.
+            DroidApp.Tap(rows[2], "btnMinus");
+            Android.App.Dialog.Showing.Last().Dismiss();
+            DroidApp.Tap(rows[3], "btnPlus");
+            DroidApp.Tap(rows[3], "btnPlus");
             DroidApp.Tap("btnSaveTA");
 
             var steps = AppSingleton.Repository.GetPastTAData(task.TargetId).OrderBy(x => x.DisplayOrder).ToList();
-            Assert.Equal(new[] { "I", "V" }, steps.Select(x => x.Abbreviation));
+            Assert.Equal(new[] { "I", "V", null }, steps.Select(x => x.Abbreviation));
         }
 
         /// <summary>Record and Stop run the recorder (the stand-in's); each slider tap steps its rating N/A, 0, 0.5, 1;

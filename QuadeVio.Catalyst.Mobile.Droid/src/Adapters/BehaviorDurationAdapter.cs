@@ -144,9 +144,9 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
             if (this.cells != null)
             {
-                for (var i = 0; i < this.cells.Count; i++)
+                foreach (var position in this.cells.Keys)
                 {
-                    var cell = cells[i];
+                    var cell = cells[position];
                     cell.FindViewById<Button>(Resource.Id.btn_start).Click -= cell_Started;
                     cell.FindViewById<Button>(Resource.Id.btn_cancel).Click -= cell_Canceled;
                     cell.FindViewById<Button>(Resource.Id.btn_stop).Click -= cell_stopped;

@@ -267,6 +267,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
             var btnMinus = view.FindViewById<Button>(Resource.Id.btnMinus);
 
             if (!row.PlusSelected && !row.MinusSelected) {
+                FireAlteredEvent(position, row);
                 return;
             }
 
@@ -295,6 +296,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
 
         void PopupClick(object sender, PopupMenu.MenuItemClickEventArgs e)
         {
+            // A choice was made, so the dismissal that follows keeps it.
+            popup.DismissEvent -= PopupDismiss;
             var prompts = rows[selectedPosition].PromptCodes;
             var row = rows[selectedPosition];
             var selectedID = e.Item.ItemId;
@@ -307,6 +310,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Adapters
         {
             popup.DismissEvent -= PopupDismiss;
             popup.MenuItemClick -= PopupClick;
+            // Closed without a choice: the step is kept as shown, without a prompt.
+            FireAlteredEvent(selectedPosition, rows[selectedPosition]);
         }
 
         protected override void Dispose(bool disposing)

@@ -213,7 +213,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
                 TwoFingersDetected = e.Action == MotionEventActions.Pointer2Down;
             }
 
-            gestureDetector.OnTouchEvent(e);
+            gestureDetector?.OnTouchEvent(e);
 
             return true;
         }

@@ -205,6 +205,8 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
             {
                 stopButton.Visibility = ViewStates.Gone;
                 recordButton.Visibility = ViewStates.Visible;
+                try { recorder.Stop(); }
+                catch (Exception) { File.Delete(audioFilePath); } // nothing was recorded yet, so the file is not playable
                 recorder.Release();
                 recorder.Dispose();
                 recorder = null;
@@ -251,6 +253,10 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.Targets
                 catch (System.Exception ex)
                 {
                     System.Console.WriteLine(ex.StackTrace);
+                    recorder?.Release();
+                    recorder = null;
+                    stopButton.Visibility = ViewStates.Gone;
+                    recordButton.Visibility = ViewStates.Visible;
                 }
             }
         }

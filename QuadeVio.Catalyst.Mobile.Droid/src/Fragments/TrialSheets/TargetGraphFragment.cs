@@ -177,7 +177,7 @@ namespace QuadeVio.Catalyst.Mobile.Droid.Fragments.TrialSheets
 
                 if (newGraphImage == null)
                 {
-                    DownloadError();
+                    Activity?.RunOnUiThread(DownloadError);
                     dialog.Dismiss();
                     return;
                 }
