@@ -230,6 +230,10 @@ namespace QuadeVio.Catalyst.Tests
             engagement.SliderValue = 7;
             new SliderInputTemplate { BindingContext = engagement };
             Assert.Equal("7", engagement.Answer);
+            // A date cell shows again an answer saved under another locale's format, keeping the picker's date.
+            var date = questions.Single(x => x.FormEntryId == Date);
+            date.Answer = "31.12.2024";
+            new DateInputFieldTemplate { BindingContext = date };
         }
 
         [Fact]
@@ -260,6 +264,28 @@ namespace QuadeVio.Catalyst.Tests
             var kept = store.SoapNoteRepository.GetSoapNoteResponsesForStudent(student).Single();
             Assert.Equal((template, Teacher), (kept.SoapNoteTemplateId, kept.PortalUserId));
             Assert.False(TeachingService.Instance.Student.RequireSoapNotes);
+        }
+
+        /// <summary>A template with a start time but no end time has no time range to check; its date is still checked.</summary>
+        [Fact]
+        public void WithoutAnEndTimeANoteStillRefusesAFutureDate()
+        {
+            StartSession(org, Teacher, student);
+            var (_, shortForm) = AddTemplate("Short note");
+            var (day, start) = (Guid.NewGuid(), Guid.NewGuid());
+            FormEntries Entry(Guid id, int order, string answer, string builtIn) => new FormEntries { FormEntryId = id, FormId = shortForm, FormAnswerTypeId = id,
+                SortOrder = order, Text = builtIn, FormAnswerName = answer, IsRequired = true, CustomEntryIdentifier = SOAPNoteCustomEntryIdentifiers.BASE + builtIn,
+                DateLastUpdated = DateTime.UtcNow.AddDays(-10), OrganizationId = org };
+            Save(Entry(day, 1, "Date", "Date"), Entry(start, 2, "Time", "StartTime"));
+            DroidApp.Open<SoapNotePhoneActivity>();
+            CreateFromTheEmptyPage("Short note");
+            var note = Bound<CreateEditSoapNoteViewModel>();
+            note.GetControl(day).DateSelectedCommand.Execute(DateTime.Today.AddDays(1).ToShortDateString());
+            note.GetControl(start).TimePickerPropertyChangedCommand.Execute("09:00");
+
+            note.SaveCommand.Execute(null);
+            Assert.Equal(new[] { "Future date is not allowed" }, note.SoapNoteObjects.Where(x => x.ValidationRequired).Select(x => x.ErrorMessage));
+            Assert.Empty(Notes());
         }
 
         [Fact]

@@ -1019,7 +1019,8 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
                 var timeValidation = new TimeRangeValidation(StartTime, EndTime);
 
-                if (!timeValidation.IsValid)
+                // A template without an end time has no range to check.
+                if (!timeValidation.IsValid && GetControl(endKey) != null)
                 {
                     var control = GetControl(endKey);
                     control.ValidationRequired = true;

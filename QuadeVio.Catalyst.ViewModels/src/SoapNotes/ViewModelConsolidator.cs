@@ -33,10 +33,6 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 
             var soapNoteAnswerVM = SoapNote.Answers.FirstOrDefault(x => x.FormEntryId == FormEntry.FormEntryId);
             var answer = soapNoteAnswerVM != null ? soapNoteAnswerVM.Answer : "";
-            var soapNoteControlsVM = new SoapNoteControlsViewModel(FormEntry.FormEntryId, FormEntry.FormAnswerName,
-                                             FormEntry.Text, answer, controlType, FormEntry.IsRequired, FormEntry.CustomEntryIdentifier,
-                                             parameters, isKindle, mode, false);
-
 	        if (FormEntry.Type == 1 && !FormEntry.IsDeleted)
 	        {
 		        controlType = CustomControl.Provider;
@@ -46,6 +42,10 @@ namespace QuadeVio.Catalyst.ViewModels.SoapNotes
 	        {
 		        controlType = CustomControl.Supervisor;
 	        }
+
+            var soapNoteControlsVM = new SoapNoteControlsViewModel(FormEntry.FormEntryId, FormEntry.FormAnswerName,
+                                             FormEntry.Text, answer, controlType, FormEntry.IsRequired, FormEntry.CustomEntryIdentifier,
+                                             parameters, isKindle, mode, false);
 			//=================================================================================================//
 			//Binding properties that are specific to a control type
 			//=================================================================================================//

@@ -31,9 +31,9 @@ namespace QuadeVio.Catalyst.DataTemplates.SoapNoteDataTemplates
                 if (!string.IsNullOrEmpty(controlViewModel.Answer))
                 {
                     // Parse reads the current culture, the same culture ToShortDateString uses
-                    // when sending dates back below; unparseable text throws FormatException.
-                    DateTime selectedDate = DateTime.Parse(controlViewModel.Answer);
-                    SNDate.Date = selectedDate;
+                    // when sending dates back below; unparseable text leaves the picker's date.
+                    if (DateTime.TryParse(controlViewModel.Answer, out DateTime selectedDate))
+                        SNDate.Date = selectedDate;
                 }
                 // Removing first keeps a single subscription however often the binding context
                 // changes.
