@@ -147,6 +147,9 @@ namespace QuadeVio.Catalyst.Tests
 
             Assert.Equal(1, AppSingleton.Repository.Get<Behavior>(behavior.Id).FrequencyCount);
             Assert.Contains(new UnitOfWork().EventLogRepository.GetAll(), x => x.CommandType == nameof(RecordBehaviorFrequency) && x.CommandText.Contains(behavior.Id.ToString()));
+
+            // A command whose handler fails (its behaviour isn't on this device) reaches the caller as a failure.
+            Assert.ThrowsAny<Exception>(() => new CommandBus(AppSingleton.Instance.Session).Send(new RecordBehaviorFrequency(Guid.NewGuid(), null, userId)).Flush());
         }
     }
 }

@@ -14,7 +14,6 @@ using QuadeVio.Catalyst.RealmDomain;
 using QuadeVio.Catalyst.Infrastructure.V1.Bootstrap;
 using QuadeVio.Catalyst.Infrastructure.Databases;
 using Serilog;
-using SecurityPolicy = QuadeVio.Catalyst.RealmDomain.SecurityPolicy;
 
 namespace QuadeVio.Catalyst.Infrastructure.Repositories
 {
@@ -141,12 +140,12 @@ namespace QuadeVio.Catalyst.Infrastructure.Repositories
         /// Looks up by string primary key in an instance left open, so the returned live object
         /// stays readable. It returns null when nothing matches or the lookup fails.
         /// </summary>
-        public SecurityPolicy GetById(string id)
+        public QuadeVio.Catalyst.RealmDomain.Condition GetById(string id)
         {
             try
             {
                 var realm = Realm.GetInstance(config);
-                return realm.Find<SecurityPolicy>(id);
+                return realm.Find<QuadeVio.Catalyst.RealmDomain.Condition>(id);
             }
             catch (Exception ex)
             {

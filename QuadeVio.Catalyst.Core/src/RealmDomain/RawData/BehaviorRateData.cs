@@ -22,7 +22,7 @@ namespace QuadeVio.Catalyst.RealmDomain.RawData
         /// <summary>
         /// Ther therapist in question
         /// </summary>
-        public Student Therapist { get; set; }
+        public User Therapist { get; set; }
 
         /// <summary>
         /// Duration of this rate record

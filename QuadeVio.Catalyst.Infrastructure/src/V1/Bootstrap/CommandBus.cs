@@ -162,8 +162,8 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
 
             session.BeginTransaction();
 
-            // An exception from a handler is printed and skipped, so later commands still run and
-            // the transaction is still committed.
+            // An exception from a handler rolls the transaction back and reaches the caller, as a
+            // failed commit does.
             foreach(ICommand cmd in successfullyLogged)
             {
                 try
@@ -173,6 +173,8 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.Bootstrap
                 catch(Exception ex)
                 {
                     Console.WriteLine(ex);
+                    session.RollBack();
+                    throw;
                }
             }
            

@@ -250,6 +250,8 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.DataAccess
                 {
                     Log.Error("Failed to sync entity in Session.Flush\n: " + ex.Message + (ex.InnerException == null ? "" : ex.InnerException.Message));
                     Platform.Console.WriteLine("Failed to sync entity in Session.Flush\n" + JsonConvert.SerializeObject(entity, Formatting.Indented));
+                    // Kept pending, so the next Flush writes it again instead of losing the change.
+                    Save(entity);
                 }
             }
 

@@ -55,7 +55,7 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
                 AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip
             };
 
-            var client = new HttpClient(handler) { BaseAddress = new Uri(url), Timeout = new TimeSpan(0, 0, 10, 0) };
+            var client = new HttpClient(handler) { Timeout = new TimeSpan(0, 0, 10, 0) };
             client.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
             client.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("deflate"));
 
@@ -80,6 +80,8 @@ namespace QuadeVio.Catalyst.Infrastructure.V1.RESTClient
 
             try
             {
+                // Without a resolved host the address is relative, and that fails here like any unreachable server.
+                client.BaseAddress = new Uri(url);
                 Platform.Console.Write($"Requesting: {client.BaseAddress}{httpRequest.RequestUri}");
 
                 if (request.Method == HttpMethod.Post && !request.IsJsonPost)
